@@ -1,0 +1,11 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+public class TutorialDialogues
+{
+    public List<string> Dialogues;
+
+    public TutorialDialogues()
+    {
+    }
+}

@@ -1,0 +1,31 @@
+using UnityEngine;
+
+public class BP_transInfrastructur : MonoBehaviour
+{
+    BuildingManager Manager;
+
+    bool isOnPower;
+
+    int onPowerTurn = 5;
+    int onPowerTurn_current;
+
+    private void Start()
+    {
+        Manager = this.GetComponent<BuildingManager>();
+        Manager.color.Red = true;
+        Manager.color.Brown = true;
+        isOnPower = true;
+    }
+
+    public void BPPower()
+    {
+        if (isOnPower)
+        {
+            onPowerTurn--;
+            if (onPowerTurn_current == 0)
+            {
+                isOnPower = false;
+            }
+        }
+    }
+}
