@@ -392,7 +392,7 @@ public class UI_FactionPower : MonoBehaviour
             {
                 HoverInfo[1].SetActive(true);
             }
-            else if (factionPower[i] == FactionPowerTypes.REDII)
+            else if (factionPower[i] == FactionPowerTypes.REDIII)
             {
                 HoverInfo[2].SetActive(true);
             }

@@ -1686,7 +1686,7 @@ public class GameManager : MonoBehaviour
                     Debug.Log(m_dataJson.Buildings[j]);
                     Debug.Log(m_dataJson.Buildings[j].SlotDistrict);
                     Debug.Log(m_dataJson.gameSettings.RandomIsland);
-                    if (m_timerJson.Round == reRound && m_dataJson.Buildings[j].SlotDistrict.ToLower() == m_dataJson.gameSettings.RandomIsland)
+                    if (m_timerJson.Round == reRound && m_dataJson.Buildings[j].SlotDistrict.ToLower() == m_dataJson.gameSettings.RandomIsland?.ToLower())
                     {
                         doEarthquake = true;
                     }
@@ -3052,7 +3052,7 @@ public class GameManager : MonoBehaviour
         return -1;
     }
 
-    public void SetNextCardsVisible(string playerName, int numCards)
+    public void SetNextCardsVisible(string playerName, int numCards = 5)
     {
         List<int> upcomingCards = CardPool.current.GetUpcomingCards(numCards);
 

@@ -382,7 +382,7 @@ public class UI_BuildingDeReInfo : MonoBehaviour
 
 	public void Action_TearDown()
 	{
-		mCard.BuildingClicked(nocost: false, toTeardown: true);
+		mCard.BuildingClicked(false, true);
 		if (mCard.m_teardownComplete)
 		{
 			base.transform.parent.gameObject.SetActive(value: false);

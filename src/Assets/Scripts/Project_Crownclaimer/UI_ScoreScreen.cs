@@ -1,10 +1,8 @@
-using DataModel;
 using DG.Tweening;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using Behaviour;
 using Newtonsoft.Json;
 
 public class UI_ScoreScreen : MonoBehaviour

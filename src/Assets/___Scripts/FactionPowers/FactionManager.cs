@@ -546,8 +546,8 @@ public class FactionManager : MonoBehaviour
         if (selectedSlot.m_cardRef != null)
         {
             GameManager.current.UpdateCardAllegianceValue(
-                selectedSlot.m_cardRef.m_cardInfo.Id, (int)AllegianceType.RED,
-                selectedSlot.m_cardRef.m_cardInfo.AllegiancesVictoryPoint[(int)AllegianceType.RED]*2);
+                selectedSlot.m_cardRef.m_cardInfo.Id, (int)AllegianceType.BLUE,
+                selectedSlot.m_cardRef.m_cardInfo.AllegiancesVictoryPoint[(int)AllegianceType.BLUE]*2);
         }
         ChatScript.current.SendSystemMessage("<b>" + Player.current.m_playerName + "</b> <i>has used the blue faction skill, <b>Eye for Opportunity!</b></i>");
         Player.current.m_veryOwnPlayer.fpUsageUpdate(FactionPowerTypes.BLUE);

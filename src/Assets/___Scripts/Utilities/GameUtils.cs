@@ -118,7 +118,7 @@ public static class GameUtils
     }
 
     // FactionColor Functions
-    public static string FactionColorText(FactionType factionType, string frontText, string backText)
+    public static string FactionColorText(FactionType factionType, string frontText, string backText = "")
     {
         switch (factionType)
         {

@@ -276,7 +276,7 @@ public class Status {
         }        
     }
 
-    public void InvokeEffect(IStatusTarget source) {
+    public void InvokeEffect(IStatusTarget source = null) {
         UnityEngine.Debug.Log("XXX STATUS Invoke : " + this.m_statusType.ToString()); 
         PlayerJson targetedPlayer; 
         switch (this.m_statusType)

@@ -108,10 +108,10 @@ public class StatusDetail : MonoBehaviour
                 descriptionTextField.text = "\r\n- <i>1 cost " + ((difference == 1) ? "increase": "decrease") + " from</i> <b>" + building.CardDetails.Name + "</b>.";
                 break;
             case StatusType.MARTIALCOST_UP:
-                descriptionTextField.text = "\r\n- <i>2 cost " + ((difference == 1) ? "increase": "decrease") + " from</i> <b>Martial Power</b>.";
+                descriptionTextField.text = "\r\n- <i>2 cost " + ((difference > 0) ? "increase": "decrease") + " from</i> <b>Martial Power</b>.";
                 break;
             case StatusType.MARTIALCOST_DOWN:
-                descriptionTextField.text = "\r\n- <i>2 cost " + ((difference == 1) ? "increase": "decrease") + " from</i> <b>Martial Power</b>.";
+                descriptionTextField.text = "\r\n- <i>2 cost " + ((difference > 0) ? "increase": "decrease") + " from</i> <b>Martial Power</b>.";
                 break;
             default:
                 throw new Exception("No such cause for card cost changes: " + identifier);

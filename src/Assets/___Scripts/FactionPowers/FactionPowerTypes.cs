@@ -1,0 +1,12 @@
+public enum FactionPowerTypes
+{
+    REDI,
+    REDII,
+    REDIII,
+    BLUE,
+    WHITE,
+    PURPLE,
+    GREEN,
+    BROWN,
+    BLACK
+}

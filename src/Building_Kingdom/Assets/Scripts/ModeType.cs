@@ -1,0 +1,6 @@
+public enum ModeType
+{
+    NORMAL,
+    INFORMANTS,
+    BARRIERS
+}

@@ -1,0 +1,4 @@
+public interface IStatusTarget
+{
+    string DebugString();
+}

@@ -1,0 +1,7 @@
+public enum StatusTargetType
+{
+    PLAYER,
+    BUILDING,
+    SLOT,
+    ISLAND
+}
