@@ -49,7 +49,8 @@ public static class Commands
         catch (Exception e)
         {
             while (e is TargetInvocationException && e.InnerException != null) e = e.InnerException;
-            return "error: " + e.GetType().Name + ": " + e.Message;
+            string at = e.StackTrace?.Split('\n').FirstOrDefault(l => !l.Contains(" Commands.") && !l.Contains("System.Reflection"))?.Trim();
+            return "error: " + e.GetType().Name + ": " + e.Message + (at == null ? "" : " (" + at + ")");
         }
     }
 

@@ -16,7 +16,7 @@ namespace DG.Tweening
         internal bool m_killed;
         internal bool m_finished;
         internal bool m_nested;
-        int m_loopsDone;
+        internal int m_loopsDone;
         float m_elapsed;
 
         static readonly List<Tween> s_running = new List<Tween>();
@@ -76,10 +76,9 @@ namespace DG.Tweening
             }
         }
 
+        // back to the start of a loop: the parts of a sequence start again
         internal virtual void Rewind()
         {
-            m_loopsDone = 0;
-            m_finished = false;
         }
 
         internal abstract void Render(float t);
@@ -168,9 +167,10 @@ namespace DG.Tweening
 
         internal override void Rewind()
         {
-            base.Rewind();
             foreach (KeyValuePair<float, Tween> part in m_parts)
             {
+                part.Value.m_loopsDone = 0;
+                part.Value.m_finished = false;
                 part.Value.Rewind();
             }
         }

@@ -1,0 +1,195 @@
+// Stands in for Unity's Prod_GameScene file and its prefabs: board slots, islands, panels and the prefabs the game instantiates.
+using System.Collections.Generic;
+using System.Linq;
+using Newtonsoft.Json;
+using UnityEngine;
+using UnityEngine.UI;
+using static Scenes;
+
+public static class GameScene
+{
+    // The slots of every island, named and ordered as the new-game templates' Buildings lists.
+    static readonly (string district, int count)[] s_districts =
+    {
+        ("Social", 5), ("StartUp", 6), ("Popularity", 5), ("Ultimate", 4), ("DI_Social", 3), ("DI_Popularity", 3)
+    };
+
+    public static void Build()
+    {
+        AddSocketManager();
+        Blanks(Add<SFXManagerGamePlay>("SFXManager"), 2);
+        var canvas = Add<Canvas>("ResizeableCanvas").transform;
+        canvas.gameObject.AddComponent<TextChanger>();
+        Add<Text>("Text", Go("TextPanel", canvas).transform);
+        Add<Image>("EndActionGlow", canvas);
+        Add<BlueprintDatabase>("BlueprintDatabase").m_cardBluePrintJson = Res("Data/Blueprints.json");
+
+        var gm = Add<GameManager>("GameManager");
+        gm.m_playerPrefab = Prefab("Player", typeof(Player));
+        gm.m_cardPoolPrefab = CardPoolPrefab();
+        gm.m_cardPoolCollector = Go("CardPoolCollector", canvas);
+        gm.m_slots = new SlotScript[0];
+        gm.m_slotsManager = BuildSlots(canvas);
+        gm.m_islandsManager = BuildIslands(canvas);
+        gm.m_tearDownPanels = Enumerable.Range(0, 22).Select(i => TearDownPanel(i, canvas)).ToArray();
+        gm.cardAllegianceColor = Enumerable.Repeat(Color.white, 7).ToArray();
+        gm.m_Timer = Add<UI_Timer>("Timer", canvas);
+        gm.m_sky = Add<Sky>("Sky", canvas);
+        gm.plyStatusMng = Add<PlayerStatusManager>("PlayerStatusManager");
+        gm.m_playerVictoryStatsPrefab = Prefab("PlayerVictoryStats", typeof(PlayerVictoryStats));
+        gm.UIPanel_BuildingInfo = Go("UIPanel_BuildingInfo", canvas, false);
+        gm.BuildingInfo = gm.UIPanel_BuildingInfo.AddComponent<UI_BuildingInfo>();
+        gm.UIPanel_BuildingCom = Go("UIPanel_BuildingCom", canvas, false);
+        gm.BuildingCom = gm.UIPanel_BuildingCom.AddComponent<UI_BuildingDeReInfo>();
+        gm.UIPanel_BuildingInfo_DI = Go("UIPanel_BuildingInfo_DI", canvas, false);
+        gm.BuildingInfo_DI = gm.UIPanel_BuildingInfo_DI.AddComponent<UI_BuildingDI>();
+        Blanks(gm.BuildingInfo, 8);
+        Blanks(gm.BuildingCom, 8);
+        Blanks(gm.BuildingInfo_DI, 8);
+        foreach (string panel in new[] { "TurnBlock", "LostConnection", "DataInvalidPanel", "NotEnoughGoldEndGame", "ConfirmEndGamePanel", "ComfirmFPBox", "ConfirmCardFPBox", "defaultPopup" })
+        {
+            Set(gm, panel, Go(panel, canvas, false));
+        }
+        Null(gm, "m_historyForUndo", "m_historyBlueprintPanel", "m_teardownHistoryForUndo", "m_lockedCard");
+        Blanks(gm, 45, "m_slots");
+        Blanks(gm.m_sky, 3);
+        Blanks(gm.m_Timer, 3);
+
+        var stats = Add<PlayerStatsUIPanel>("PlayerStatsUIPanel", canvas);
+        Blanks(stats, 8);
+        var others = Add<OtherPlayerStatsUIPanel>("OtherPlayerStatsUIPanel", canvas);
+        Add<OtherPlayerInfo>("Header", others.transform);
+        others.OtherPlayerStatsInfo = Prefab("OtherPlayerInfo", typeof(OtherPlayerInfo), typeof(Image));
+        var info = others.OtherPlayerStatsInfo.GetComponent<OtherPlayerInfo>();
+        info.m_goldCountText = Add<Text>("GoldCount", Go("Gold", Go("Stats", info.transform).transform).transform);
+        Blanks(info, 8);
+        var admin = Add<AdminStatsPanel>("AdminStatsPanel", canvas);
+        admin.AllengiancePower = Enumerable.Range(0, 7).Select(i => Add<AllengianceManager>("Allegiance" + i, admin.transform)).ToArray();
+        admin.m_allegiancesCount = new int[7];
+        Blanks(Add<SocialWheelUIPanel>("SocialWheel", canvas), 8);
+        Add<ModeController>("ModeController");
+        Add<FactionManager>("FactionManager");
+        Blanks(Add<UI_FactionPower>("UI_FactionPower", canvas), 9);
+        Blanks(Add<DisruptiveManager>("DisruptiveManager"), 6);
+        Add<UI_RandomEvent>("UI_RandomEvent", canvas);
+        Add<ChatScript>("Chat", canvas);
+        Add<PoolManager>("PoolManager").m_coinPrefab = Prefab("Coin", typeof(JumpingCoinScript));
+        Add<WriteFile>("WriteFile");
+        Add<Camera>("Main Camera").gameObject.AddComponent<CameraDrag>();
+        Add<UI_IslandArrowManager>("UI_IslandArrowManager", canvas, false);
+        Add<UI_UltimateEndGamwe>("UI_UltimateEndGame", canvas, false);
+        Add<UI_UltimateEndGameHover>("UI_UltimateEndGameHover", canvas, false);
+        Add<UI_Glow>("UI_Glow", canvas);
+        Add<UI_FactionPowerHover>("UI_FactionPowerHover", canvas);
+        Add<UI_PlayerList>("UI_PlayerList", canvas);
+        Add<Chat_InputField>("Chat_InputField", canvas);
+        Add<roundIndicator>("RoundIndicator", canvas);
+        var status = Add<UI_StatusList>("UI_StatusList", canvas);
+        status.statusDetailPrefab = Prefab("StatusDetail", typeof(StatusDetail)).GetComponent<StatusDetail>();
+        Blanks(status.statusDetailPrefab, 30);
+
+        var score = Add<UI_ScoreScreen>("UI_ScoreScreen", canvas);
+        score.playerAvatar = Enumerable.Range(0, 8).Select(i => new PlayerAvatarScore { Active = new Sprite(), InActive = new Sprite() }).ToList();
+        Set(score, "m_playerVictoryStatsPrefab", gm.m_playerVictoryStatsPrefab);
+        Blanks(score, 8);
+    }
+
+    static SlotsManager BuildSlots(Transform canvas)
+    {
+        var manager = Add<SlotsManager>("Slots", canvas);
+        manager.fullList = new List<SlotScript>();
+        foreach (var (district, count) in s_districts)
+        {
+            var list = new List<SlotScript>();
+            for (int i = 1; i <= count; i++)
+            {
+                var slot = Add<SlotScript>(district + i.ToString("00"), manager.transform);
+                slot.gameObject.AddComponent<Image>();
+                slot.m_district = district;
+                slot.isDI = district.StartsWith("DI_");
+                slot.barrierObject = Go("Barrier", slot.transform, false);
+                slot.arrowObject = Add<Image>("Arrow", slot.transform, false).gameObject;
+                slot.ArrowF = Add<Image>("ArrowF", slot.transform, false).gameObject;
+                slot.selectedlocation = Add<Button>("SelectedLocation", slot.transform, false).gameObject;
+                slot.selectLoactionBtn = Add<Button>("SelectLocationBtn", slot.transform, false).gameObject;
+                Null(slot, "m_cardRef");
+                list.Add(slot);
+            }
+            manager.fullList.AddRange(list);
+            Set(manager, district == "Ultimate" ? "UltimateSlots" : district + "Slots", list);
+        }
+        return manager;
+    }
+
+    static IslandsManager BuildIslands(Transform canvas)
+    {
+        var manager = Add<IslandsManager>("Islands", canvas);
+        manager.allIslands = new List<IslandViewManager>();
+        foreach (string island in new[] { "CenterIsland", "PopularityIsland", "SocialIsland", "DI_PopularityIsland", "DI_SocialIsland" })
+        {
+            var view = Add<IslandViewManager>(island, manager.transform);
+            view.islandName = island;
+            Blanks(view, 3);
+            manager.allIslands.Add(view);
+            Set(manager, island, view);
+            if (island != "CenterIsland") Set(manager, island + "_board", Go(island + "_board", canvas));
+        }
+        return manager;
+    }
+
+    // Child 0 holds the demolition investors (empty = panel hides itself), child 2 the replacement card.
+    static TearDownPanelScript TearDownPanel(int index, Transform canvas)
+    {
+        var panel = Add<TearDownPanelScript>("TearDownPanel" + index.ToString("00"), canvas, false);
+        panel.m_teardownDistributionPanel = Go("Distribution", panel.transform).transform;
+        panel.m_teardownReplacementDistributionPanel = Go("ReplacementDistribution", panel.transform).transform;
+        Go("ReplacementCard", panel.transform);
+        return panel;
+    }
+
+    // The card pool prefab with its card, blueprint-slot and future-blueprint-slot prefabs.
+    static GameObject CardPoolPrefab()
+    {
+        GameObject poolPrefab = Prefab("CardPool", typeof(CardPool));
+        var pool = poolPrefab.GetComponent<CardPool>();
+        pool.m_amountOfPooledObject = 45;
+        pool.m_pooledObject = CardPrefab();
+
+        pool.m_blueprintSlotPrefab = Prefab("BlueprintsPanel");
+        var toggles = new List<Toggle>();
+        for (int i = 1; i <= 5; i++)
+        {
+            var slot = Add<BlueprintScript>("BlueprintSlot0" + i, pool.m_blueprintSlotPrefab.transform);
+            slot.m_thisToggle = slot.gameObject.AddComponent<Toggle>();
+            slot.BlackenImg = Go("BlackenImg", slot.transform, false);
+            toggles.Add(slot.m_thisToggle);
+        }
+        foreach (BlueprintScript slot in pool.m_blueprintSlotPrefab.GetComponentsInChildren<BlueprintScript>()) slot.m_blueprintToggle = toggles.ToArray();
+        Go("SelectBlueprintSFX", pool.m_blueprintSlotPrefab.transform).AddComponent<AudioSource>();
+
+        pool.m_futureBlueprintSlotPrefab = Prefab("FutureBlueprintsPanel", typeof(FutureBlueprintsPanel));
+        Transform[] futureSlots = Enumerable.Range(1, 5).Select(i => Go("FutureSlot0" + i, pool.m_futureBlueprintSlotPrefab.transform).transform).ToArray();
+        foreach (Transform slot in futureSlots) Go("Frame", slot);
+        Set(pool.m_futureBlueprintSlotPrefab.GetComponent<FutureBlueprintsPanel>(), "blueprintSlots", futureSlots);
+        return poolPrefab;
+    }
+
+    // A card: blueprint side (Info) and building side (Building, with TeardownIcon and the faction AP texts).
+    static GameObject CardPrefab()
+    {
+        GameObject card = Prefab("Card", typeof(CardScript), typeof(InvestorDistributionManager), typeof(Image));
+        var script = card.GetComponent<CardScript>();
+        var investors = card.GetComponent<InvestorDistributionManager>();
+        script.investorPanel = investors;
+        investors.mCard = script;
+        investors.investorRowPrefab = Prefab("InvestorRow");
+        investors.investorPrefab = Prefab("Investor", typeof(UI_ActiveInactive));
+        script.m_buildingUI = Go("Building", card.transform, false);
+        script.m_teardownIcon = Go("TeardownIcon", script.m_buildingUI.transform, false);
+        script.m_buildingAllegiancesText = Enumerable.Range(0, 7)
+            .Select(i => Add<Text>("AP", Add<UI_ActiveInactive>("Faction" + i, script.m_buildingUI.transform).transform)).ToArray();
+        script.m_infoUI = Go("Info", card.transform);
+        Blanks(script, 7);
+        return card;
+    }
+}
