@@ -29,9 +29,9 @@ public static class Commands
             {
                 case "call": return Call(rest);
                 case "set": return Set(rest);
-                case "show": return Format(Resolve(rest, 0, out _));
+                case "show": return Format(Resolve(Unquote(rest), 0, out _));
                 case "click":
-                    GameObject go = FindObject(rest) ?? throw new Exception("no object " + rest);
+                    GameObject go = FindObject(Unquote(rest)) ?? throw new Exception("no object " + rest);
                     EngineHost.Click(go);
                     return "clicked " + go.name;
                 case "key":
@@ -54,11 +54,21 @@ public static class Commands
         }
     }
 
+    // The target, quoted when its object name has spaces ("Card(Clone)3 Tavern/CardScript.OnMouseDown"), then the rest.
+    static string[] Target(string rest)
+    {
+        if (!rest.StartsWith("\"")) return rest.Split(' ', 2, StringSplitOptions.RemoveEmptyEntries);
+        int end = rest.IndexOf('"', 1);
+        return new[] { rest.Substring(1, end - 1), rest.Substring(end + 1).Trim() };
+    }
+
+    static string Unquote(string text) { return text.Trim('"'); }
+
     static string Call(string rest)
     {
-        string[] parts = rest.Split(' ', 2, StringSplitOptions.RemoveEmptyEntries);
+        string[] parts = Target(rest);
         object target = Resolve(parts[0], 1, out string name);
-        List<string> args = parts.Length > 1 ? Tokens(parts[1]) : new List<string>();
+        List<string> args = parts.Length > 1 && parts[1].Length > 0 ? Tokens(parts[1]) : new List<string>();
         Type type = target.GetType();
         MethodInfo m = Hierarchy(type).SelectMany(t => t.GetMethods(All)).FirstOrDefault(x => x.Name == name && Fits(x, args.Count))
             ?? Hierarchy(type).SelectMany(t => t.GetMethods(All)).FirstOrDefault(x => x.Name == name && x.GetParameters().Length == 1 && x.GetParameters()[0].ParameterType == typeof(string))
@@ -83,7 +93,7 @@ public static class Commands
 
     static string Set(string rest)
     {
-        string[] parts = rest.Split(' ', 2);
+        string[] parts = Target(rest);
         object target = Resolve(parts[0], 1, out string name);
         string text = parts.Length > 1 ? parts[1] : "";
         MemberInfo member = Member(target.GetType(), name) ?? throw new Exception("no member " + name);

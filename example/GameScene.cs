@@ -34,6 +34,7 @@ public static class GameScene
         gm.m_tearDownPanels = Enumerable.Range(0, 22).Select(i => TearDownPanel(i, canvas)).ToArray();
         gm.cardAllegianceColor = Enumerable.Repeat(Color.white, 7).ToArray();
         gm.m_Timer = Add<UI_Timer>("Timer", canvas);
+        gm.m_Timer.gameObject.AddComponent<Image>();
         gm.m_sky = Add<Sky>("Sky", canvas);
         gm.plyStatusMng = Add<PlayerStatusManager>("PlayerStatusManager");
         gm.m_playerVictoryStatsPrefab = Prefab("PlayerVictoryStats", typeof(PlayerVictoryStats));
@@ -43,6 +44,9 @@ public static class GameScene
         gm.BuildingCom = gm.UIPanel_BuildingCom.AddComponent<UI_BuildingDeReInfo>();
         gm.UIPanel_BuildingInfo_DI = Go("UIPanel_BuildingInfo_DI", canvas, false);
         gm.BuildingInfo_DI = gm.UIPanel_BuildingInfo_DI.AddComponent<UI_BuildingDI>();
+        Null(gm.BuildingInfo, "mCard");
+        Null(gm.BuildingCom, "mCard");
+        Null(gm.BuildingInfo_DI, "mCard");
         Blanks(gm.BuildingInfo, 8);
         Blanks(gm.BuildingCom, 8);
         Blanks(gm.BuildingInfo_DI, 8);
@@ -56,26 +60,40 @@ public static class GameScene
         Blanks(gm.m_Timer, 3);
 
         var stats = Add<PlayerStatsUIPanel>("PlayerStatsUIPanel", canvas);
+        gm.playerStatsPanel = stats.gameObject;
         Blanks(stats, 8);
         var others = Add<OtherPlayerStatsUIPanel>("OtherPlayerStatsUIPanel", canvas);
-        Add<OtherPlayerInfo>("Header", others.transform);
-        others.OtherPlayerStatsInfo = Prefab("OtherPlayerInfo", typeof(OtherPlayerInfo), typeof(Image));
-        var info = others.OtherPlayerStatsInfo.GetComponent<OtherPlayerInfo>();
-        info.m_goldCountText = Add<Text>("GoldCount", Go("Gold", Go("Stats", info.transform).transform).transform);
-        Blanks(info, 8);
+        PlayerInfo(Go("Header", others.transform));
+        others.OtherPlayerStatsInfo = PlayerInfo(EngineHost.NewPrefab("OtherPlayerInfo"));
         var admin = Add<AdminStatsPanel>("AdminStatsPanel", canvas);
         admin.AllengiancePower = Enumerable.Range(0, 7).Select(i => Add<AllengianceManager>("Allegiance" + i, admin.transform)).ToArray();
         admin.m_allegiancesCount = new int[7];
-        Blanks(Add<SocialWheelUIPanel>("SocialWheel", canvas), 8);
-        Add<ModeController>("ModeController");
+        gm.adminStatsPanel = admin.gameObject;
+        var wheel = Add<SocialWheelUIPanel>("SocialWheel", canvas);
+        Blanks(wheel, 8);
+        gm.futureBlueprintsButton = Add<Button>("FutureBlueprintsButton", canvas, false).gameObject;
+        gm.futureBlueprintsButton.AddComponent<Image>();
+        var modes = Add<ModeController>("ModeController");
+        Set(modes, "playerStatsUIPanel", stats);
+        Set(modes, "otherPlayerStatsPanel", others);
+        Set(modes, "timer", gm.m_Timer);
+        Set(modes, "socialWheelPanel", wheel.gameObject.AddComponent<Image>());
+        Set(modes, "futureBlueprintsButton", gm.futureBlueprintsButton.GetComponent<Button>());
+        Set(modes, "buildingInfoPanel", gm.UIPanel_BuildingInfo);
+        Set(modes, "buildingReplacePanel", gm.UIPanel_BuildingCom);
+        Set(modes, "informantsPanel", Go("InformantsPanel", canvas, false));
+        Set(modes, "barriersPanel", Go("BarriersPanel", canvas, false));
         Add<FactionManager>("FactionManager");
         Blanks(Add<UI_FactionPower>("UI_FactionPower", canvas), 9);
-        Blanks(Add<DisruptiveManager>("DisruptiveManager"), 6);
+        var disruptive = Add<DisruptiveManager>("DisruptiveManager");
+        Null(disruptive, "topCard");
+        Blanks(disruptive, 6);
         Add<UI_RandomEvent>("UI_RandomEvent", canvas);
         Add<ChatScript>("Chat", canvas);
         Add<PoolManager>("PoolManager").m_coinPrefab = Prefab("Coin", typeof(JumpingCoinScript));
         Add<WriteFile>("WriteFile");
-        Add<Camera>("Main Camera").gameObject.AddComponent<CameraDrag>();
+        var cameraDrag = Add<Camera>("Main Camera").gameObject.AddComponent<CameraDrag>();
+        cameraDrag.GameSetting = Go("GameSettingMenu", canvas, false);
         Add<UI_IslandArrowManager>("UI_IslandArrowManager", canvas, false);
         Add<UI_UltimateEndGamwe>("UI_UltimateEndGame", canvas, false);
         Add<UI_UltimateEndGameHover>("UI_UltimateEndGameHover", canvas, false);
@@ -89,9 +107,21 @@ public static class GameScene
         Blanks(status.statusDetailPrefab, 30);
 
         var score = Add<UI_ScoreScreen>("UI_ScoreScreen", canvas);
+        score.scoreBoard = cameraDrag.ScoreScreen = Go("ScoreBoard", score.transform);
+        gm.scoreBoard = score.gameObject;
         score.playerAvatar = Enumerable.Range(0, 8).Select(i => new PlayerAvatarScore { Active = new Sprite(), InActive = new Sprite() }).ToList();
         Set(score, "m_playerVictoryStatsPrefab", gm.m_playerVictoryStatsPrefab);
         Blanks(score, 8);
+    }
+
+    // A row of the other players' panel (the gold text sits two levels down: its grandparent is hidden for the own row).
+    static GameObject PlayerInfo(GameObject row)
+    {
+        var info = row.AddComponent<OtherPlayerInfo>();
+        row.AddComponent<Image>();
+        info.m_goldCountText = Add<Text>("GoldCount", Go("Gold", Go("Stats", row.transform).transform).transform);
+        Blanks(info, 8);
+        return row;
     }
 
     static SlotsManager BuildSlots(Transform canvas)
@@ -184,11 +214,18 @@ public static class GameScene
         investors.mCard = script;
         investors.investorRowPrefab = Prefab("InvestorRow");
         investors.investorPrefab = Prefab("Investor", typeof(UI_ActiveInactive));
+        investors.investorPrefab.GetComponent<UI_ActiveInactive>().card = script; // any card: CheckInvestor resets it before use
         script.m_buildingUI = Go("Building", card.transform, false);
         script.m_teardownIcon = Go("TeardownIcon", script.m_buildingUI.transform, false);
         script.m_buildingAllegiancesText = Enumerable.Range(0, 7)
-            .Select(i => Add<Text>("AP", Add<UI_ActiveInactive>("Faction" + i, script.m_buildingUI.transform).transform)).ToArray();
+            .Select(i => Add<UI_ActiveInactive>("Faction" + i, script.m_buildingUI.transform)).Select(holder =>
+            {
+                holder.card = script;
+                return Add<Text>("AP", holder.transform);
+            }).ToArray();
         script.m_infoUI = Go("Info", card.transform);
+        script.btn_BuildingConfirm = Add<Button>("BuildingConfirm", script.m_buildingUI.transform, false).gameObject;
+        script.btn_SlotConfirm = Add<Button>("SlotConfirm", script.m_buildingUI.transform, false).gameObject;
         Blanks(script, 7);
         return card;
     }

@@ -6,6 +6,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net.Http;
+using System.Runtime.CompilerServices;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using UnityEngine;
@@ -26,11 +27,14 @@ public static class Harness
     {
         get
         {
-            string dir = AppContext.BaseDirectory;
+            string dir = Source();
             while (!File.Exists(Path.Combine(dir, "stubs", "server", "server.js"))) dir = Path.GetDirectoryName(dir);
             return dir;
         }
     }
+
+    // This file's folder, wherever the build output went (--artifacts-path).
+    static string Source([CallerFilePath] string file = "") { return Path.GetDirectoryName(file); }
 
     static void EnsureServer()
     {
@@ -84,6 +88,8 @@ public static class Harness
     // The game's console pointed at the stand-in server, as a player types it after the lobby starts.
     public static void SetIp()
     {
+        Run("key BackQuote");
+        Assert.True(Until(() => Run("show ConsoleManager.m_console.activeSelf") == "True", 2), "the console did not open");
         Run("set ConsoleManager.m_commandText.text set_ip " + Url);
         Run("call ConsoleManager.InputCommand");
     }

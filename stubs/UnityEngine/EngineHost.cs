@@ -177,6 +177,12 @@ namespace UnityEngine
                 if (button.interactable) Guard(button.onClick.Invoke);
                 return;
             }
+            var toggle = go.m_components.OfType<UI.Toggle>().FirstOrDefault();
+            if (toggle != null)
+            {
+                if (toggle.interactable && !(toggle.isOn && toggle.group != null)) Guard(() => toggle.isOn = !toggle.isOn);
+                return;
+            }
             foreach (var m in new[] { "OnMouseDown", "OnMouseUp", "OnMouseUpAsButton" })
                 foreach (var b in go.m_components.OfType<MonoBehaviour>().ToArray()) if (b.enabled) Call(b, m);
         }
@@ -226,9 +232,11 @@ namespace UnityEngine
 
         internal static T Singleton<T>(string name) where T : Component
         {
-            return s_objects.Where(g => g.activeInHierarchy && !Anchor(g).m_prefab).OrderBy(g => g.m_blank)
-                .SelectMany(g => g.m_components).OfType<T>().FirstOrDefault() ?? Blank(name, null).AddComponent<T>();
+            if (s_singletons.TryGetValue(typeof(T), out var known) && known is T hit && hit && !hit.gameObject.m_blank && hit.gameObject.activeInHierarchy) return hit;
+            return (T)(s_singletons[typeof(T)] = s_objects.Where(g => g.activeInHierarchy && !Anchor(g).m_prefab).OrderBy(g => g.m_blank)
+                .SelectMany(g => g.m_components).OfType<T>().FirstOrDefault() ?? Blank(name, null).AddComponent<T>());
         }
+        static readonly Dictionary<Type, Component> s_singletons = new Dictionary<Type, Component>();
 
         internal static void Added(Component c)
         {
@@ -407,7 +415,7 @@ namespace UnityEngine
             return g.m_transform;
         }
 
-        static void Fill(Component c) { if (c.m_gameObject.m_depth < MaxDepth) FillFields(c, c.m_gameObject, 0); }
+        static void Fill(Component c) { if (!c.m_cloned && c.m_gameObject.m_depth < MaxDepth) FillFields(c, c.m_gameObject, 0); }
 
         static void FillFields(object target, GameObject owner, int level)
         {
@@ -512,8 +520,8 @@ namespace UnityEngine
                 foreach (var c in s.m_components) CopyFields(c, map[c], map, 0);
             }
             var comps = src.SelectMany(s => s.m_components).Select(c => (Component)map[c]).ToArray();
+            foreach (var c in comps) c.m_cloned = true;
             if (s_building) s_pending.AddRange(comps);
-            else foreach (var c in comps) Fill(c);
             if (!ReferenceEquals(parent, null)) root.m_transform.SetParent(parent, false);
             foreach (var c in comps) if (c is MonoBehaviour b) UpdateLife(b);
             return map[original];

@@ -129,6 +129,7 @@ namespace UnityEngine
     public class Component : Object
     {
         [NonSerialized] internal GameObject m_gameObject;
+        [NonSerialized] internal bool m_cloned;
 
         public GameObject gameObject { get { return m_gameObject; } }
         public Transform transform { get { return m_gameObject.m_transform; } }

@@ -101,6 +101,7 @@ namespace UnityEngine.UI
     {
         bool m_isOn;
         public ToggleGroup group;
+        public UnityEvent<bool> onValueChanged { get; set; } = new UnityEvent<bool>();
         public bool isOn
         {
             get { return m_isOn; }
@@ -109,6 +110,7 @@ namespace UnityEngine.UI
                 if (m_isOn == value) return;
                 m_isOn = value;
                 if (value && group != null) foreach (var t in group.Toggles()) if (t != this) t.isOn = false;
+                onValueChanged.Invoke(value);
             }
         }
     }
@@ -126,7 +128,8 @@ namespace UnityEngine.UI
 
     public class Scrollbar : Selectable
     {
-        public float value { get; set; }
+        float m_value;
+        public float value { get { return m_value; } set { m_value = Mathf.Clamp01(value); } }
     }
 
     public class Dropdown : Selectable

@@ -43,6 +43,7 @@ public class PlayerEntry : MonoBehaviour
             }
         } else  {
             Background.sprite = Active;
+            isActive = true;
 
         }
 
