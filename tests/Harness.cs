@@ -9,6 +9,7 @@ using System.Net.Http;
 using System.Runtime.CompilerServices;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
+using Newtonsoft.Json;
 using UnityEngine;
 using Xunit;
 
@@ -61,7 +62,7 @@ public static class Harness
     }
 
     // A fresh engine with the scene loaded and its first frame run.
-    public static void Load(string scene)
+    public static void Load(string scene, Action before = null)
     {
         EnsureServer();
         if (!s_registered)
@@ -73,6 +74,7 @@ public static class Harness
         EngineHost.LogSink = line => { lock (Logs) Logs.Add(line); };
         Logs.Clear();
         Commands.Quit = false;
+        before?.Invoke();
         EngineHost.LoadScene(scene);
         EngineHost.Step();
     }
@@ -115,5 +117,60 @@ public static class Harness
     public static string Unique(string name)
     {
         return name + Guid.NewGuid().ToString("N").Substring(0, 6);
+    }
+}
+
+// A game as the admin lobby starts it, and a player's client entering it.
+public static class Games
+{
+    public static GameSettings Settings(bool factionPowers = false, bool buildingPowers = false, int timer = 90)
+    {
+        return new GameSettings
+        {
+            roomsize = 6, StartingGold = 5, StartingIncome = 3, TurnTimerDuration = timer, RandomEvents = 0,
+            IslandToggles = new List<bool> { true, true, false },
+            FactionPowers = Enumerable.Repeat(factionPowers, 7).ToList(),
+            BuildingPowers = Enumerable.Repeat(buildingPowers, 6).ToList()
+        };
+    }
+
+    // The admin logs in, creates a room, the players register and join it as their clients do, the admin
+    // saves the settings and starts the game; the admin's client is left spectating. Returns the game's name.
+    public static string Start(GameSettings settings, params string[] players)
+    {
+        Harness.Load("AdminLobbyRemake");
+        Harness.SetIp();
+        Harness.Run("set AdminLobbyManager.adminNameInput.text boss");
+        Harness.Run("set AdminLobbyManager.adminPasswordInput.text " + Harness.AdminPassword);
+        Harness.Run("call AdminLobbyManager.ValidateAdmin");
+        Assert.True(Harness.Until(() => SocketManager.current.m_socketConnected), "admin login");
+        Harness.Run("set AdminLobbyManager.gamenameInput.text " + Harness.Unique("room"));
+        Harness.Run("set AdminLobbyManager.passwordInput.text pw");
+        Harness.Run("call AdminLobbyManager.CreateNewRoom");
+        Assert.True(Harness.Until(() => Harness.Run("show AdminLobbyManager.m_isInRoom") == "True"), "room created");
+        string game = AdminLobbyManager.current.m_gameName;
+        foreach (string player in players)
+        {
+            Harness.Post("LobbyForm.php", "action", "4", "username", player);
+            Assert.Contains("Success", Harness.Post("LobbyForm.php", "action", "6", "username", player, "gamename", game, "password", "pw"));
+        }
+        AdminLobbyManager.current.SaveGameSettings(settings, players.Length);
+        Assert.True(Harness.Until(() => Harness.Run("show AdminLobbyManager.currPlayerList").Split('\n').Length == players.Length), "players seen");
+        Harness.Run("call AdminLobbyManager.StartGame");
+        Assert.True(Harness.Until(() => GameManager.current != null && CardPool.current != null && CardPool.current.isReady), "admin in game");
+        return game;
+    }
+
+    // The player's client logs in at the lobby and rejoins the started game from its room button.
+    public static GameManager Enter(string game, string player)
+    {
+        Harness.Load("LobbyRemake");
+        Harness.SetIp();
+        Harness.Run("set MainUIPanel.m_usernameText.text " + player);
+        Harness.Run("call MainUIPanel.JoinExistingGameButtonClicked");
+        Assert.True(Harness.Until(() => Harness.Run("show LobbyManager.roomButtonContainer").Contains("RoomButton")), "room list");
+        Harness.Run("call RoomButton[RoomName=" + game + "].RejoinRoom");
+        Assert.True(Harness.Until(() => CardPool.current != null && CardPool.current.isReady && Player.current.m_veryOwnPlayer.PlayerName == player), "player in game");
+        return GameManager.current;
     }
 }

@@ -13,7 +13,7 @@ public class LobbyTests
     const string Settings = "{\"roomsize\":0,\"StartingGold\":5,\"StartingIncome\":3,\"RandomEvents\":0,\"RandomIsland\":null,\"TurnTimerDuration\":90,\"IslandToggles\":[true,true,false],\"FactionPowers\":[false,false,false,false,false,false,false],\"BuildingPowers\":[false,false,false,false,false,false]}";
 
     // The server writes each game's action log here (it starts with this process's environment).
-    static readonly string LogDir = Environment.GetEnvironmentVariable("LOG_DIR") ?? Path.Combine(Path.GetTempPath(), "lobbytests-" + Environment.ProcessId);
+    static readonly string LogDir = Environment.GetEnvironmentVariable("LOG_DIR") ?? Path.Combine(Path.GetTempPath(), "lobbytests-logs");
 
     [System.Runtime.CompilerServices.ModuleInitializer]
     internal static void KeepServerLogs()
