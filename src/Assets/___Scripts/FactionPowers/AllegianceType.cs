@@ -1,10 +1,2 @@
-public enum AllegianceType
-{
-    RED = 0,
-    BLUE = 1,
-    WHITE = 2,
-    PURPLE = 3,
-    GREEN = 4,
-    BROWN = 5,
-    BLACK = 6
-}
+// The seven factions under the name GameManager and FactionManager give them: the same enum as FactionType.
+global using AllegianceType = FactionType;
