@@ -105,6 +105,8 @@ public class AdminLobbyTests
         Assert.True(Harness.Until(() => Show("m_isInRoom") == "True"), string.Join("\n", Harness.Logs));
         Assert.Matches("^[0-9]{12}_" + name + "$", Admin.m_gameName);
         Assert.Equal(Password, Room(Admin.m_gameName)["password"]);
+        Assert.Equal("{\"roomsize\":0,\"StartingGold\":5,\"StartingIncome\":3,\"RandomEvents\":0,\"RandomIsland\":null,\"TurnTimerDuration\":90,\"IslandToggles\":[true,true,false],"
+            + "\"FactionPowers\":[false,false,false,false,false,false,false],\"BuildingPowers\":[false,false,false,false,false,false]}", Room(Admin.m_gameName)["gamesettings"]);
         Assert.True(Admin.GameSettings.activeSelf);
         Assert.False(Admin.CreateGamePanel.activeSelf);
         Assert.Equal("6", Admin.roomDisplayUI.roomSizeInput.text);
@@ -190,6 +192,30 @@ public class AdminLobbyTests
         Assert.True(ui.factionPowersView[2].transform.GetChild(1).GetComponent<Toggle>().isOn);
         Assert.True(ui.buildingPowersView[5].transform.GetChild(0).GetComponent<Toggle>().isOn);
         Assert.Equal(8, Admin.playerEntryContainer.childCount);
+    }
+
+    // Random events: "Random" saves 999 + 1..8 days with an island, "Off" saves 0; the room view shows the days and the choice.
+    [Fact]
+    public void RandomEventsAreEncodedAndShown()
+    {
+        Start();
+        string room = CreateRoom(false);
+        RoomDisplayUI ui = Admin.roomDisplayUI;
+        foreach (int choice in new[] { 0, 2 })
+        {
+            ui.randomEventsSelfInput.transform.GetChild(choice).GetComponent<Toggle>().isOn = true;
+            Harness.Run("call RoomDisplayUI.SaveGameSettings");
+            GameSettings stored = null;
+            Assert.True(Harness.Until(() => (stored = JsonConvert.DeserializeObject<GameSettings>((string)Room(room)["gamesettings"])).roomsize == 6 && (stored.RandomEvents == 0) == (choice == 2)));
+            int days = choice == 0 ? stored.RandomEvents - 999 : 0;
+            if (choice == 0)
+            {
+                Assert.InRange(days, 1, 8);
+                Assert.Contains(stored.RandomIsland, new[] { "Social", "Startup", "Popularity" });
+            }
+            Assert.Equal(days + " Days before trigger", ui.randomEventsView.text);
+            Assert.True(ui.randomEventsSelfView.transform.GetChild(choice).GetComponent<Toggle>().isOn);
+        }
     }
 
     [Fact]

@@ -6,11 +6,25 @@ using Xunit;
 
 public class GameTests
 {
+    static string R(string c) { string r = Commands.Run(c); System.Console.WriteLine("> " + c + "\n  " + r); return r; }
     [Fact]
-    public void Smoke()
+    public void Scratch()
     {
         string game = Games.Start(Games.Settings(), "alice", "bob");
         GameManager gm = Games.Enter(game, "alice");
-        Assert.True(false, string.Join("\n", Harness.Logs.TakeLast(80)));
+        R("show Player.m_veryOwnPlayer");
+        R("set BlueprintSlot01/Toggle.isOn true");
+        R("call BlueprintSlot01/BlueprintScript.SelectCard");
+        R("call Social01/SlotScript.PlaceCard");
+        R("show Social01/SlotScript.m_cardRef.m_buildingInfo");
+        R("show Player.m_veryOwnPlayer.GoldCount");
+        R("show GameManager.UIPanel_BuildingInfo.activeSelf");
+        R("call UI_BuildingInfo.Action_Contribute");
+        R("show Social01/SlotScript.m_cardRef.m_buildingInfo");
+        R("show Player.m_veryOwnPlayer.GoldCount");
+        R("call GameManager.EndTurnActionButtonClicked");
+        Harness.Until(() => false, 3);
+        System.Console.WriteLine(Harness.Post("GetData.php", "gamename", game, "room", ""));
+        System.Console.WriteLine(string.Join("\n", Harness.Logs.TakeLast(60)));
     }
 }

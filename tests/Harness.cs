@@ -20,6 +20,7 @@ public static class Harness
     public const string AdminPassword = "test-admin";
     public static string Url { get; private set; }
     public static readonly List<string> Logs = new List<string>();
+    public static readonly string LogDir = Directory.CreateTempSubdirectory("game-logs").FullName;
     static Process s_server;
     static bool s_registered;
     static readonly HttpClient s_http = new HttpClient();
@@ -37,7 +38,7 @@ public static class Harness
     // This file's folder, wherever the build output went (--artifacts-path).
     static string Source([CallerFilePath] string file = "") { return Path.GetDirectoryName(file); }
 
-    static void EnsureServer()
+    public static void EnsureServer()
     {
         if (s_server != null) return;
         var info = new ProcessStartInfo("node", "server.js")
@@ -47,6 +48,7 @@ public static class Harness
         };
         info.Environment["PORT"] = "0";
         info.Environment["ADMIN_PASSWORD"] = AdminPassword;
+        info.Environment["LOG_DIR"] = LogDir;
         var ready = new TaskCompletionSource<string>();
         s_server = Process.Start(info);
         s_server.OutputDataReceived += (s, e) =>
@@ -109,6 +111,7 @@ public static class Harness
     // Another player's client: a form post to one of the server's scripts.
     public static string Post(string script, params string[] fields)
     {
+        EnsureServer();
         var form = new FormUrlEncodedContent(Enumerable.Range(0, fields.Length / 2)
             .Select(i => new KeyValuePair<string, string>(fields[2 * i], fields[2 * i + 1])));
         return s_http.PostAsync(Url + "/cofn/" + script, form).Result.Content.ReadAsStringAsync().Result;

@@ -12,16 +12,6 @@ public class LobbyTests
 {
     const string Settings = "{\"roomsize\":0,\"StartingGold\":5,\"StartingIncome\":3,\"RandomEvents\":0,\"RandomIsland\":null,\"TurnTimerDuration\":90,\"IslandToggles\":[true,true,false],\"FactionPowers\":[false,false,false,false,false,false,false],\"BuildingPowers\":[false,false,false,false,false,false]}";
 
-    // The server writes each game's action log here (it starts with this process's environment).
-    static readonly string LogDir = Environment.GetEnvironmentVariable("LOG_DIR") ?? Path.Combine(Path.GetTempPath(), "lobbytests-logs");
-
-    [System.Runtime.CompilerServices.ModuleInitializer]
-    internal static void KeepServerLogs()
-    {
-        Directory.CreateDirectory(LogDir);
-        Environment.SetEnvironmentVariable("LOG_DIR", LogDir);
-    }
-
     static LobbyManager Lobby => LobbyManager.current;
     static bool InRoom() => Harness.Run("show LobbyManager.m_isInRoom") == "True";
     static string Roster() => Harness.Run("show LobbyManager.currPlayerList");
@@ -29,7 +19,6 @@ public class LobbyTests
     // A room as the admin's client creates it (AdminForm 1), with players joined as their clients join (LobbyForm 6).
     static string Room(params string[] players)
     {
-        if (Harness.Url == null) Harness.Load("LobbyRemake");
         string room = "202401011200_" + Harness.Unique("room");
         Assert.Contains("Success", Harness.Post("AdminForm.php", "action", "1", "gamename", room, "password", "pw", "datatocreate", "{}", "gamesettings", Settings, "playerlist", "[]"));
         foreach (string p in players) Join(room, p);
@@ -479,7 +468,7 @@ public class LobbyTests
         Harness.Run("call ChatScript.SendSystemMessage Alchemy paid");
         Assert.True(Harness.Until(() => Lines(history).Contains("<color=#ffbf3d>[System]</color> Alchemy paid")));
         Harness.Run("call GameManager.UndoActionButtonClicked");
-        string log = Path.Combine(LogDir, room + ".log");
+        string log = Path.Combine(Harness.LogDir, room + ".log");
         Assert.True(Harness.Until(() => File.Exists(log) && File.ReadAllText(log).Contains("=========  UNDO  =========")));
     }
 }

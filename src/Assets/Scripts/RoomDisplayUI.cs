@@ -227,6 +227,7 @@ public class RoomDisplayUI : MonoBehaviour
 
     public void SetGameSettingsAfterCreate(GameSettings gameSettings,int roomSize,string roomName,string password){
         m_gameSettings = gameSettings;
+        fullRoomName = roomName;
         Debug.Log(m_gameSettings);
         roomSizeInput.text = roomSize.ToString();
         startingGoldInput.text = gameSettings.StartingGold.ToString();
