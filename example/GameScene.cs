@@ -54,6 +54,8 @@ public static class GameScene
         {
             Set(gm, panel, Go(panel, canvas, false));
         }
+        Add<Text>("PopupText", gm.defaultPopup.transform);
+        Add<Button>("PopupOK", gm.defaultPopup.transform);
         Null(gm, "m_historyForUndo", "m_historyBlueprintPanel", "m_teardownHistoryForUndo", "m_lockedCard");
         Blanks(gm, 45, "m_slots");
         Blanks(gm.m_sky, 3);
@@ -84,7 +86,7 @@ public static class GameScene
         Set(modes, "informantsPanel", Go("InformantsPanel", canvas, false));
         Set(modes, "barriersPanel", Go("BarriersPanel", canvas, false));
         Add<FactionManager>("FactionManager");
-        Blanks(Add<UI_FactionPower>("UI_FactionPower", canvas), 9);
+        FactionPowerPanel(canvas);
         var disruptive = Add<DisruptiveManager>("DisruptiveManager");
         Null(disruptive, "topCard");
         Blanks(disruptive, 6);
@@ -110,8 +112,71 @@ public static class GameScene
         score.scoreBoard = cameraDrag.ScoreScreen = Go("ScoreBoard", score.transform);
         gm.scoreBoard = score.gameObject;
         score.playerAvatar = Enumerable.Range(0, 8).Select(i => new PlayerAvatarScore { Active = new Sprite(), InActive = new Sprite() }).ToList();
+        ScoreBoard(score, gm);
         Set(score, "m_playerVictoryStatsPrefab", gm.m_playerVictoryStatsPrefab);
         Blanks(score, 8);
+    }
+
+    // The faction-power panel: one page per faction (index = faction, beside Content: they stay up while Content closes) with its
+    // use button, Martial Law's three tabs, the confirmation box.
+    static void FactionPowerPanel(Transform canvas)
+    {
+        var panel = Add<UI_FactionPower>("UI_FactionPower", canvas);
+        panel.Content = Go("Content", panel.transform, false);
+        panel.FactionPower = Enumerable.Range(0, 7).Select(i =>
+        {
+            var info = Add<UI_FactionInfo>(((FactionType)i).ToString(), panel.transform);
+            info.Usebtn = Add<Button>("Use" + (FactionType)i, info.transform);
+            info.Usebtn.onClick.AddListener(info.Btn_Use);
+            info.PayBtn = Add<Button>("Pay" + (FactionType)i, info.transform).gameObject;
+            info.SkillDescription = Enumerable.Range(1, 3).Select(n => Go("Description" + n, info.transform, false)).ToList();
+            info.SkillButton = Enumerable.Range(0, i == 0 ? 3 : 0).Select(n =>
+            {
+                var tab = Add<Button>("MartialLaw" + (n + 1), info.transform);
+                tab.gameObject.AddComponent<Image>();
+                Add<Text>("Label", tab.transform);
+                tab.onClick.AddListener(() => info.GetMartialUseLeft(n));
+                return tab;
+            }).ToList();
+            return info;
+        }).ToList();
+        panel.ConfirmationBox = Go("ConfirmationBox", panel.transform, false);
+        panel.ConfirmUsePowerBtn = Add<Button>("ConfirmUsePowerBtn", panel.ConfirmationBox.transform);
+        Blanks(panel, 9);
+    }
+
+    // The score board over the game board: ranking rows, eight graphs, the tabs' "All" buttons (by the name the code tests;
+    // the faction icons follow "All" in graph order, the castle's last), the AP labels whose last child is the castle's.
+    static void ScoreBoard(UI_ScoreScreen score, GameManager gm)
+    {
+        Transform board = score.scoreBoard.transform;
+        Set(score, "gameBoardCanvas", gm.gameBoard = Go("GameBoard", board.parent.parent));
+        Set(score, "m_victoryStatsPanel", Go("VictoryStats", board).transform);
+        Set(score, "m_LineGraph", Enumerable.Range(0, 8).Select(i => Add<LineGraph>("LineGraph" + i, board)).ToArray());
+        GameObject[] tabs = new[] { "factionTab", "PlayerTab", "islandTab" }.Select(t => Go(t, board)).ToArray();
+        for (int i = 0; i < 3; i++) Set(score, tabs[i].name, tabs[i]);
+        score.APLabel = Go("APLabel", board);
+        Go("CastleLabel", score.APLabel.transform);
+        score.ShowAllAP = Labelled("All", tabs[0].transform).GetComponent<Button>();
+        score.APBtn = new[] { "All", "AP_WHITE", "AP_BROWN", "AP_GREEN", "AP_BLUE", "AP_BLACK", "AP_PURPLE", "AP_RED", "AP_Castle" }
+            .Select(f => f == "All" ? score.ShowAllAP.gameObject : Labelled(f, tabs[0].transform, false)).ToList();
+        score.ShowAllPlayerBtn = Labelled("All", tabs[1].transform);
+        score.ShowAllIslandButtons = Labelled("All", tabs[2].transform);
+        score.IslandButtons = new[] { "StartUp", "Social", "Popularity", "DI" }.Select(d => Labelled(d, tabs[2].transform).transform).ToList();
+    }
+
+    // A button with a text label, or with an icon and (child 1) its selection mark.
+    static GameObject Labelled(string name, Transform parent, bool text = true)
+    {
+        var button = Add<Button>(name, parent);
+        button.gameObject.AddComponent<Image>();
+        if (text) Add<Text>("Label", button.transform).text = name;
+        else
+        {
+            Add<Image>("Icon", button.transform);
+            Go("Selected", button.transform, false);
+        }
+        return button.gameObject;
     }
 
     // A row of the other players' panel (the gold text sits two levels down: its grandparent is hidden for the own row).
@@ -192,6 +257,7 @@ public static class GameScene
             var slot = Add<BlueprintScript>("BlueprintSlot0" + i, pool.m_blueprintSlotPrefab.transform);
             slot.m_thisToggle = slot.gameObject.AddComponent<Toggle>();
             slot.BlackenImg = Go("BlackenImg", slot.transform, false);
+            slot.gameObject.tag = "Slot";
             toggles.Add(slot.m_thisToggle);
         }
         foreach (BlueprintScript slot in pool.m_blueprintSlotPrefab.GetComponentsInChildren<BlueprintScript>()) slot.m_blueprintToggle = toggles.ToArray();
@@ -226,6 +292,8 @@ public static class GameScene
         script.m_infoUI = Go("Info", card.transform);
         script.btn_BuildingConfirm = Add<Button>("BuildingConfirm", script.m_buildingUI.transform, false).gameObject;
         script.btn_SlotConfirm = Add<Button>("SlotConfirm", script.m_buildingUI.transform, false).gameObject;
+        script.buildingBarrier = Go("BuildingBarrier", script.m_buildingUI.transform, false);
+        script.cardBarrier = Go("CardBarrier", script.m_infoUI.transform, false);
         Blanks(script, 7);
         return card;
     }

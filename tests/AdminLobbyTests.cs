@@ -37,12 +37,15 @@ public class AdminLobbyTests
         Harness.Run("set AdminLobbyManager.passwordInput.text " + Password);
         Harness.Run("call AdminLobbyManager.CreateNewRoom");
         Assert.True(Harness.Until(() => Show("m_isInRoom") == "True"), "room not created");
-        if (saved)
-        {
-            Harness.Run("call RoomDisplayUI.SaveGameSettings");
-            Assert.True(Harness.Until(() => Harness.Logged("Success: settings saved")));
-        }
+        if (saved) Save();
         return Admin.m_gameName;
+    }
+
+    // The settings editor's Save, until the server holds what was sent.
+    static void Save()
+    {
+        Harness.Run("call RoomDisplayUI.SaveGameSettings");
+        Assert.True(Harness.Until(() => (string)Room(Admin.m_gameName)["gamesettings"] == Admin.m_gameSettingsToBeSend), "settings not stored");
     }
 
     // A player's client: register (action 4), then join with the password (action 6).
@@ -117,12 +120,15 @@ public class AdminLobbyTests
     public void RoomListShowsOpenAndStartedRooms()
     {
         Start();
-        string open = CreateRoom(false), started = Harness.Unique("202401010000_started");
-        Harness.Post("AdminForm.php", "action", "1", "gamename", started, "password", Password, "datatocreate", "{}", "gamesettings", "{}", "playerlist", "[]");
+        string open = Harness.Unique("202401010000_open"), started = Harness.Unique("202401010000_started");
+        foreach (string room in new[] { open, started })
+        {
+            Harness.Post("AdminForm.php", "action", "1", "gamename", room, "password", Password, "datatocreate", "{}", "gamesettings", "{}", "playerlist", "[]");
+        }
         Join(started);
         Harness.Post("AdminForm.php", "action", "6", "gamename", started, "datatocreate", "{}");
 
-        Harness.Run("call AdminLobbyManager.BackFromRoom");
+        Harness.Run("click RoomListButton");
         Assert.True(Harness.Until(() => Button(open) != null && Button(started) != null), "rooms not listed");
         Assert.True(Button(open).JoinBtn.activeSelf);
         Assert.False(Button(open).SpectateBtn.activeSelf);
@@ -169,8 +175,7 @@ public class AdminLobbyTests
         ui.islandToggleArr[2].isOn = true;
         ui.factionPowers[3].transform.GetChild(0).GetComponent<Toggle>().isOn = true;
         ui.buildingPowers[5].transform.GetChild(0).GetComponent<Toggle>().isOn = true;
-        Harness.Run("call RoomDisplayUI.SaveGameSettings");
-        Assert.True(Harness.Until(() => Harness.Logged("Success: settings saved")));
+        Save();
 
         Dictionary<string, object> stored = Room(room);
         Assert.Equal(8L, stored["roomsize"]);
@@ -203,16 +208,13 @@ public class AdminLobbyTests
         RoomDisplayUI ui = Admin.roomDisplayUI;
         foreach (int choice in new[] { 0, 2 })
         {
+            if (choice == 2) Harness.Run("click EditSettingsButton");
             ui.randomEventsSelfInput.transform.GetChild(choice).GetComponent<Toggle>().isOn = true;
-            Harness.Run("call RoomDisplayUI.SaveGameSettings");
-            GameSettings stored = null;
-            Assert.True(Harness.Until(() => (stored = JsonConvert.DeserializeObject<GameSettings>((string)Room(room)["gamesettings"])).roomsize == 6 && (stored.RandomEvents == 0) == (choice == 2)));
-            int days = choice == 0 ? stored.RandomEvents - 999 : 0;
-            if (choice == 0)
-            {
-                Assert.InRange(days, 1, 8);
-                Assert.Contains(stored.RandomIsland, new[] { "Social", "Startup", "Popularity" });
-            }
+            Save();
+            GameSettings stored = JsonConvert.DeserializeObject<GameSettings>(Admin.m_gameSettingsToBeSend);
+            int days = choice == 0 ? stored.RandomEvents - 999 : stored.RandomEvents;
+            Assert.InRange(days, choice == 0 ? 1 : 0, choice == 0 ? 8 : 0);
+            if (choice == 0) Assert.Contains(stored.RandomIsland, new[] { "Social", "Startup", "Popularity" });
             Assert.Equal(days + " Days before trigger", ui.randomEventsView.text);
             Assert.True(ui.randomEventsSelfView.transform.GetChild(choice).GetComponent<Toggle>().isOn);
         }
@@ -237,7 +239,7 @@ public class AdminLobbyTests
         Start();
         string room = CreateRoom(false);
         Admin.roomDisplayUI.startingGoldInput.text = "9";
-        Harness.Run("call RoomDisplayUI.SaveGameSettings");
+        Save();
         string alice = Join(room), bob = Join(room);
         Assert.True(Harness.Until(() => Grid().Count == 2), "players not shown");
 
