@@ -17,7 +17,11 @@ public static class GameScene
     public static void Build()
     {
         AddSocketManager();
-        Blanks(Add<SFXManagerGamePlay>("SFXManager"), 2);
+        var sfx = Add<SFXManagerGamePlay>("SFXManager");
+        foreach (string sound in new[] { "m_invalidAction", "m_invest", "m_teardownInvest", "m_completeBuilding", "m_teardownBuilding", "m_buttonClick", "m_roosterSFX", "m_owlSFX" })
+        {
+            Set(sfx, sound, Add<AudioSource>(sound, sfx.transform));
+        }
         var canvas = Add<Canvas>("ResizeableCanvas").transform;
         canvas.gameObject.AddComponent<TextChanger>();
         Add<Text>("Text", Go("TextPanel", canvas).transform);
@@ -68,13 +72,14 @@ public static class GameScene
         PlayerInfo(Go("Header", others.transform));
         others.OtherPlayerStatsInfo = PlayerInfo(EngineHost.NewPrefab("OtherPlayerInfo"));
         var admin = Add<AdminStatsPanel>("AdminStatsPanel", canvas);
-        admin.AllengiancePower = Enumerable.Range(0, 7).Select(i => Add<AllengianceManager>("Allegiance" + i, admin.transform)).ToArray();
+        admin.AllengiancePower = Enumerable.Range(0, 7).Select(i => AdminFaction(i, admin.transform)).ToArray();
         admin.m_allegiancesCount = new int[7];
         gm.adminStatsPanel = admin.gameObject;
         var wheel = Add<SocialWheelUIPanel>("SocialWheel", canvas);
         Blanks(wheel, 8);
         gm.futureBlueprintsButton = Add<Button>("FutureBlueprintsButton", canvas, false).gameObject;
         gm.futureBlueprintsButton.AddComponent<Image>();
+        gm.futureBlueprintsButton.GetComponent<Button>().onClick.AddListener(gm.ShowUpcomingBlueprints);
         var modes = Add<ModeController>("ModeController");
         Set(modes, "playerStatsUIPanel", stats);
         Set(modes, "otherPlayerStatsPanel", others);
@@ -96,6 +101,9 @@ public static class GameScene
         Add<WriteFile>("WriteFile");
         var cameraDrag = Add<Camera>("Main Camera").gameObject.AddComponent<CameraDrag>();
         cameraDrag.GameSetting = Go("GameSettingMenu", canvas, false);
+        (cameraDrag.orthographicSizeMin, cameraDrag.orthographicSizeMax, cameraDrag.mouseScrollSpeed) = (270, 540, 30);
+        gm.SFXSlider = Add<Slider>("SFXSlider", cameraDrag.GameSetting.transform);
+        gm.SFXSlider.value = 1f;
         Add<UI_IslandArrowManager>("UI_IslandArrowManager", canvas, false);
         Add<UI_UltimateEndGamwe>("UI_UltimateEndGame", canvas, false);
         Add<UI_UltimateEndGameHover>("UI_UltimateEndGameHover", canvas, false);
@@ -107,6 +115,7 @@ public static class GameScene
         var status = Add<UI_StatusList>("UI_StatusList", canvas);
         status.statusDetailPrefab = Prefab("StatusDetail", typeof(StatusDetail)).GetComponent<StatusDetail>();
         Blanks(status.statusDetailPrefab, 30);
+        gm.BuildingInfo.uiStatusInfo = gm.BuildingCom.uiStatusInfo = status;
 
         var score = Add<UI_ScoreScreen>("UI_ScoreScreen", canvas);
         score.scoreBoard = cameraDrag.ScoreScreen = Go("ScoreBoard", score.transform);
@@ -142,6 +151,8 @@ public static class GameScene
         }).ToList();
         panel.ConfirmationBox = Go("ConfirmationBox", panel.transform, false);
         panel.ConfirmUsePowerBtn = Add<Button>("ConfirmUsePowerBtn", panel.ConfirmationBox.transform);
+        panel.HoverPanel = Go("HoverPanel", panel.transform).transform;
+        panel.HoverInfo = Enumerable.Range(0, 9).Select(i => Go("HoverInfo" + i, panel.HoverPanel, false)).ToList();
         Blanks(panel, 9);
     }
 
@@ -177,6 +188,16 @@ public static class GameScene
             Go("Selected", button.transform, false);
         }
         return button.gameObject;
+    }
+
+    // A faction icon of the admin's panel: its AP count and the tooltip shown while hovered.
+    static AllengianceManager AdminFaction(int faction, Transform panel)
+    {
+        var icon = Add<AllengianceManager>("Allegiance" + faction, panel);
+        icon.isMain = true;
+        icon.Count = Add<Text>("Count", icon.transform);
+        icon.MainAllengiance = Go("Tooltip" + faction, panel, false);
+        return icon;
     }
 
     // A row of the other players' panel (the gold text sits two levels down: its grandparent is hidden for the own row).
@@ -257,7 +278,6 @@ public static class GameScene
             var slot = Add<BlueprintScript>("BlueprintSlot0" + i, pool.m_blueprintSlotPrefab.transform);
             slot.m_thisToggle = slot.gameObject.AddComponent<Toggle>();
             slot.BlackenImg = Go("BlackenImg", slot.transform, false);
-            slot.gameObject.tag = "Slot";
             toggles.Add(slot.m_thisToggle);
         }
         foreach (BlueprintScript slot in pool.m_blueprintSlotPrefab.GetComponentsInChildren<BlueprintScript>()) slot.m_blueprintToggle = toggles.ToArray();
@@ -295,6 +315,7 @@ public static class GameScene
         script.buildingBarrier = Go("BuildingBarrier", script.m_buildingUI.transform, false);
         script.cardBarrier = Go("CardBarrier", script.m_infoUI.transform, false);
         Blanks(script, 7);
+        Null(script, "m_replacementBuilding");
         return card;
     }
 }

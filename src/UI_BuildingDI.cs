@@ -22,4 +22,13 @@ public class UI_BuildingDI : MonoBehaviour
         CurrentGold.text = "<color=#ffbf3d>" + building.DI_upgradingInvestor.Count + "</color>/" + GameManager.current.GetPriceToBuild(card);
         Btn_Contribute.SetActive(!GameManager.current.IsAdmin && Player.current.m_veryOwnPlayer.Turn == 1);
     }
+
+    /// <summary>
+    /// The Contribute button: one gold towards the next level.
+    /// </summary>
+    public void Action_Contribute()
+    {
+        mCard.BuildingClicked(false, false);
+        GetInfo(mCard);
+    }
 }

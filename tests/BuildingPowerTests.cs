@@ -1,25 +1,23 @@
-// Building powers and statuses (jobs 70-85): alice's client plays in Prod_GameScene; bob's client and the admin post to the server.
+// Building powers and statuses (jobs 70-85): alice's client plays in Prod_GameScene; bob's client changes the stored game as his client would.
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Xunit;
-using Xunit.Abstractions;
 
 public class BuildingPowerTests
 {
     readonly string alice = Harness.Unique("alice"), bob = Harness.Unique("bob");
     string game;
-    readonly ITestOutputHelper o;
-    public BuildingPowerTests(ITestOutputHelper o) { this.o = o; }
 
     DataJson Stored() => GameUtils.DeserializeInterface<DataJson>(Harness.Post("GetData.php", "gamename", game, "room", ""));
     void Store(DataJson data) => Assert.Contains("Success", Harness.Post("SendData.php", "gamename", game, "gameplaydata", GameUtils.SerializeInterface(data), "room", ""));
     static PlayerJson Of(DataJson data, string name) => data.Players.Find(p => p.PlayerName == name);
     static CardScript Card(int slot) => GameManager.current.m_slots[slot].m_cardRef;
     static UI_BuildingDeReInfo Panel => GameManager.current.BuildingCom;
+    static string[] Times(string name, int n) => Enumerable.Repeat(name, n).ToArray();
 
-    // A started game whose stored data `change` edits before alice's client enters; lastOfDay: alice plays the day's last action.
+    // A started game whose stored data `change` edits before alice's client enters; lastOfDay: hers is the day's last action.
     GameManager Play(Action<DataJson> change, bool lastOfDay = false)
     {
         game = Games.Start(Games.Settings(buildingPowers: true), alice, bob);
@@ -27,14 +25,17 @@ public class BuildingPowerTests
         if (lastOfDay)
         {
             data.Players.Reverse();
-            data.Players.ForEach(p => { p.Turn = p.PlayerName == alice ? 1 : 0; p.ActionsCount = p.Turn; });
+            data.Players.ForEach(p => p.ActionsCount = p.Turn = p.PlayerName == alice ? 1 : 0);
+            data.WheelFortune = 7;
         }
         change(data);
         Store(data);
-        return Games.Enter(game, alice);
+        GameManager gm = Games.Enter(game, alice);
+        Assert.True(Harness.Until(() => GameObject.Find("BlueprintSlot05").transform.childCount > 1), "blueprints dealt");
+        return gm;
     }
 
-    // Card `id` on slot `slot` (5-10 are StartUp slots) with these investors; completed ones get their power as the game makes it.
+    // Card `id` on `slot` (5-10: StartUp) with these investors; a completed one gets its power as the game makes it.
     static BuildingJson Put(DataJson data, int slot, int id, bool completed, params string[] investors)
     {
         BuildingJson building = data.Buildings[slot];
@@ -45,7 +46,8 @@ public class BuildingPowerTests
         return building;
     }
 
-    static string[] Times(string name, int n) => Enumerable.Repeat(name, n).ToArray();
+    static Status NewStatus(StatusType type, StatusTargetType target, string targetId, string source) =>
+        new Status(type, new StatusTarget(target, targetId), new StatusTarget(StatusTargetType.PLAYER, source));
 
     static void Open(int slot) => Harness.Run("click \"" + Card(slot).gameObject.name + "\"");
 
@@ -57,7 +59,26 @@ public class BuildingPowerTests
         Harness.Run("click BPUseButton");
     }
 
+    // alice pays the last gold of the building on `slot` from its panel.
+    static void Complete(int slot)
+    {
+        Open(slot);
+        Harness.Run("call UI_BuildingInfo.Action_Contribute");
+        Assert.Equal(1, Card(slot).m_buildingInfo.Completed);
+    }
+
     bool TurnPassed() => Harness.Until(() => Of(Stored(), bob).Turn == 1);
+    bool DayPassed() => Harness.Until(() => Stored().Round == 2);
+
+    // bob's client ends his turn: alice's turn again.
+    void Again()
+    {
+        DataJson data = Stored();
+        Of(data, bob).Turn = 0;
+        Of(data, alice).Turn = 1;
+        Store(data);
+        Assert.True(Harness.Until(() => Player.current.m_veryOwnPlayer.Turn == 1 && !GameManager.current.m_actionLocked), "alice's turn again");
+    }
 
     [Fact]
     public void AlchemyMakesAliceMissHerTurns()
@@ -66,8 +87,7 @@ public class BuildingPowerTests
         Use(5);
         Assert.True(TurnPassed());
         BuildingJson lab = Stored().Buildings[5];
-        Assert.Equal(StatusType.ALCHEMY, lab.statuses.Single().m_statusType);
-        Assert.Equal(alice, lab.statuses[0].m_target.identifier);
+        Assert.Equal((StatusType.ALCHEMY, alice), (lab.statuses.Single().m_statusType, lab.statuses[0].m_target.identifier));
         Assert.Equal(new[] { 2, 2, 1 }, lab.buildingPower.UsesLeft);
         Assert.Equal(3, Player.current.lostTurn);
     }
@@ -77,16 +97,55 @@ public class BuildingPowerTests
     {
         Play(data => Put(data, 5, 28, true, Times(alice, 5)), lastOfDay: true);
         Use(5);
-        Assert.True(TurnPassed());
+        Assert.True(DayPassed());
         DataJson data = Stored();
         Status investment = data.Buildings[5].statuses.Single();
         Assert.Equal(StatusType.INVESTMENT, investment.m_statusType);
         Assert.InRange(investment.m_remainingDays, 1, 4);
         Assert.Equal(new[] { 0, 1, 0 }, data.Buildings[5].buildingPower.UsesLeft);
-        o.WriteLine(data.Round + " " + investment.m_remainingDays);
-        Assert.Equal(5f, Of(data, alice).GoldCount);
+        Assert.Equal((5f, 0), (Of(data, alice).GoldCount, Of(data, alice).lostMoneyTurn));
         Assert.Equal(8f, Of(data, bob).GoldCount);
-        Assert.Equal(0, Of(data, alice).lostMoneyTurn);
+    }
+
+    [Fact]
+    public void TopDogSharesCanBeBoughtAfterCompletion()
+    {
+        Play(data => Put(data, 5, 4, false, Times(bob, 5)));
+        Complete(5);
+        Assert.True(TurnPassed());
+        Assert.Equal(StatusType.TOPDOG, Stored().Buildings[5].statuses.Single().m_statusType);
+        Again();
+        Open(5);
+        Harness.Run("call UI_BuildingDeReInfo.Action_TearDown");
+        Harness.Run("call GameManager.EndTurnActionButtonClicked");
+        Assert.True(TurnPassed());
+        DataJson data = Stored();
+        Assert.Equal(Times(bob, 4).Concat(Times(alice, 2)), data.Buildings[5].BuildingInvestors);
+        Assert.Equal((1, 3f), (data.Buildings[5].Completed, Of(data, alice).GoldCount));
+    }
+
+    [Fact]
+    public void CoupsRotatesIncomeSharesDaily()
+    {
+        Play(data => Put(data, 5, 13, true, Times(alice, 4).Append(bob).ToArray()).RoundCompleted = data.Round - 1, lastOfDay: true);
+        Harness.Run("call GameManager.EndTurnActionButtonClicked");
+        Assert.True(DayPassed());
+        DataJson data = Stored();
+        Assert.Equal(StatusType.COUPS, data.Buildings[5].statuses.Single().m_statusType);
+        Assert.Equal(5 + 3 + 0.4f, Of(data, alice).GoldCount, 3);
+        Assert.Equal(5 + 3 + 1.6f, Of(data, bob).GoldCount, 3);
+    }
+
+    [Fact]
+    public void CatsAndDogsLoseApWhenTheirRivalsBuild()
+    {
+        Play(data => { Put(data, 5, 22, true, Times(alice, 3)); Put(data, 6, 14, false, Times(bob, 3)); });
+        Complete(6);
+        Assert.True(TurnPassed());
+        DataJson data = Stored();
+        Assert.Equal(1, data.Buildings[5].CardDetails.AllegiancesVictoryPoint[0]);
+        Assert.Equal(2, data.Buildings[6].CardDetails.AllegiancesVictoryPoint[6]);
+        Assert.Equal(StatusType.CATSDOGS, data.Buildings[6].statuses.Single().m_statusType);
     }
 
     [Fact]
@@ -98,95 +157,258 @@ public class BuildingPowerTests
         Assert.True(TurnPassed());
         Assert.Equal(next, Of(Stored(), alice).VisibleCards);
         Assert.True(Harness.Until(() => gm.futureBlueprintsButton.activeSelf));
-        Harness.Run("call GameManager.ShowUpcomingBlueprints");
-        var shown = EngineHost.Objects.Where(g => g.name == "FutureBlueprintsPanel(Clone)").Single();
-        o.WriteLine(shown.activeInHierarchy + " " + string.Join(",", shown.GetComponentsInChildren<CardScript>().Select(c => c.m_cardInfo.Id)));
+        Harness.Run("click FutureBlueprintsButton");
+        Assert.Equal(next, GameObject.Find("FutureBlueprintsPanel(Clone)").GetComponentsInChildren<CardScript>().Select(c => c.m_cardInfo.Id));
     }
 
     [Fact]
-    public void InformantsRevealBobsFactionsOneByOne()
+    public void InformantsRevealBobsMainFaction()
     {
-        DataJson start = null;
-        Play(data => { Put(data, 5, 6, true, Times(alice, 5)); start = data; });
+        int main = -1;
+        Play(data => { Put(data, 5, 6, true, Times(alice, 5)); main = Of(data, bob).MainAllegiance; });
         Use(5);
         Assert.Equal(ModeType.INFORMANTS, ModeController.current.modeType);
         Harness.Run("call OtherPlayerInfo[m_nameText.text=" + bob + "].OnClickInformants");
         Assert.True(TurnPassed());
         DataJson data = Stored();
-        Assert.Equal(new[] { Of(start, bob).MainAllegiance }, Of(data, alice).KnownFactions[bob]);
+        Assert.Equal(new[] { main }, Of(data, alice).KnownFactions[bob]);
         Assert.Equal(new[] { 1, 2, 1 }, data.Buildings[5].buildingPower.UsesLeft);
-    }
-
-    // alice pays the last gold of the building on `slot` from its panel.
-    static void Complete(int slot)
-    {
-        Open(slot);
-        Harness.Run("call UI_BuildingInfo.Action_Contribute");
-        Assert.Equal(1, Card(slot).m_buildingInfo.Completed);
+        Assert.Equal(ModeType.NORMAL, ModeController.current.modeType);
     }
 
     [Fact]
-    public void TopDogIsContestedOnceComplete()
+    public void TransportationLowersTheNextFiveUnprotectedBlueprints()
     {
-        Play(data => Put(data, 5, 4, false, Times(bob, 5)));
-        Complete(5);
-        Assert.True(TurnPassed());
-        BuildingJson arena = Stored().Buildings[5];
-        o.WriteLine(string.Join(",", arena.statuses.Select(s => s.m_statusType)) + " " + string.Join(",", arena.BuildingInvestors));
-        o.WriteLine(string.Join("\n", Harness.Logs.TakeLast(30)));
-    }
-
-    [Fact]
-    public void TransportationLowersTheNextFiveBlueprints()
-    {
-        Play(data => Put(data, 5, 7, false, Times(bob, 6)));
+        int shielded = -1;
+        Play(data => { Put(data, 5, 7, false, Times(bob, 6)); data.protectedCards.Add(shielded = data.Decks.Where(id => id != 7).ElementAt(6)); });
         List<int> next = CardPool.current.GetUpcomingCards(5);
         Complete(5);
         Assert.True(TurnPassed());
-        DataJson data = Stored();
-        o.WriteLine(string.Join(",", next) + " | " + string.Join(";", data.cardCostChanges.Select(kv => kv.Key + ":" + string.Join(",", kv.Value))));
+        Dictionary<int, List<(int, int, int)>> changes = Stored().cardCostChanges;
+        Assert.Equal(next.Where(id => id != shielded).OrderBy(id => id), changes.Keys.OrderBy(id => id));
+        Assert.All(changes.Values, c => Assert.Equal((8, -5, 7), c.Single()));
     }
 
     [Fact]
-    public void DemokratiaChangesAFactionsCosts()
+    public void DemokratiaChangesOneFactionsBlueprints()
     {
         Play(data => Put(data, 5, 34, false, Times(bob, 2)));
         Complete(5);
         Assert.True(TurnPassed());
         DataJson data = Stored();
-        o.WriteLine(string.Join(",", data.Buildings[5].buildingPower.powerVariables.Select(kv => kv.Key + "=" + kv.Value)) + " | " + string.Join(";", data.cardCostChanges.Select(kv => kv.Key + ":" + string.Join(",", kv.Value))));
+        Dictionary<string, int> chosen = data.Buildings[5].buildingPower.powerVariables;
+        var faction = (FactionType)chosen["FactionType"];
+        Assert.Equal(CardPool.current.GetUpcomingCardsOfFaction(faction).OrderBy(id => id), data.cardCostChanges.Keys.OrderBy(id => id));
+        Assert.All(data.cardCostChanges.Values, c => Assert.Equal((9, chosen["ModifyValue"], 34), c.Single()));
+        Open(5);
+        Assert.Contains((chosen["ModifyValue"] == 1 ? "Increase" : "Decrease") + " the cost of all", Panel.BPDesc.text);
+        Assert.Contains(faction + " buildings", Panel.BPDesc.text);
     }
 
     [Fact]
-    public void EnchantedBlueprintRewardsTheFirstInvestor()
+    public void BarriersProtectABlueprintASlotAndABuilding()
     {
-        int id = -1;
-        Play(data => { id = data.enchantedBlueprints[0]; Put(data, 5, id, false, Times(alice, 3).Concat(Times(bob, BlueprintDatabase.instance.getOriPrice(id) - 4)).ToArray()); });
-        Complete(5);
+        Play(data =>
+        {
+            Put(data, 5, 18, true, Times(alice, 6));
+            Put(data, 6, 41, true, Times(alice, 6));
+            Put(data, 8, 22, true, Times(bob, 3));
+            for (int i = 0; i < 45; i++) data.cardCostChanges[i] = new List<(int, int, int)> { (9, 1, 34) };
+        });
+        int id = GameObject.Find("BlueprintSlot01").GetComponentInChildren<CardScript>().m_cardInfo.Id;
+        Use(5);
+        Assert.Equal(ModeType.BARRIERS, ModeController.current.modeType);
+        Harness.Run("call BlueprintSlot01/BlueprintScript.SelectCard");
         Assert.True(TurnPassed());
         DataJson data = Stored();
-        o.WriteLine(id + " " + string.Join(",", data.Buildings[5].buildingPower.powerVariables.Select(kv => kv.Key + "=" + kv.Value)) + " gold " + Of(data, alice).GoldCount + " st " + string.Join(",", data.Buildings[5].statuses.Select(s => s.m_statusType)) + " inc " + data.Buildings[5].CardDetails.Income + " ap " + string.Join(",", data.Buildings[5].CardDetails.AllegiancesVictoryPoint));
+        Assert.Equal(new[] { id }, data.protectedCards);
+        Assert.Equal(Enumerable.Range(0, 45).Where(i => i != id), data.cardCostChanges.Keys.OrderBy(i => i));
+
+        Again();
+        Use(5);
+        Harness.Run("call StartUp03/SlotScript.PlaceCard");
+        Assert.True(TurnPassed());
+        Again();
+        Use(6);
+        Open(8);
+        Assert.True(TurnPassed());
+        data = Stored();
+        Status onSlot = data.Buildings[7].statuses.Single(), onBuilding = data.Buildings[8].statuses.Single();
+        Assert.Equal((StatusType.BARRIERS, StatusTargetType.SLOT, "StartUp03"), (onSlot.m_statusType, onSlot.m_target.targetType, onSlot.m_target.identifier));
+        Assert.Equal((StatusType.BARRIERS, StatusTargetType.BUILDING, "22"), (onBuilding.m_statusType, onBuilding.m_target.targetType, onBuilding.m_target.identifier));
+        Assert.True(Card(8).buildingBarrier.activeSelf);
+        Assert.Equal(new[] { 0, 1, 0 }, data.Buildings[5].buildingPower.UsesLeft);
     }
 
     [Fact]
-    public void CatsAndDogsLoseApWhenTheirRivalsBuild()
+    public void EnchantedBlueprintRewardsOnlyAFirstInvestorWhoPaidThirtyPercent()
     {
-        Play(data => { Put(data, 5, 22, true, Times(alice, 3)); Put(data, 6, 14, false, Times(bob, 3)); });
+        Play(data =>
+        {
+            data.enchantedBlueprints = new List<int> { 5, 20 };
+            Put(data, 5, 5, false, bob, alice, alice);
+            Put(data, 6, 20, false, alice, alice, alice, bob);
+        });
+        Complete(5);
+        Assert.True(TurnPassed());
+        BuildingJson poor = Stored().Buildings[5];
+        Assert.Equal((BuildingPowerType.ENCHANTED, 0, 0), ((BuildingPowerType)poor.buildingPower.PowerType, poor.buildingPower.powerVariables.Count, poor.statuses.Count));
+        Again();
         Complete(6);
         Assert.True(TurnPassed());
         DataJson data = Stored();
-        o.WriteLine(string.Join(",", data.Buildings[5].CardDetails.AllegiancesVictoryPoint) + " " + string.Join(",", data.Buildings[5].statuses.Select(s => s.m_statusType)) + string.Join(",", data.Buildings[6].statuses.Select(s => s.m_statusType)));
+        BuildingJson rich = data.Buildings[6];
+        Dictionary<string, int> effect = rich.buildingPower.powerVariables;
+        CardJson original = BlueprintDatabase.instance.m_deckJson.Card[20];
+        Assert.Equal(effect["EffectType"] == 0 ? 5 - 2 + 8 : 5 - 2, Of(data, alice).GoldCount);
+        Assert.Equal(effect["EffectType"] == 1 ? original.Income + 2 : original.Income, rich.CardDetails.Income);
+        int faction = effect.GetValueOrDefault("Faction", -1);
+        Assert.Equal(original.AllegiancesVictoryPoint.Select((ap, f) => f == faction ? ap + 1 : ap), rich.CardDetails.AllegiancesVictoryPoint);
+        Assert.Equal(effect["EffectType"] == 0 ? 0 : 1, rich.statuses.Count(s => s.m_statusType == StatusType.ENCHANTED));
     }
 
     [Fact]
-    public void BarriersProtectABlueprint()
+    public void CancellingAPowersTargetRestoresTheBoardAndRefundsTheUse()
     {
-        Play(data => { Put(data, 5, 18, true, Times(alice, 6)); for (int i = 0; i < 45; i++) data.cardCostChanges[i] = new List<(int, int, int)> { (9, 1, 34) }; });
-        int id = CardPool.current.m_pool[0].GetComponent<CardScript>().m_cardInfo.Id;
+        GameManager gm = Play(data => Put(data, 5, 6, true, Times(alice, 5)));
         Use(5);
-        Assert.Equal(ModeType.BARRIERS, ModeController.current.modeType);
-        o.WriteLine(Harness.Run("call BlueprintSlot01/BlueprintScript.SelectCard"));
-        TurnPassed();
-        o.WriteLine(id + " " + string.Join(",", Stored().protectedCards) + " " + Stored().cardCostChanges.ContainsKey(id) + Stored().cardCostChanges.Count);
+        GameObject targets = GameObject.Find("InformantsPanel");
+        Assert.True(targets.activeSelf);
+        Assert.False(gm.futureBlueprintsButton.GetComponent<UnityEngine.UI.Button>().interactable);
+        Harness.Run("call ModeController.SetNormalMode true");
+        Assert.Equal(ModeType.NORMAL, ModeController.current.modeType);
+        Assert.False(targets.activeSelf);
+        Assert.True(gm.futureBlueprintsButton.GetComponent<UnityEngine.UI.Button>().interactable);
+        Assert.Equal(new[] { 2, 2, 1 }, Card(5).m_buildingInfo.buildingPower.UsesLeft);
+        Assert.False(gm.m_actionLocked);
+        Harness.Run("wait 1");
+        Assert.Equal(1, Of(Stored(), alice).Turn);
+    }
+
+    [Fact]
+    public void AStoredStatusAppliesWhenTheClientLoads()
+    {
+        Play(data =>
+        {
+            BuildingJson lab = Put(data, 5, 0, true, Times(alice, 5));
+            lab.statuses.Add(new Status(StatusType.ALCHEMY, new StatusTarget(StatusTargetType.PLAYER, alice), new StatusTarget(StatusTargetType.BUILDING, lab.CardDetails.Name)) { m_remainingDays = 1 });
+            data.Players.ForEach(p => p.Turn = p.PlayerName == bob ? 1 : 0);
+        });
+        Assert.Equal(3, Player.current.lostTurn);
+        Again();
+        Assert.True(TurnPassed(), "alice's client passes the turn she lost");
+        Assert.Equal(2, Player.current.lostTurn);
+    }
+
+    [Fact]
+    public void AlchemyEndsAtTheNextMorning()
+    {
+        Play(data => Put(data, 5, 0, true, Times(alice, 5)), lastOfDay: true);
+        Use(5);
+        Assert.True(DayPassed());
+        DataJson data = Stored();
+        Assert.Empty(data.Buildings[5].statuses);
+        Assert.Equal(5 + 5 + 3 + 1, Of(data, alice).GoldCount);
+        Assert.Equal(0, Player.current.lostTurn);
+    }
+
+    [Fact]
+    public void StatusesReactToDemolitionAndPowerUse()
+    {
+        Play(data =>
+        {
+            Put(data, 5, 22, true, Times(alice, 3));
+            BuildingJson den = Put(data, 6, 14, true, Times(bob, 4));
+            den.TearDownInProgress = 1;
+            den.TeardownInvestors = Times(bob, 3).ToList();
+            Put(data, 7, 0, true, Times(alice, 5));
+            data.otherStatus.Add(NewStatus(StatusType.OPPORTUNITY_SLOT, StatusTargetType.SLOT, "7", bob));
+        });
+        Open(6);
+        Harness.Run("call UI_BuildingDeReInfo.Action_TearDown");
+        Assert.True(TurnPassed());
+        DataJson data = Stored();
+        Assert.Equal((-1, 3), (data.Buildings[6].CardDetails.Id, data.Buildings[5].CardDetails.AllegiancesVictoryPoint[0]));
+        Assert.Equal(5f, Of(data, bob).GoldCount);
+        Again();
+        Use(7);
+        Assert.True(TurnPassed());
+        Assert.Equal(7f, Of(Stored(), bob).GoldCount);
+    }
+
+    [Fact]
+    public void StatusListShowsTitleDescriptionAndTimeLeft()
+    {
+        Play(data =>
+        {
+            BuildingJson barracks = Put(data, 5, 22, true, Times(alice, 3));
+            barracks.statuses.Add(new Status(StatusType.MARTIALI, new StatusTarget(StatusTargetType.BUILDING, barracks.CardDetails.Name), new StatusTarget(StatusTargetType.PLAYER, bob)) { m_remainingDays = 2 });
+            data.cardCostChanges[22] = new List<(int, int, int)> { ((int)StatusType.MARTIALCOST_UP, 2, 0) };
+        });
+        Open(5);
+        var shown = Panel.uiStatusInfo.statusContainer.GetComponentsInChildren<StatusDetail>()
+            .Select(d => (d.titleTextField.text, d.descriptionTextField.text, d.turnLeftTextField.text)).ToList();
+        Assert.Equal(3, shown.Count);
+        Assert.Equal(("CATS AND DOGS", "PASSIVE"), (shown[0].Item1, shown[0].Item3));
+        Assert.Contains("BLACK buildings", shown[0].Item2);
+        Assert.Equal(("MARTIAL I", "2 DAYS LEFT"), (shown[1].Item1, shown[1].Item3));
+        Assert.Contains(bob, shown[1].Item2);
+        Assert.Equal(("\r\n- <i>2 cost increase from</i> <b>Martial Power</b>.", "PASSIVE"), (shown[2].Item2, shown[2].Item3));
+    }
+
+    [Fact]
+    public void UseButtonFollowsRankUsesAndLocks()
+    {
+        Play(data =>
+        {
+            Put(data, 5, 0, true, bob, bob, "carol", "carol", alice);
+            Put(data, 6, 18, true, bob, bob, bob, "carol", "carol", alice);
+            Put(data, 7, 32, true, Times(alice, 5)).statuses.Add(NewStatus(StatusType.MARTIALII, StatusTargetType.BUILDING, "Astral Observatory", bob));
+            Put(data, 8, 22, true, Times(alice, 3));
+            Put(data, 9, 9, false);
+        });
+        Open(5);
+        Assert.Equal(("1 Use Left", true), (Panel.BPOwnUseLeft.text, Panel.BPUseButton.interactable));
+        Assert.Equal(new[] { "Leader: 3 Uses)", "Vice: 2 Uses)", "Participant: 1 Uses)" }, new[] { Panel.BPLeaderUseTotalText.text, Panel.BPViceUseTotalText.text, Panel.BPPartUseTotalText.text });
+        Open(6);
+        Assert.Equal(("0 Use Left", false), (Panel.BPOwnUseLeft.text, Panel.BPUseButton.interactable));
+        Open(7);
+        Assert.Contains("Cannot Use", Panel.BPTitle.text);
+        Assert.False(Panel.BPUseButton.interactable);
+        Open(8);
+        Assert.False(Panel.BPUseButton.gameObject.activeSelf);
+        Open(9);
+        Harness.Run("call UI_BuildingInfo.Action_Contribute");
+        Open(5);
+        Assert.False(Panel.BPUseButton.interactable);
+    }
+
+    [Fact]
+    public void RefusedTargetsShowWhyAndCostTheUse()
+    {
+        Play(data =>
+        {
+            Put(data, 5, 18, true, Times(alice, 6));
+            Put(data, 6, 22, true, Times(bob, 3)).statuses.Add(NewStatus(StatusType.MARTIALII, StatusTargetType.BUILDING, "Barracks", bob));
+            Put(data, 7, 6, true, Times(alice, 5));
+            Of(data, alice).KnownFactions = new Dictionary<string, List<int>> { [bob] = new List<int> { 1, 2 } };
+        });
+        Use(5);
+        Open(6);
+        Assert.Contains("already has a barrier", GameManager.current.defaultPopup.GetComponentInChildren<UnityEngine.UI.Text>().text);
+        Harness.Run("click PopupOK");
+        Assert.True(TurnPassed());
+        DataJson data = Stored();
+        Assert.DoesNotContain(data.Buildings[6].statuses, s => s.m_statusType == StatusType.BARRIERS);
+        Assert.Equal(new[] { 1, 1, 0 }, data.Buildings[5].buildingPower.UsesLeft);
+        Again();
+        Use(7);
+        Harness.Run("call OtherPlayerInfo[m_nameText.text=" + bob + "].OnClickInformants");
+        Assert.Contains("already known", GameManager.current.defaultPopup.GetComponentInChildren<UnityEngine.UI.Text>().text);
+        Harness.Run("click PopupOK");
+        Assert.True(TurnPassed());
+        data = Stored();
+        Assert.Equal(new[] { 1, 2 }, Of(data, alice).KnownFactions[bob]);
+        Assert.Equal(new[] { 1, 2, 1 }, data.Buildings[7].buildingPower.UsesLeft);
     }
 }

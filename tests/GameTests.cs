@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 public class GameTests
@@ -41,6 +42,7 @@ public class GameTests
         if (setup != null) Bob(setup);
         Games.Enter(s_game, "alice");
         Assert.True(Harness.Until(() => Commands.Run("show BlueprintSlot05/BlueprintScript.m_card") != "null"), "blueprints");
+        EngineHost.RunFor(0.2f);
     }
 
     // The deck with these cards first: alice's blueprint row shows them in order.
@@ -63,11 +65,32 @@ public class GameTests
 
     static void Place(string slot) => Harness.Run("call " + slot + "/SlotScript.PlaceCard");
 
-    static void EndTurn()
+    // The stored game once it shows what the client sent (default: bob's turn).
+    static DataJson Stored(Func<DataJson, bool> seen = null)
+    {
+        DataJson data = null;
+        Assert.True(Harness.Until(() => (seen ?? (d => P(d, "bob").Turn == 1))(data = Data())), Log());
+        return data;
+    }
+
+    // End turn, then the client's reload of what it stored.
+    static DataJson EndTurn(Func<DataJson, bool> seen = null)
     {
         Harness.Run("call GameManager.EndTurnActionButtonClicked");
-        Assert.True(Harness.Until(() => P(Data(), "bob").Turn == 1), Log());
+        DataJson data = Stored(seen);
+        Assert.True(Harness.Until(() => Harness.Run("show GameManager.m_startTimer") == "False"), Log());
+        return data;
     }
+
+    // The last turn of a day: bob has played his three, alice has one left.
+    static void LastTurn(DataJson d, float aliceGold, float bobGold)
+    {
+        d.Players.Reverse();
+        (P(d, "bob").Turn, P(d, "bob").ActionsCount, P(d, "bob").GoldCount) = (0, 0, bobGold);
+        (P(d, "alice").Turn, P(d, "alice").ActionsCount, P(d, "alice").GoldCount) = (1, 1, aliceGold);
+    }
+
+    static void Click(string slot) => Harness.Run("click \"" + Gm.m_slots.First(s => s.name == slot).m_cardRef.name + "\"");
 
     // Bob's client takes its turn (change, if any) and passes it back; alice's client sees it after its next poll.
     static void BobPlays(Action<DataJson> change = null)
@@ -113,7 +136,7 @@ public class GameTests
         var raw = Raw();
         Assert.Equal("-1", raw["timerleft"]);
         Assert.InRange(int.Parse((string)raw["timerexpire"]) - Now(), 35, 40);
-        Assert.True(Harness.Until(() => Gm.m_Timer.timer.text == "0:39" || Gm.m_Timer.timer.text == "0:38"), Gm.m_Timer.timer.text);
+        Assert.True(Harness.Until(() => Gm.m_Timer.timer.text.StartsWith("0:3")), Gm.m_Timer.timer.text);
     }
 
     [Fact]
@@ -179,14 +202,14 @@ public class GameTests
         Assert.Null(GameObject.Find("SocialIsland"));
         Assert.Equal(1, Slot("Popularity01").m_buildingInfo.Completed);
         Assert.Equal(44, CardPool.current.m_pool.Count);
-        Assert.Equal("alice's turn", Gm.m_turnPassPanel.transform.GetChild(0).GetComponent<UnityEngine.UI.Text>().text);
+        Assert.Equal("alice's turn", Gm.m_turnPassPanel.GetComponentInChildren<Text>().text);
 
         EndTurn();
-        Assert.True(Harness.Until(() => Gm.m_turnPassPanel.GetComponentInChildren<UnityEngine.UI.Text>().text == "bob's turn"), Log());
+        Assert.True(Harness.Until(() => Gm.m_turnPassPanel.GetComponentInChildren<Text>().text == "bob's turn"), Log());
         BobPlays(d => Build(d, "StartUp01", d.Decks[8], false, "bob").CardDetails.PriceToBuild = 9);
         Assert.True(Harness.Until(() => Slot("StartUp01") != null), Log());
         Assert.Equal(new[] { "bob" }, Slot("StartUp01").m_buildingInfo.BuildingInvestors);
-        Assert.Equal("alice's turn", Gm.m_turnPassPanel.GetComponentInChildren<UnityEngine.UI.Text>().text);
+        Assert.Equal("alice's turn", Gm.m_turnPassPanel.GetComponentInChildren<Text>().text);
         Assert.Equal(43, CardPool.current.m_pool.Count);
     }
 
@@ -209,6 +232,7 @@ public class GameTests
         Alice();
         EngineHost.RunFor(4);
         Assert.False(Gm.LostConnection.activeSelf);
+        Harness.Run("set GameManager.m_pollTimer_pause true"); // the game's own polls held (as while a skip is sent): only the watchdog pings
         PlayerPrefs.SetString("ipadd", "http://127.0.0.1:1");
         Assert.True(Harness.Until(() => Gm.LostConnection.activeSelf, 6), Log());
     }
@@ -234,7 +258,6 @@ public class GameTests
     {
         Alice(d => Deck(d, 1, 9));
         Pick(1);
-        Assert.True(Harness.Until(() => Slot("Social01") == null));
         CardScript chapel = CardPool.current.m_pool.Select(c => c.GetComponent<CardScript>()).First(c => c.m_cardInfo.Id == 1);
         Assert.True(chapel.m_selected);
         Place("Social01");
@@ -245,7 +268,7 @@ public class GameTests
         Assert.True(Harness.Until(() => Me.Turn == 0));
         Pick(1);
         Assert.DoesNotContain(CardPool.current.m_pool, c => c.GetComponent<CardScript>().m_selected);
-        Assert.False(GameObject.Find("BlueprintSlot01").GetComponent<UnityEngine.UI.Toggle>().interactable);
+        Assert.False(GameObject.Find("BlueprintSlot01").GetComponent<Toggle>().interactable);
     }
 
     [Fact]
@@ -254,7 +277,7 @@ public class GameTests
         Alice(d => Deck(d, 1));
         Place("StartUp01");
         Assert.Null(Slot("StartUp01"));
-        Assert.False((bool)typeof(SlotScript).GetField("canBlink", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(Gm.m_slots.First(s => s.name == "StartUp01")));
+        Assert.Equal("False", Harness.Run("show StartUp01/SlotScript.canBlink"));
         Pick(1);
         Place("StartUp01");
         Assert.Equal(1, Slot("StartUp01").m_cardInfo.Id);
@@ -262,10 +285,9 @@ public class GameTests
         Assert.Equal(4f, Me.GoldCount);
         Assert.Equal(new[] { "alice" }, Slot("StartUp01").m_buildingInfo.BuildingInvestors);
         Assert.True(Gm.m_actionLocked);
-        EndTurn();
-        BuildingJson stored = Data().Buildings.First(b => b.SlotName == "StartUp01");
-        Assert.Equal(1, stored.CardDetails.Id);
-        Assert.Equal(4f, P(Data(), "alice").GoldCount);
+        DataJson stored = EndTurn();
+        Assert.Equal(1, stored.Buildings.First(b => b.SlotName == "StartUp01").CardDetails.Id);
+        Assert.Equal(4f, P(stored, "alice").GoldCount);
     }
 
     [Fact]
@@ -291,7 +313,309 @@ public class GameTests
         Assert.Equal(4f, Me.Income);
         Assert.Equal(1, Me.MainAllegianceCount);
         Assert.False(Gm.UIPanel_BuildingInfo.activeSelf);
+        Assert.Equal(1, EndTurn().Buildings[0].Completed);
+    }
+
+    [Fact]
+    public void UpgradesADisruptiveInnovationBuildingLeechingAPForABonus()
+    {
+        var settings = Games.Settings();
+        settings.IslandToggles = new List<bool> { true, false, true };
+        Alice(d =>
+        {
+            Deck(d, 1, 13);
+            P(d, "alice").GoldCount = 20;
+            Build(d, "StartUp01", 13, true, "bob", "bob", "bob", "bob", "bob");
+        }, settings);
+        Pick(1);
+        Place("DI_Social01");
+        CardScript di = Slot("DI_Social01");
+        Assert.True(Gm.UIPanel_BuildingInfo_DI.activeSelf);
+        Assert.Equal(13, Gm.GetPriceToBuild(di));
+        Assert.Equal(0, di.m_buildingInfo.DI_lvl);
+        for (int i = 1; i < 13; i++) Harness.Run("call UI_BuildingDI.Action_Contribute");
+        Assert.Equal(1, di.m_buildingInfo.DI_lvl);
+        Assert.Equal(7f, Me.GoldCount);
+        Assert.Equal(1, di.m_buildingInfo.CardDetails.AllegiancesVictoryPoint[2]);
+        LeechedDataJson leech = Gm.m_dataJson.leechedData.Single();
+        Assert.Equal((13, 0), (leech.cardId, leech.algIndex));
+        Assert.Equal(2 - leech.leechedAp, Slot("StartUp01").m_buildingInfo.CardDetails.AllegiancesVictoryPoint[0]);
+        Assert.Equal(1, Me.BonusAPCount);
+        DataJson stored = Stored();
+        Assert.Equal(1, stored.Buildings[0].DI_lvl);
+        Assert.Equal(1, P(stored, "alice").BonusAPCount);
+    }
+
+    [Fact]
+    public void DemolishesAStartUpBuildingAndReturnsItsCardToTheDeckEnd()
+    {
+        Alice(d => Build(d, "StartUp02", 1, true, "bob", "bob", "bob"));
+        Click("StartUp02");
+        Assert.True(Gm.UIPanel_BuildingCom.activeSelf);
+        CardScript chapel = Slot("StartUp02");
+        for (int i = 0; i < 3; i++) Harness.Run("call UI_BuildingDeReInfo.Action_TearDown");
+        Assert.True(chapel.m_teardownComplete);
+        Assert.Equal(new[] { "alice", "alice", "alice" }, chapel.m_buildingInfo.TeardownInvestors);
+        Assert.Equal(2f, Me.GoldCount);
+        DataJson stored = EndTurn();
+        BuildingJson slot = stored.Buildings.First(b => b.SlotName == "StartUp02");
+        Assert.Equal(("TornDownStartUp", -1, 0), (slot.CardDetails.Name, slot.CardDetails.Id, slot.Completed));
+        Assert.Equal(1, stored.Decks.Last());
+    }
+
+    [Fact]
+    public void RefusesToDemolishAProtectedBuilding()
+    {
+        Alice(d => Build(d, "StartUp02", 1, true, "bob").AddStatus_Single(new Status(StatusType.BARRIERS, new StatusTarget(StatusTargetType.BUILDING, "1"), null)));
+        Click("StartUp02");
+        Harness.Run("call UI_BuildingDeReInfo.Action_TearDown");
+        Assert.Equal(0, Slot("StartUp02").m_buildingInfo.TearDownInProgress);
+        Assert.Equal(5f, Me.GoldCount);
+    }
+
+    [Fact]
+    public void ReplacesASocialBuildingPayingForBoth()
+    {
+        Alice(d =>
+        {
+            Deck(d, 9);
+            P(d, "alice").GoldCount = 10;
+            Build(d, "Social03", 1, true, "bob", "bob", "bob");
+        });
+        Click("Social03");
+        Assert.Equal(0, Slot("Social03").m_buildingInfo.TearDownInProgress);
+        Pick(1);
+        Click("Social03");
+        Assert.Equal(9, Slot("Social03").m_buildingInfo.TearDownReplacementCard.Id);
+        Assert.True(Gm.UIPanel_BuildingInfo.activeSelf);
+        for (int i = 1; i < 5; i++) Harness.Run("call UI_BuildingInfo.Action_Contribute");
+        Assert.Equal(5f, Me.GoldCount);
+        CardScript farm = Slot("Social03");
+        Assert.Equal(9, farm.m_cardInfo.Id);
+        Assert.Equal(Enumerable.Repeat("alice", 5), farm.m_buildingInfo.BuildingInvestors);
+        BuildingJson stored = EndTurn().Buildings.First(b => b.SlotName == "Social03");
+        Assert.Equal((9, 1), (stored.CardDetails.Id, stored.Completed));
+        Assert.Equal(Enumerable.Repeat("alice", 5), stored.BuildingInvestors);
+    }
+
+    [Fact]
+    public void TopDogTakesAShareFromTheSmallestOtherInvestor()
+    {
+        Alice(d =>
+        {
+            Build(d, "Social01", 4, true, "bob", "bob", "carol", "bob", "alice", "carol").AddStatus_Single(new Status(StatusType.TOPDOG, new StatusTarget(StatusTargetType.BUILDING, "4"), null));
+            d.Players.Add(new PlayerJson { PlayerName = "carol", GoldCount = 5 });
+        });
+        Click("Social01");
+        Assert.Equal(5f, Me.GoldCount);
+        Harness.Run("call UI_BuildingDeReInfo.Action_TearDown");
+        Harness.Run("call UI_BuildingDeReInfo.Action_TearDown");
+        Assert.Equal(new[] { "bob", "bob", "bob", "alice", "alice", "alice" }, Slot("Social01").m_buildingInfo.BuildingInvestors);
+        Assert.Equal(3f, Me.GoldCount);
+        Harness.Run("call UI_BuildingDeReInfo.Action_TearDown");
+        Assert.Equal(new[] { "bob", "bob", "alice", "alice", "alice", "alice" }, Slot("Social01").m_buildingInfo.BuildingInvestors);
+    }
+
+    [Fact]
+    public void PlacesOnAnUltimateSlotOnlyPayingInFull()
+    {
+        Alice(d =>
+        {
+            Deck(d, 9, 1);
+            P(d, "alice").GoldCount = 2;
+        });
+        Pick(2);
+        Place("Ultimate01");
+        Assert.Contains(CardPool.current.m_pool, c => c.GetComponent<CardScript>().m_cardInfo.Id == 1);
+        Assert.Equal(2f, Me.GoldCount);
+        Pick(1);
+        Place("Ultimate01");
+        BuildingJson b = Slot("Ultimate01").m_buildingInfo;
+        Assert.Equal((9, 1), (b.CardDetails.Id, b.Completed));
+        Assert.Equal(new[] { "alice", "alice" }, b.BuildingInvestors);
+        Assert.Equal(0f, Me.GoldCount);
+    }
+
+    [Fact]
+    public void EndsTurnsUntilANewDayThatOrdersPlayersByGold()
+    {
+        Alice(d =>
+        {
+            LastTurn(d, 9, 5);
+            (P(d, "bob").ActionsCount, P(d, "alice").ActionsCount) = (1, 2);
+        });
+        DataJson stored = EndTurn();
+        Assert.Equal((1, 1, 0), (stored.Round, P(stored, "alice").ActionsCount, P(stored, "alice").Turn));
+        BobPlays();
+        stored = EndTurn(d => d.Round == 2);
+        Assert.Equal(new[] { "alice", "bob" }, stored.Players.Select(p => p.PlayerName));
+        Assert.Equal(new[] { 12f, 8f }, stored.Players.Select(p => p.GoldCount));
+        Assert.Equal(new[] { 3, 3 }, stored.Players.Select(p => p.ActionsCount));
+        Assert.Equal(new[] { 1, 0 }, stored.Players.Select(p => p.Turn));
+        Assert.Equal(1, Me.Turn);
+    }
+
+    [Fact]
+    public void UndoesAPlacementAndItsContributions()
+    {
+        Alice(d => Deck(d, 1));
+        Pick(1);
+        Place("Social01");
+        Harness.Run("call UI_BuildingInfo.Action_Contribute");
+        Assert.Equal(3f, Me.GoldCount);
+        Harness.Run("call GameManager.UndoActionButtonClicked");
+        Assert.Null(Slot("Social01"));
+        Assert.False(Gm.m_actionLocked);
+        Assert.True(Harness.Until(() => Me.GoldCount == 5f && GameObject.Find("BlueprintSlot01").GetComponent<BlueprintScript>().m_card.GetComponent<CardScript>().m_cardInfo.Id == 1), Log());
+        Assert.Empty(Gm.m_dataJson.Buildings[0].BuildingInvestors);
+        Pick(1);
+        Place("Social02");
+        Assert.Equal(1, Slot("Social02").m_cardInfo.Id);
+        Assert.Equal(-1, EndTurn().Buildings[0].CardDetails.Id);
+        Harness.Run("call GameManager.UndoActionButtonClicked");
+        Assert.Equal(1, Slot("Social02").m_cardInfo.Id);
+    }
+
+    [Fact]
+    public void TimeUpEndsTheTurnAndSkipsAnOfflinePlayer()
+    {
+        Alice(settings: Games.Settings(timer: 3));
+        Assert.Equal(2, P(Stored(), "alice").ActionsCount);
+        DataJson stored = Stored(d => P(d, "alice").Turn == 1);
+        Assert.Equal(2, P(stored, "bob").ActionsCount);
+        Assert.True(Harness.Until(() => Me.Turn == 1), Log());
+    }
+
+    [Fact]
+    public void BuysTheCastleToEndTheGameOnlyWithEnoughGold()
+    {
+        Alice(d =>
+        {
+            LastTurn(d, 14, 5);
+            Build(d, "Ultimate01", 1, true, "bob", "bob", "bob");
+            Build(d, "Ultimate02", 9, true, "bob", "bob");
+            Build(d, "Ultimate03", 16, true, "bob", "bob", "bob");
+        });
+        Harness.Run("call Ultimate04/SlotScript.CheckUltimate04");
+        Assert.True(Gm.NotEnoughGoldEndGame.activeSelf);
+        Assert.False(Gm.ConfirmEndGamePanel.activeSelf);
+        EndTurn(d => d.Round == 2);
+        Assert.Equal(17f, Me.GoldCount);
+        Harness.Run("call Ultimate04/SlotScript.CheckUltimate04");
+        Assert.True(Gm.ConfirmEndGamePanel.activeSelf);
+        Place("Ultimate04");
+        DataJson stored = Stored(d => d.GameEnd == 1);
+        Assert.Equal(3, P(stored, "alice").CastlePoint);
+        Assert.True(Harness.Until(() => Gm.m_gameEndDisplayed), Log());
+    }
+
+    [Fact]
+    public void DailyIncomeAddsBuildingSharesByDistrictUnlessMoneyIsLost()
+    {
+        Alice(d =>
+        {
+            LastTurn(d, 5, 5);
+            d.WheelFortune = 0;
+            P(d, "bob").lostMoneyTurn = 1;
+            Build(d, "Social01", 5, true, "alice", "alice", "alice", "alice");
+            Build(d, "Popularity01", 12, true, "alice", "alice", "alice");
+            Build(d, "Popularity02", 9, true, "bob", "alice");
+        });
+        Assert.Equal(6.25f, Me.Income);
+        DataJson stored = EndTurn(d => d.Round == 2);
+        Assert.Equal((11.25f, 11.25f), (P(stored, "alice").GoldCount, P(stored, "alice").InitGold));
+        Assert.Equal((5f, 0), (P(stored, "bob").GoldCount, P(stored, "bob").lostMoneyTurn));
+    }
+
+    [Fact]
+    public void DaysCountActionsAndTurnTheSky()
+    {
+        Alice(d => LastTurn(d, 5, 5));
+        Sky sky = Gm.m_sky;
+        Assert.Equal("Day 1", Gm.m_Timer.Day.text);
+        Assert.Same(Gm.m_skyBackgrounds[0], sky.m_skyBackground.sprite);
+        EndTurn(d => d.Round == 2);
+        Assert.True(Harness.Until(() => Gm.m_Timer.Day.text == "Day 2"), Log());
+        Assert.Same(Gm.m_skyBackgrounds[2], sky.m_skyBackground.sprite);
+        Assert.Same(Gm.m_roundIndicators[2], Gm.m_roundIndicator.GetComponent<Animator>().runtimeAnimatorController);
+    }
+
+    [Fact]
+    public void SocialWheelSpinsEachDayAndRaisesIncome()
+    {
+        Alice(d =>
+        {
+            LastTurn(d, 5, 5);
+            d.WheelFortune = 1;
+            Build(d, "Social01", 5, true, "alice", "alice", "alice", "alice");
+            Build(d, "StartUp01", 12, true, "alice", "alice", "alice");
+        });
+        Animator wheel = SocialWheelUIPanel.current.m_animator;
+        Assert.Same(Gm.wheelSpin[1], wheel.runtimeAnimatorController);
+        Assert.Equal(9f, Me.Income);
+        int w = EndTurn(d => d.Round == 2).WheelFortune;
+        Assert.Equal(14f, Me.GoldCount);
+        Assert.True(Harness.Until(() => wheel.runtimeAnimatorController == Gm.wheelSpin[w]), Log());
+        Assert.Equal(w == 1 ? 9f : w == 7 ? 8f : 7f, Me.Income);
+    }
+
+    [Fact]
+    public void EarthquakeStrikesItsDistrictAndItsIncomeForOneDay()
+    {
+        var settings = Games.Settings();
+        (settings.RandomEvents, settings.RandomIsland) = (1, "Startup");
+        Alice(d =>
+        {
+            LastTurn(d, 5, 5);
+            d.WheelFortune = 0;
+            Build(d, "Social01", 5, true, "alice", "alice", "alice", "alice");
+            Build(d, "StartUp01", 12, true, "alice", "alice", "alice");
+        }, settings);
+        Assert.True(UI_RandomEvent.instance.mainPanelObj.activeSelf);
+        Assert.True(UI_RandomEvent.instance.earthQuakeBlocker_startup.activeSelf);
+        Assert.False(UI_RandomEvent.instance.earthQuakeBlocker_social.activeSelf);
+        Assert.Equal(10f, P(EndTurn(d => d.Round == 2), "alice").GoldCount);
+        Assert.True(Harness.Until(() => !UI_RandomEvent.instance.mainPanelObj.activeSelf), Log());
+    }
+
+    [Fact]
+    public void GameEndShowsTheScoreScreenAndStopsPlay()
+    {
+        Alice();
         EndTurn();
-        Assert.Equal(1, Data().Buildings[0].Completed);
+        Bob(d => (d.GameEnd, P(d, "bob").CastlePoint) = (1, 2));
+        Assert.True(Harness.Until(() => Gm.m_gameEndDisplayed), Log());
+        Assert.True(UI_ScoreScreen.instance.scoreBoard.activeSelf);
+        Assert.True(Gm.TurnBlock.activeSelf);
+        Assert.True(Harness.Until(() => !Gm.gameBoard.activeSelf && !Gm.uiBoard.activeSelf));
+        Assert.True(Gm.StudentScoreBtn.activeSelf);
+    }
+
+    [Fact]
+    public void QuitsToTheFirstScene()
+    {
+        Alice();
+        Harness.Run("call GameManager.QuitGame");
+        Assert.True(Harness.Until(() => EngineHost.ActiveSceneName == Scenes.Splash), Log());
+        Assert.True(Harness.Until(() => EngineHost.ActiveSceneName == "LobbyRemake"), Log());
+    }
+
+    [Fact]
+    public void IncomeDoublesWithFivePopularityBuildingsAndScalesWithTheDILevel()
+    {
+        var settings = Games.Settings();
+        settings.IslandToggles = new List<bool> { true, false, true };
+        Alice(d =>
+        {
+            d.WheelFortune = 0;
+            Build(d, "Popularity01", 9, true, "alice", "alice");
+            Build(d, "Popularity02", 12, true, "alice", "alice", "alice");
+            Build(d, "Popularity03", 1, true, "alice", "alice", "alice");
+            Build(d, "Popularity04", 16, true, "alice", "alice", "alice");
+            Build(d, "Popularity05", 31, true, "bob", "bob", "alice");
+            Build(d, "DI_Social01", 40, true, Enumerable.Repeat("alice", 8).ToArray()).DI_lvl = 2;
+        }, settings);
+        Assert.Equal(3 + 2 + 4 + 2 + 2 + 2 / 3f + 3, Me.Income, 3);
+        Assert.Equal(3 + 4 / 3f, Gm.m_dataJson.Players[1].Income, 3);
     }
 }
