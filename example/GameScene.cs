@@ -157,7 +157,7 @@ public static class GameScene
     }
 
     // The score board over the game board: ranking rows, eight graphs, the tabs' "All" buttons (by the name the code tests;
-    // the faction icons follow "All" in graph order, the castle's last), the AP labels whose last child is the castle's.
+    // the faction icons follow "All" in graph order, the castle's last; island icons), the AP labels whose last child is the castle's.
     static void ScoreBoard(UI_ScoreScreen score, GameManager gm)
     {
         Transform board = score.scoreBoard.transform;
@@ -173,7 +173,7 @@ public static class GameScene
             .Select(f => f == "All" ? score.ShowAllAP.gameObject : Labelled(f, tabs[0].transform, false)).ToList();
         score.ShowAllPlayerBtn = Labelled("All", tabs[1].transform);
         score.ShowAllIslandButtons = Labelled("All", tabs[2].transform);
-        score.IslandButtons = new[] { "StartUp", "Social", "Popularity", "DI" }.Select(d => Labelled(d, tabs[2].transform).transform).ToList();
+        score.IslandButtons = new[] { "StartUp", "Social", "Popularity", "DI" }.Select(d => Labelled(d, tabs[2].transform, false).transform).ToList();
     }
 
     // A button with a text label, or with an icon and (child 1) its selection mark.

@@ -106,7 +106,7 @@ public class PanelTests
         Assert.True(Graph(1).m_highlighted);
         Assert.False(Graph(0).m_highlighted);
 
-        score.updateAllAPGraph();
+        Harness.Run("call UI_ScoreScreen.updateAllAPGraph");
         Assert.True(Harness.Until(() => Graph(4).m_data.Count == 2), Log());
         Assert.Equal(new[] { 2f, 2 }, Graph(6).m_data);
         Assert.Equal(new[] { 0f, 2 }, Graph(0).m_data);
@@ -121,6 +121,10 @@ public class PanelTests
         Assert.Equal(new[] { 2f, 4 }, Graph(1).m_data);
         Assert.Equal(1f, Graph(0).m_data[0]);
         Assert.True(Harness.Run("show AP_Castle/GameObject.activeSelf") == "True");
+
+        Harness.Run("call UI_ScoreScreen.updateLeechedGoldGraph");
+        Assert.Equal("AllLeechedGold", score.currentGraph);
+        Assert.True(Harness.Run("show islandTab/GameObject.activeSelf") == "True" && !Graph(1).gameObject.activeSelf);
     }
 
     [Fact]
