@@ -456,6 +456,15 @@ public class GameTests
     }
 
     [Fact]
+    public void EndTurnOnADeletedGameGetsTheServersRefusal()
+    {
+        Alice();
+        Assert.Contains("Success", Harness.Post("AdminForm.php", "action", "8", "gamename", s_game));
+        Harness.Run("call GameManager.EndTurnActionButtonClicked");
+        Assert.True(Harness.Until(() => Harness.Logged("Send Data : Error: game not found") && Harness.Logged("ERROR: Error: game not found")), Log());
+    }
+
+    [Fact]
     public void UndoesAPlacementAndItsContributions()
     {
         Alice(d => Deck(d, 1));
