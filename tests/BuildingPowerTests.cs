@@ -10,8 +10,8 @@ public class BuildingPowerTests
     readonly string alice = Harness.Unique("alice"), bob = Harness.Unique("bob");
     string game;
 
-    DataJson Stored() => GameUtils.DeserializeInterface<DataJson>(Harness.Post("GetData.php", "gamename", game, "room", ""));
-    void Store(DataJson data) => Assert.Contains("Success", Harness.Post("SendData.php", "gamename", game, "gameplaydata", GameUtils.SerializeInterface(data), "room", ""));
+    DataJson Stored() => Games.Stored(game);
+    void Store(DataJson data) => Games.Store(game, data);
     static PlayerJson Of(DataJson data, string name) => data.Players.Find(p => p.PlayerName == name);
     static CardScript Card(int slot) => GameManager.current.m_slots[slot].m_cardRef;
     static UI_BuildingDeReInfo Panel => GameManager.current.BuildingCom;

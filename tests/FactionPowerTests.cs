@@ -12,9 +12,9 @@ public class FactionPowerTests
 {
     static string s_game;
 
-    static DataJson Data() => GameUtils.DeserializeInterface<DataJson>(Harness.Post("GetData.php", "gamename", s_game, "room", ""));
+    static DataJson Data() => Games.Stored(s_game);
 
-    static void Save(DataJson data) => Harness.Post("SendData.php", "gamename", s_game, "gameplaydata", GameUtils.SerializeInterface(data), "room", "");
+    static void Save(DataJson data) => Games.Store(s_game, data);
 
     // The card on the slot, completed or a project, paid by the investors.
     static BuildingJson Build(DataJson data, int slot, int cardId, bool completed, params string[] investors)

@@ -12,7 +12,7 @@ public class GameTests
     static GameManager Gm => GameManager.current;
     static PlayerJson Me => Player.current.m_veryOwnPlayer;
 
-    static DataJson Data() => GameUtils.DeserializeInterface<DataJson>(Harness.Post("GetData.php", "gamename", s_game, "room", ""));
+    static DataJson Data() => Games.Stored(s_game);
 
     static Dictionary<string, object> Raw() => Newtonsoft.Json.JsonConvert.DeserializeObject<Dictionary<string, object>>(Harness.Post("GetData.php", "gamename", s_game, "room", ""));
 
@@ -21,7 +21,7 @@ public class GameTests
     {
         DataJson data = Data();
         change(data);
-        Assert.Contains("Success", Harness.Post("SendData.php", "gamename", s_game, "gameplaydata", GameUtils.SerializeInterface(data), "room", ""));
+        Games.Store(s_game, data);
     }
 
     static BuildingJson Build(DataJson data, string slot, int card, bool completed, params string[] investors)

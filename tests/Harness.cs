@@ -137,6 +137,17 @@ public static class Games
         };
     }
 
+    // The stored game as another client reads it, and a changed one as it sends it.
+    public static DataJson Stored(string game)
+    {
+        return GameUtils.DeserializeInterface<DataJson>(Harness.Post("GetData.php", "gamename", game, "room", ""));
+    }
+
+    public static void Store(string game, DataJson data)
+    {
+        Assert.Contains("Success", Harness.Post("SendData.php", "gamename", game, "gameplaydata", GameUtils.SerializeInterface(data), "room", ""));
+    }
+
     // The admin logs in, creates a room, the players register and join it as their clients do, the admin
     // saves the settings and starts the game; the admin's client is left spectating. Returns the game's name.
     public static string Start(GameSettings settings, params string[] players)

@@ -18,14 +18,14 @@ public class PanelTests
 
     static DataJson Stored(string game = null)
     {
-        return GameUtils.DeserializeInterface<DataJson>(Harness.Post("GetData.php", "gamename", game ?? GameManager.current.m_gameName, "room", ""));
+        return Games.Stored(game ?? GameManager.current.m_gameName);
     }
 
     static void Change(Action<DataJson> change, string game = null)
     {
         DataJson data = Stored(game);
         change(data);
-        Assert.Contains("Success", Harness.Post("SendData.php", "gamename", game ?? GameManager.current.m_gameName, "gameplaydata", GameUtils.SerializeInterface(data), "room", ""));
+        Games.Store(game ?? GameManager.current.m_gameName, data);
     }
 
     // Bob's turn: alice's client polls the stored game.
