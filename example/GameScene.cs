@@ -43,11 +43,11 @@ public static class GameScene
         gm.plyStatusMng = Add<PlayerStatusManager>("PlayerStatusManager");
         gm.m_playerVictoryStatsPrefab = Prefab("PlayerVictoryStats", typeof(PlayerVictoryStats));
         gm.UIPanel_BuildingInfo = Go("UIPanel_BuildingInfo", canvas, false);
-        gm.BuildingInfo = gm.UIPanel_BuildingInfo.AddComponent<UI_BuildingInfo>();
+        gm.BuildingInfo = Add<UI_BuildingInfo>("UI_BuildingInfo", gm.UIPanel_BuildingInfo.transform);
         gm.UIPanel_BuildingCom = Go("UIPanel_BuildingCom", canvas, false);
-        gm.BuildingCom = gm.UIPanel_BuildingCom.AddComponent<UI_BuildingDeReInfo>();
+        gm.BuildingCom = Add<UI_BuildingDeReInfo>("UI_BuildingDeReInfo", gm.UIPanel_BuildingCom.transform);
         gm.UIPanel_BuildingInfo_DI = Go("UIPanel_BuildingInfo_DI", canvas, false);
-        gm.BuildingInfo_DI = gm.UIPanel_BuildingInfo_DI.AddComponent<UI_BuildingDI>();
+        gm.BuildingInfo_DI = Add<UI_BuildingDI>("UI_BuildingDI", gm.UIPanel_BuildingInfo_DI.transform);
         Null(gm.BuildingInfo, "mCard");
         Null(gm.BuildingCom, "mCard");
         Null(gm.BuildingInfo_DI, "mCard");

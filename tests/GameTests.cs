@@ -314,6 +314,11 @@ public class GameTests
         Assert.Equal(1, Me.MainAllegianceCount);
         Assert.False(Gm.UIPanel_BuildingInfo.activeSelf);
         Assert.Equal(1, EndTurn().Buildings[0].Completed);
+        BobPlays();
+        Pick(1);
+        Place("Social02");
+        Assert.NotNull(Slot("Social02"));
+        Assert.True(Gm.m_Timer.gameObject.activeInHierarchy);
     }
 
     [Fact]
