@@ -17,7 +17,8 @@ public static class Commands
     static readonly Dictionary<string, Type> types = new Dictionary<string, Type>();
 
     // call [Object/]Component.Method [args] | set [Object/]Component.path value | show [Object/]Component.path
-    // click Object | key KeyCode | wait seconds | quit. Object may end in #n (n-th of that name); Component may be Type[path=value].
+    // click Object | key KeyCode | mouse x y | hold button | release button | scroll amount | wait seconds | quit.
+    // Object may end in #n (n-th of that name); Component may be Type[path=value].
     public static string Run(string line)
     {
         string[] parts = line.Trim().Split(' ', 2, StringSplitOptions.RemoveEmptyEntries);
@@ -37,6 +38,17 @@ public static class Commands
                 case "key":
                     EngineHost.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), rest, true));
                     return "pressed " + rest;
+                case "mouse":
+                    float[] at = rest.Split(' ', StringSplitOptions.RemoveEmptyEntries).Select(v => float.Parse(v, Inv)).ToArray();
+                    EngineHost.MousePosition = new Vector3(at[0], at[1]);
+                    return "mouse at " + EngineHost.MousePosition;
+                case "hold":
+                case "release":
+                    EngineHost.HoldMouse(int.Parse(rest, Inv), parts[0] == "hold");
+                    return parts[0] + " mouse button " + rest;
+                case "scroll":
+                    EngineHost.Scroll(float.Parse(rest, Inv));
+                    return "scrolled " + rest;
                 case "wait":
                     EngineHost.RunFor(float.Parse(rest, Inv));
                     return "waited " + rest + " s";
@@ -77,11 +89,6 @@ public static class Commands
         if (ps.Length == 1 && args.Count > 1) args = new List<string> { string.Join(" ", args) };
         object[] values = ps.Select((p, i) => i < args.Count ? Convert(args[i], p.ParameterType) : p.DefaultValue).ToArray();
         object result = m.Invoke(m.IsStatic ? null : target, values);
-        if (result is IEnumerator routine && target is MonoBehaviour mb)
-        {
-            mb.StartCoroutine(routine);
-            return "called " + type.Name + "." + name + " (coroutine started)";
-        }
         return "called " + type.Name + "." + name + (m.ReturnType == typeof(void) ? "" : " = " + Format(result));
     }
 
@@ -158,11 +165,6 @@ public static class Commands
         }
         if (bracket < 0) return value;
         string key = name.Substring(bracket + 1, name.Length - bracket - 2);
-        if (value is IDictionary dict)
-        {
-            Type keyType = value.GetType().GetGenericArguments()[0];
-            return dict[Convert(key, keyType)];
-        }
         return ((IEnumerable)value).Cast<object>().ElementAt(int.Parse(key, Inv));
     }
 
@@ -248,11 +250,6 @@ public static class Commands
         if (type.IsEnum) return Enum.Parse(type, text, true);
         if (type == typeof(bool)) return text == "1" || text.Equals("true", StringComparison.OrdinalIgnoreCase);
         if (type.IsPrimitive || type == typeof(decimal)) return System.Convert.ChangeType(text, type, Inv);
-        if (type == typeof(Vector2) || type == typeof(Vector3))
-        {
-            float[] v = text.Split(',').Select(s => float.Parse(s, Inv)).ToArray();
-            return type == typeof(Vector2) ? (object)new Vector2(v[0], v[1]) : new Vector3(v[0], v[1], v.Length > 2 ? v[2] : 0);
-        }
         if (type == typeof(GameObject)) return FindObject(text) ?? throw new Exception("no object " + text);
         if (typeof(Component).IsAssignableFrom(type))
             return Live(text).SelectMany(g => g.GetComponents<Component>()).FirstOrDefault(c => type.IsInstanceOfType(c)) ?? throw new Exception("no " + type.Name + " on " + text);

@@ -166,6 +166,10 @@ public class AdminLobbyTests
         Start();
         string room = CreateRoom(false);
         RoomDisplayUI ui = Admin.roomDisplayUI;
+        ui.startingGoldInput.text = "";
+        Harness.Run("call RoomDisplayUI.SaveGameSettings");
+        Assert.True(Admin.GameSettingSaveFailed.activeSelf);
+        ui.startingGoldInput.text = "5";
         ui.roomSizeInput.text = "12";
         ui.CheckRoomSizeInput();
         ui.randomEventsSelfInput.transform.GetChild(1).GetComponent<Toggle>().isOn = true;

@@ -22,12 +22,7 @@ public class BuildingPowerTests
     {
         game = Games.Start(Games.Settings(buildingPowers: true), alice, bob);
         DataJson data = Stored();
-        if (lastOfDay)
-        {
-            data.Players.Reverse();
-            data.Players.ForEach(p => p.ActionsCount = p.Turn = p.PlayerName == alice ? 1 : 0);
-            data.WheelFortune = 7;
-        }
+        if (lastOfDay) LastOfDay(data);
         change(data);
         Store(data);
         GameManager gm = Games.Enter(game, alice);
@@ -35,14 +30,33 @@ public class BuildingPowerTests
         return gm;
     }
 
-    // Card `id` on `slot` (5-10: StartUp) with these investors; a completed one gets its power as the game makes it.
+    // Alice last in the day's order, with its last action; the wheel on a faction no card has.
+    void LastOfDay(DataJson data)
+    {
+        data.Players.Sort((a, b) => (a.PlayerName == alice).CompareTo(b.PlayerName == alice));
+        data.Players.ForEach(p => p.ActionsCount = p.Turn = p.PlayerName == alice ? 1 : 0);
+        data.WheelFortune = 7;
+    }
+
+    // Card `id` on `slot` (5-10: StartUp) with these investors; a completed one holds its power with all its uses, not yet used.
     static BuildingJson Put(DataJson data, int slot, int id, bool completed, params string[] investors)
     {
         BuildingJson building = data.Buildings[slot];
         building.CardDetails = JsonUtility.FromJson<CardJson>(JsonUtility.ToJson(BlueprintDatabase.instance.m_deckJson.Card[id]));
         building.BuildingInvestors = investors.ToList();
         building.Completed = completed ? 1 : 0;
-        if (completed) building.GeneratePower(id);
+        if (completed)
+        {
+            building.buildingPower = new BuildingPower(GameManager.current.GetBuildingPower(id), building);
+            building.buildingPower.UsesLeft = (int[])building.buildingPower.MaxUses.Clone();
+        }
+        return building;
+    }
+
+    // A completed Cats and Dogs building with the status its completion left.
+    static BuildingJson CatsAndDogs(BuildingJson building)
+    {
+        building.statuses.Add(new Status(StatusType.CATSDOGS, new StatusTarget(StatusTargetType.BUILDING, building.CardDetails.Id.ToString()), null));
         return building;
     }
 
@@ -108,38 +122,52 @@ public class BuildingPowerTests
     }
 
     [Fact]
-    public void TopDogSharesCanBeBoughtAfterCompletion()
+    public void TopDogSharesCanBeBoughtAfterCompletionFromTheSmallestOtherInvestor()
     {
-        Play(data => Put(data, 5, 4, false, Times(bob, 5)));
+        Play(data => Put(data, 5, 4, false, bob, bob, "carol", bob, "carol"));
         Complete(5);
         Assert.True(TurnPassed());
         Assert.Equal(StatusType.TOPDOG, Stored().Buildings[5].statuses.Single().m_statusType);
         Again();
         Open(5);
         Harness.Run("call UI_BuildingDeReInfo.Action_TearDown");
+        Harness.Run("call UI_BuildingDeReInfo.Action_TearDown");
+        Assert.Equal(Times(alice, 3).Concat(Times(bob, 3)), Card(5).m_buildingInfo.BuildingInvestors.OrderBy(n => n != alice));
+        Harness.Run("call UI_BuildingDeReInfo.Action_TearDown");
         Harness.Run("call GameManager.EndTurnActionButtonClicked");
         Assert.True(TurnPassed());
         DataJson data = Stored();
-        Assert.Equal(Times(bob, 4).Concat(Times(alice, 2)), data.Buildings[5].BuildingInvestors);
-        Assert.Equal((1, 3f), (data.Buildings[5].Completed, Of(data, alice).GoldCount));
+        Assert.Equal(Times(alice, 4).Concat(Times(bob, 2)), data.Buildings[5].BuildingInvestors.OrderBy(n => n != alice));
+        Assert.Equal((1, 1f), (data.Buildings[5].Completed, Of(data, alice).GoldCount));
     }
 
     [Fact]
     public void CoupsRotatesIncomeSharesDaily()
     {
-        Play(data => Put(data, 5, 13, true, Times(alice, 4).Append(bob).ToArray()).RoundCompleted = data.Round - 1, lastOfDay: true);
-        Harness.Run("call GameManager.EndTurnActionButtonClicked");
+        // War Council (price 5, income 2): alice's last gold completes it, 4 shares to bob's 1.
+        Play(data => Put(data, 5, 13, false, alice, alice, alice, bob), lastOfDay: true);
+        Complete(5);
         Assert.True(DayPassed());
         DataJson data = Stored();
         Assert.Equal(StatusType.COUPS, data.Buildings[5].statuses.Single().m_statusType);
-        Assert.Equal(5 + 3 + 0.4f, Of(data, alice).GoldCount, 3);
-        Assert.Equal(5 + 3 + 1.6f, Of(data, bob).GoldCount, 3);
+        Harness.Run("call GameManager.EndTurnActionButtonClicked");
+        Assert.True(TurnPassed());
+        data = Stored();
+        LastOfDay(data);
+        Store(data);
+        Assert.True(Harness.Until(() => Player.current.m_veryOwnPlayer.Turn == 1 && !GameManager.current.m_actionLocked), "alice's turn again");
+        Harness.Run("call GameManager.EndTurnActionButtonClicked");
+        Assert.True(Harness.Until(() => Stored().Round == 3));
+        data = Stored();
+        // Day 1 pays by shares (alice 1.6, bob 0.4); day 2 the shares rotate (alice 0.4, bob 1.6).
+        Assert.Equal(5 - 1 + 3 + 1.6f + 3 + 0.4f, Of(data, alice).GoldCount, 3);
+        Assert.Equal(5 + 3 + 0.4f + 3 + 1.6f, Of(data, bob).GoldCount, 3);
     }
 
     [Fact]
     public void CatsAndDogsLoseApWhenTheirRivalsBuild()
     {
-        Play(data => { Put(data, 5, 22, true, Times(alice, 3)); Put(data, 6, 14, false, Times(bob, 3)); });
+        Play(data => { CatsAndDogs(Put(data, 5, 22, true, Times(alice, 3))); Put(data, 6, 14, false, Times(bob, 3)); });
         Complete(6);
         Assert.True(TurnPassed());
         DataJson data = Stored();
@@ -151,8 +179,14 @@ public class BuildingPowerTests
     [Fact]
     public void FuturePredictionShowsTheNextFiveBlueprints()
     {
-        GameManager gm = Play(data => Put(data, 5, 32, true, Times(alice, 5)));
-        List<int> next = CardPool.current.GetUpcomingCards(5);
+        List<int> next = null;
+        GameManager gm = Play(data =>
+        {
+            Put(data, 5, 32, true, Times(alice, 5));
+            data.Decks.Remove(32);
+            data.Decks.Add(32);
+            next = data.Decks.Skip(5).Take(5).ToList();
+        });
         Use(5);
         Assert.True(TurnPassed());
         Assert.Equal(next, Of(Stored(), alice).VisibleCards);
@@ -180,8 +214,13 @@ public class BuildingPowerTests
     public void TransportationLowersTheNextFiveUnprotectedBlueprints()
     {
         int shielded = -1;
-        Play(data => { Put(data, 5, 7, false, Times(bob, 6)); data.protectedCards.Add(shielded = data.Decks.Where(id => id != 7).ElementAt(6)); });
-        List<int> next = CardPool.current.GetUpcomingCards(5);
+        List<int> next = null;
+        Play(data =>
+        {
+            Put(data, 5, 7, false, Times(bob, 6));
+            next = data.Decks.Where(id => id != 7).Skip(5).Take(5).ToList();
+            data.protectedCards.Add(shielded = next[1]);
+        });
         Complete(5);
         Assert.True(TurnPassed());
         Dictionary<int, List<(int, int, int)>> changes = Stored().cardCostChanges;
@@ -198,7 +237,7 @@ public class BuildingPowerTests
         DataJson data = Stored();
         Dictionary<string, int> chosen = data.Buildings[5].buildingPower.powerVariables;
         var faction = (FactionType)chosen["FactionType"];
-        Assert.Equal(CardPool.current.GetUpcomingCardsOfFaction(faction).OrderBy(id => id), data.cardCostChanges.Keys.OrderBy(id => id));
+        Assert.Equal(BlueprintDatabase.instance.m_deckJson.Card.Where(c => c.MainAllegiance == (int)faction && c.Id != 34).Select(c => c.Id).OrderBy(id => id), data.cardCostChanges.Keys.OrderBy(id => id));
         Assert.All(data.cardCostChanges.Values, c => Assert.Equal((9, chosen["ModifyValue"], 34), c.Single()));
         Open(5);
         Assert.Contains((chosen["ModifyValue"] == 1 ? "Increase" : "Decrease") + " the cost of all", Panel.BPDesc.text);
@@ -317,7 +356,7 @@ public class BuildingPowerTests
     {
         Play(data =>
         {
-            Put(data, 5, 22, true, Times(alice, 3));
+            CatsAndDogs(Put(data, 5, 22, true, Times(alice, 3)));
             BuildingJson den = Put(data, 6, 14, true, Times(bob, 4));
             den.TearDownInProgress = 1;
             den.TeardownInvestors = Times(bob, 3).ToList();
@@ -341,7 +380,7 @@ public class BuildingPowerTests
     {
         Play(data =>
         {
-            BuildingJson barracks = Put(data, 5, 22, true, Times(alice, 3));
+            BuildingJson barracks = CatsAndDogs(Put(data, 5, 22, true, Times(alice, 3)));
             barracks.statuses.Add(new Status(StatusType.MARTIALI, new StatusTarget(StatusTargetType.BUILDING, barracks.CardDetails.Name), new StatusTarget(StatusTargetType.PLAYER, bob)) { m_remainingDays = 2 });
             data.cardCostChanges[22] = new List<(int, int, int)> { ((int)StatusType.MARTIALCOST_UP, 2, 0) };
         });

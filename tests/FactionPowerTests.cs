@@ -36,7 +36,7 @@ public class FactionPowerTests
     }
 
     // A game where alice's main faction is the given one (uses recharged as the game does), set up as a client posts it; alice's client in it.
-    static GameManager Play(FactionType main, Action<DataJson> setup = null)
+    internal static GameManager Play(FactionType main, Action<DataJson> setup = null)
     {
         s_game = Games.Start(Games.Settings(factionPowers: true), "alice", "bob", "carol");
         DataJson data = Data();
@@ -51,7 +51,7 @@ public class FactionPowerTests
     }
 
     // The faction panel, the power's page (Martial Law's tab first), its use button and the confirmation.
-    static void Use(FactionType faction, int martial = 0)
+    internal static void Use(FactionType faction, int martial = 0)
     {
         Harness.Run("wait 0.2");
         Harness.Run("call FactionManager.Btn_FactionSkill");
@@ -98,7 +98,11 @@ public class FactionPowerTests
     [Fact]
     public void MartialLawIGivesTheBuildingsIncomeToTheUser()
     {
-        GameManager gm = Play(FactionType.RED, d => Build(d, 0, 13, true, "alice", "bob", "bob", "bob", "bob"));
+        GameManager gm = Play(FactionType.RED, d =>
+        {
+            Build(d, 0, 13, true, "alice", "bob", "bob", "bob", "bob");
+            d.WheelFortune = 1;
+        });
         Use(FactionType.RED, 0);
         PickBuilding(0);
         DataJson data = Ended();
@@ -106,8 +110,7 @@ public class FactionPowerTests
         Assert.Equal(StatusType.MARTIALI, martial.m_statusType);
         Assert.Equal(2, martial.m_remainingDays);
         Assert.Equal(new List<int> { 0, 1, 1 }, data.Players[0].mainFaction_useLeft);
-        Assert.True(gm.getBuildingIncome(0, 5f) > gm.getBuildingIncome(0, 1f));
-        Assert.Equal(gm.getBuildingIncome(0, 5f), gm.getBuildingIncome(0, "alice"));
+        Assert.Equal(2f, gm.getBuildingIncome(0, "alice")); // War Council's whole income 2, as for all its 5 shares
         Assert.Equal(0f, gm.getBuildingIncome(0, "bob"));
     }
 

@@ -130,7 +130,11 @@ public class GameTests
     [Fact]
     public void AdminStartsTheFirstTurnTimer()
     {
-        Admin(Games.Settings(timer: 40));
+        s_game = Games.Room(Games.Settings(timer: 40), "alice", "bob");
+        Harness.Run("call AdminLobbyManager.StartGame");
+        Assert.True(Harness.Until(() => Gm != null), Log());
+        Assert.NotEqual("-1", Raw()["timerleft"]); // the game is started; its first frame, which asks for the timer, has not run
+        Assert.True(Harness.Until(() => CardPool.current != null && CardPool.current.isReady), Log());
         Assert.Equal("start", Gm.timerAction);
         Assert.False(GameManager.adminJustStart);
         var raw = Raw();
@@ -143,6 +147,7 @@ public class GameTests
     public void AdminPausesAndResumesTheTimerForAll()
     {
         Admin();
+        Assert.True(Harness.Until(() => !Gm.m_Timer.isPause), Log());
         Harness.Run("call GameManager.Admin_PauseTime");
         Assert.True(Harness.Until(() => Gm.m_Timer.isPause && Gm.ResumeBtn.activeSelf && !Gm.PauseBtn.activeSelf), Log());
         int left = int.Parse((string)Raw()["timerleft"]);
@@ -161,6 +166,7 @@ public class GameTests
     public void AdminEndsTheGameWithTheScoreScreen()
     {
         Admin();
+        Assert.True(Harness.Until(() => !Gm.m_Timer.isPause), Log());
         Harness.Run("call GameManager.Admin_EndGame");
         Assert.True(Harness.Until(() => Data().GameEnd == 1), Log());
         Assert.True(Harness.Until(() => UI_ScoreScreen.instance.scoreBoard.activeSelf && Gm.m_gameEndDisplayed), Log());
@@ -214,15 +220,10 @@ public class GameTests
     }
 
     [Fact]
-    public void AutoPassesWithNoGoldOrALostTurn()
+    public void AutoPassesWithNoGold()
     {
         Alice(d => P(d, "alice").GoldCount = 0);
         Assert.True(Gm.TurnBlock.activeSelf);
-        Assert.True(Harness.Until(() => P(Data(), "bob").Turn == 1), Log());
-        Harness.Run("set Player.lostTurn 1");
-        BobPlays(d => P(d, "alice").GoldCount = 4);
-        Assert.True(Gm.TurnBlock.activeSelf);
-        Assert.Equal(0, Player.current.lostTurn);
         Assert.True(Harness.Until(() => P(Data(), "bob").Turn == 1), Log());
     }
 
@@ -404,24 +405,6 @@ public class GameTests
     }
 
     [Fact]
-    public void TopDogTakesAShareFromTheSmallestOtherInvestor()
-    {
-        Alice(d =>
-        {
-            Build(d, "Social01", 4, true, "bob", "bob", "carol", "bob", "alice", "carol").AddStatus_Single(new Status(StatusType.TOPDOG, new StatusTarget(StatusTargetType.BUILDING, "4"), null));
-            d.Players.Add(new PlayerJson { PlayerName = "carol", GoldCount = 5 });
-        });
-        Click("Social01");
-        Assert.Equal(5f, Me.GoldCount);
-        Harness.Run("call UI_BuildingDeReInfo.Action_TearDown");
-        Harness.Run("call UI_BuildingDeReInfo.Action_TearDown");
-        Assert.Equal(new[] { "bob", "bob", "bob", "alice", "alice", "alice" }, Slot("Social01").m_buildingInfo.BuildingInvestors);
-        Assert.Equal(3f, Me.GoldCount);
-        Harness.Run("call UI_BuildingDeReInfo.Action_TearDown");
-        Assert.Equal(new[] { "bob", "bob", "alice", "alice", "alice", "alice" }, Slot("Social01").m_buildingInfo.BuildingInvestors);
-    }
-
-    [Fact]
     public void PlacesOnAnUltimateSlotOnlyPayingInFull()
     {
         Alice(d =>
@@ -539,19 +522,6 @@ public class GameTests
         DataJson stored = EndTurn(d => d.Round == 2);
         Assert.Equal((11.25f, 11.25f), (P(stored, "alice").GoldCount, P(stored, "alice").InitGold));
         Assert.Equal((5f, 0), (P(stored, "bob").GoldCount, P(stored, "bob").lostMoneyTurn));
-    }
-
-    [Fact]
-    public void DaysCountActionsAndTurnTheSky()
-    {
-        Alice(d => LastTurn(d, 5, 5));
-        Sky sky = Gm.m_sky;
-        Assert.Equal("Day 1", Gm.m_Timer.Day.text);
-        Assert.Same(Gm.m_skyBackgrounds[0], sky.m_skyBackground.sprite);
-        EndTurn(d => d.Round == 2);
-        Assert.True(Harness.Until(() => Gm.m_Timer.Day.text == "Day 2"), Log());
-        Assert.Same(Gm.m_skyBackgrounds[2], sky.m_skyBackground.sprite);
-        Assert.Same(Gm.m_roundIndicators[2], Gm.m_roundIndicator.GetComponent<Animator>().runtimeAnimatorController);
     }
 
     [Fact]

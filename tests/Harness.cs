@@ -152,6 +152,15 @@ public static class Games
     // saves the settings and starts the game; the admin's client is left spectating. Returns the game's name.
     public static string Start(GameSettings settings, params string[] players)
     {
+        string game = Room(settings, players);
+        Harness.Run("call AdminLobbyManager.StartGame");
+        Assert.True(Harness.Until(() => GameManager.current != null && CardPool.current != null && CardPool.current.isReady), "admin in game");
+        return game;
+    }
+
+    // The same up to the start: the admin's client is left in the room with the players listed.
+    public static string Room(GameSettings settings, params string[] players)
+    {
         Harness.Load("AdminLobbyRemake");
         Harness.SetIp();
         Harness.Run("set AdminLobbyManager.adminNameInput.text boss");
@@ -170,8 +179,6 @@ public static class Games
         }
         AdminLobbyManager.current.SaveGameSettings(settings, players.Length);
         Assert.True(Harness.Until(() => Harness.Run("show AdminLobbyManager.currPlayerList").Split('\n').Length == players.Length), "players seen");
-        Harness.Run("call AdminLobbyManager.StartGame");
-        Assert.True(Harness.Until(() => GameManager.current != null && CardPool.current != null && CardPool.current.isReady), "admin in game");
         return game;
     }
 

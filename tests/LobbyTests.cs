@@ -253,15 +253,16 @@ public class LobbyTests
     [Fact]
     public void WaitingRoomListsPlayersAndStartsWithTheAdmin()
     {
-        string room = Room();
-        string name = Login(room);
+        // The admin's client made the room and compiles the game as its StartGame does; its start request is sent below.
+        string name = Harness.Unique("p");
+        string room = Games.Room(Games.Settings(), name, "bob");
+        Harness.Run("call AdminLobbyManager.CompileNewGameData");
+        string game = AdminLobbyManager.current.m_jsonDataToBeSend;
+        Login(room, name);
         EnterRoom(room);
-        Assert.True(Harness.Until(() => Roster() == name));
-        Join(room, "bob");
         List<string> Entries() => Lobby.playerEntryContainer.GetComponentsInChildren<PlayerEntry>().Select(e => e.PlayerName).ToList();
-        Assert.True(Harness.Until(() => Entries().SequenceEqual(new[] { name, "bob", "", "", "", "" })), string.Join(",", Entries()));
-        Harness.Run("call LobbyManager.CompileNewGameData");
-        Harness.Post("AdminForm.php", "action", "6", "gamename", room, "datatocreate", Lobby.m_jsonDataToBeSend);
+        Assert.True(Harness.Until(() => Entries().SequenceEqual(new[] { name, "bob" })), string.Join(",", Entries()));
+        Harness.Post("AdminForm.php", "action", "6", "gamename", room, "datatocreate", game);
         Assert.True(Harness.Until(() => EngineHost.ActiveSceneName == "Prod_GameScene"));
         Assert.Equal(room, PlayerPrefs.GetString("gamename"));
         Assert.Contains("FactionPowers", PlayerPrefs.GetString("gameSettingStr"));
@@ -308,8 +309,10 @@ public class LobbyTests
         Button(room).JoinRoom();
         Assert.True(Lobby.enterRoomPassword_Panel.activeSelf);
         Assert.Equal(room, Lobby.m_gameName);
-        Harness.Run("call LobbyManager.BackToLobbyFromPassword");
+        Harness.Run("click CancelPasswordButton");
         Assert.Equal("", Lobby.m_gameName);
+        Assert.False(Lobby.enterRoomPassword_Panel.activeSelf);
+        Assert.True(Lobby.m_roomListPanel.activeSelf);
     }
 
     static JSONObject Fields(params string[] kv)
@@ -358,18 +361,6 @@ public class LobbyTests
     }
 
     [Fact]
-    public void EnterSendsTheChatLineFiltered()
-    {
-        string name = Login();
-        var chat = LobbyChatScript.current;
-        Harness.Run("set LobbyChatScript.m_LobbyInputField.text hi <b>there</b>!?");
-        Assert.Equal("hi bthereb", chat.m_LobbyInputField.text);
-        Harness.Run("key Return");
-        Assert.True(Harness.Until(() => Lines(chat.m_LobbyChatHistoryPanel).Contains(name + ": hi bthereb")));
-        Assert.Equal("", chat.m_LobbyInputField.text);
-    }
-
-    [Fact]
     public void LobbyChatReachesTheOtherClientsOfTheLobbyOnly()
     {
         string room = Room();
@@ -382,16 +373,18 @@ public class LobbyTests
         var history = LobbyChatScript.current.m_LobbyChatHistoryPanel;
         Assert.True(Harness.Until(() => Lines(history).Contains("bob: hello lobby")));
         Assert.DoesNotContain("bob: room only", Lines(history));
-        Harness.Run("set LobbyChatScript.m_LobbyInputField.text hi bob");
+        Harness.Run("set LobbyChatScript.m_LobbyInputField.text hi <b>bob</b>!?");
+        Assert.Equal("hi bbobb", LobbyChatScript.current.m_LobbyInputField.text);
         Harness.Run("key Return");
-        Assert.True(Harness.Until(() => got.Any(d => d["chat"] == name + ": hi bob" && d["gameName"] == "")));
+        Assert.True(Harness.Until(() => got.Any(d => d["chat"] == name + ": hi bbobb" && d["gameName"] == "")));
+        Assert.Equal("", LobbyChatScript.current.m_LobbyInputField.text);
     }
 
     [Fact]
     public void ChatSwitchesFromLobbyToRoomAndBack()
     {
         string room = Room();
-        string name = Login(room);
+        string name = Login(room, Harness.Unique("Pat"));
         var chat = LobbyChatScript.current;
         var got = new List<Dictionary<string, string>>();
         SocketIOComponent bob = Bob("", got);
@@ -410,6 +403,8 @@ public class LobbyTests
         Assert.Same(chat.m_LobbyInputField, chat.m_inputField);
         Say(bob, "", "welcome back");
         Assert.True(Harness.Until(() => Lines(chat.m_LobbyChatHistoryPanel).Contains("bob: welcome back")));
+        Harness.Run("call LobbyManager.BackFromRoomList");
+        At(name, "offline");
     }
 
     [Fact]
@@ -435,40 +430,27 @@ public class LobbyTests
         Assert.Contains("<i>(to bob)</i> " + name + ": psst", Lines(chat.m_RoomChatHistoryPanel));
     }
 
-    [Fact]
-    public void LocationFollowsThePlayerFromLobbyToRoomToOffline()
-    {
-        string room = Room();
-        string name = Login(room, Harness.Unique("Pat"));
-        At(name, "lobby");
-        EnterRoom(room);
-        At(name, room);
-        Harness.Run("call LobbyManager.LeaveRoom");
-        At(name, "lobby");
-        Harness.Run("call LobbyManager.BackFromRoomList");
-        At(name, "offline");
-    }
-
-    // In the game: a room line from another client, a system line, and the undo in the action log on the server.
+    // In the game: a room line from another client, the undo in the action log on the server, and the system line of
+    // alice's faction skill reaching bob's client and her own chat once.
     [Fact]
     public void InTheGameChatSystemLinesAndActionLogWork()
     {
-        string room = Room();
-        string name = Login(room);
-        EnterRoom(room);
-        Assert.True(Harness.Until(() => Roster() == name));
-        Harness.Run("call LobbyManager.CompileNewGameData");
-        Harness.Post("AdminForm.php", "action", "6", "gamename", room, "datatocreate", Lobby.m_jsonDataToBeSend);
-        Assert.True(Harness.Until(() => EngineHost.ActiveSceneName == "Prod_GameScene" && Player.current?.m_veryOwnPlayer?.Turn == 1, 30), string.Join("\n", Harness.Logs));
+        FactionPowerTests.Play(FactionType.BROWN);
+        string room = GameManager.current.m_gameName;
         var got = new List<Dictionary<string, string>>();
         SocketIOComponent bob = Bob(room, got);
         Say(bob, room, "good luck");
         GameObject history = ChatScript.current.m_chatHistoryPanel;
         Assert.True(Harness.Until(() => Lines(history).Contains("bob: good luck")));
-        Harness.Run("call ChatScript.SendSystemMessage Alchemy paid");
-        Assert.True(Harness.Until(() => Lines(history).Contains("<color=#ffbf3d>[System]</color> Alchemy paid")));
         Harness.Run("call GameManager.UndoActionButtonClicked");
         string log = Path.Combine(Harness.LogDir, room + ".log");
         Assert.True(Harness.Until(() => File.Exists(log) && File.ReadAllText(log).Contains("=========  UNDO  =========")));
+        FactionPowerTests.Use(FactionType.BROWN);
+        Harness.Run("call FactionManager.btn_confirmIslandHandler social");
+        string line = "<color=#ffbf3d>[System]</color> <b>alice</b> <i>has used the brown faction skill, <b>Stampede!</b></i>";
+        Assert.True(Harness.Until(() => got.Any(d => d["chat"] == line && d["to"] == "All")));
+        Assert.True(Harness.Until(() => Lines(history).Contains(line)));
+        Harness.Run("wait 1");
+        Assert.Single(Lines(history), line);
     }
 }

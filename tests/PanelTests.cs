@@ -50,21 +50,30 @@ public class PanelTests
         return p;
     }
 
-    // The end of a game: Gladiator Arena (AP red 2, black 1) and Abbey Council (white 2, green 1) completed;
+    // The end of a game: on day 1 alice's client places a blueprint on StartUp01 (1 gold) and ends her turn; then
+    // Gladiator Arena (AP red 2, black 1) and Abbey Council (white 2, green 1) completed;
     // alice red/green 2+1, castle 1, bonus 3 = 7; bob white/black 2+1, castle 3, bonus 2 = 8.
     static GameManager Finished()
     {
-        return Play(data =>
+        GameManager game = Play(data => { });
+        Assert.True(Harness.Until(() => Harness.Run("show BlueprintSlot05/BlueprintScript.m_card") != "null"), Log());
+        Harness.Run("set BlueprintSlot01/Toggle.isOn true");
+        Harness.Run("call BlueprintSlot01/BlueprintScript.SelectCard");
+        Harness.Run("call StartUp01/SlotScript.PlaceCard");
+        Harness.Run("call GameManager.EndTurnActionButtonClicked");
+        Assert.True(Harness.Until(() => Stored().Players[1].Turn == 1), Log());
+        Change(data =>
         {
             data.GameEnd = 1;
             Build(data, 0, 4, 1, "alice");
             Build(data, 11, 8, 1, "bob");
-            Factions(data, 0, 0, 4, 1, 3).ScoreLog = new List<ScoreJson> { new ScoreJson { Income = 3, GoldSpent = 2 }, new ScoreJson { Income = 4.5f, GoldSpent = -1, BonusAP = 3 } };
+            Factions(data, 0, 0, 4, 1, 3).ScoreLog.Add(new ScoreJson { Income = 4.5f, GoldSpent = -1, BonusAP = 3 });
             data.Players[0].MainAllegianceCount = 9; // stale: the ranking counts the board's AP
             Factions(data, 1, 2, 6, 3, 2).ScoreLog = new List<ScoreJson> { new ScoreJson { Income = 3, GoldSpent = 4 }, new ScoreJson { Income = 7, GoldSpent = 1, BonusAP = 2 } };
             data.Stats = new List<StatsJson> { new StatsJson { AllAP = new List<int> { 2, 0, 0, 0, 0, 0, 1 } }, new StatsJson { AllAP = new List<int> { 2, 0, 2, 0, 1, 0, 1 } } };
             data.leechedData = new List<LeechedDataJson> { new LeechedDataJson { targetDistict = "Social", leechedAp = 2 }, new LeechedDataJson { targetDistict = "Social", leechedAp = 4 }, new LeechedDataJson { targetDistict = "StartUp", leechedAp = 1 } };
         });
+        return game;
     }
 
     static string Log() => string.Join("\n", Harness.Logs.TakeLast(60)) + "\n" + string.Join("\n", EngineHost.Exceptions.Take(3));
@@ -100,7 +109,7 @@ public class PanelTests
         Assert.Equal(10f, Graph(1).m_maxY);
 
         Harness.Run("call UI_ScoreScreen.updateGoldSpent");
-        Assert.Equal(new[] { 2f, 0, 0, 0, 0 }, Graph(1).m_data);
+        Assert.Equal(new[] { 1f, 0, 0, 0, 0 }, Graph(1).m_data);
         Assert.Equal(5f, Graph(1).m_maxY);
         Harness.Run("call UI_ScoreScreen.PressPlayerBtn PlayerButtons1");
         Assert.True(Graph(1).m_highlighted);
@@ -239,7 +248,7 @@ public class PanelTests
     {
         Games.Start(Games.Settings(), "alice", "bob");
         GameObject red = AdminStatsPanel.current.AllengiancePower[0].MainAllengiance;
-        EngineHost.MousePosition = new Vector3(800, 400);
+        Harness.Run("mouse 800 400");
         Harness.Run("call Allegiance0/AllengianceManager.Hover");
         Assert.True(red.activeSelf);
         Assert.Equal(new Vector3(600, 415), red.transform.position);
@@ -269,20 +278,20 @@ public class PanelTests
     {
         GameManager game = Play(data => Build(data, 5, 5, 0, "bob"));
         Camera camera = Camera.main;
-        EngineHost.Scroll(1);
-        EngineHost.Step();
+        Harness.Run("scroll 1");
+        Harness.Run("wait 0.04");
         Assert.Equal(510f, camera.orthographicSize);
-        EngineHost.Scroll(-1);
-        EngineHost.Step();
-        EngineHost.Scroll(-1);
-        EngineHost.Step();
+        Harness.Run("scroll -1");
+        Harness.Run("wait 0.04");
+        Harness.Run("scroll -1");
+        Harness.Run("wait 0.04");
         Assert.Equal(540f, camera.orthographicSize);
         Drag();
         Assert.Equal(-15f, camera.transform.position.x, 3);
 
         Open(game, 5);
         Assert.True(game.UIPanel_BuildingInfo.activeSelf);
-        EngineHost.Scroll(1);
+        Harness.Run("scroll 1");
         Drag();
         Assert.Equal(540f, camera.orthographicSize);
         Assert.Equal(-15f, camera.transform.position.x, 3);
@@ -292,20 +301,20 @@ public class PanelTests
         Assert.Equal(-15f, camera.transform.position.x, 3);
     }
 
-    // Press at the centre, hold 192 px to the right for five frames, release.
+    // Press at the centre (one frame), hold 192 px to the right for five frames, release.
     static void Drag()
     {
-        EngineHost.MousePosition = new Vector3(960, 540);
-        EngineHost.HoldMouse(0, true);
-        EngineHost.Step();
-        EngineHost.MousePosition = new Vector3(1152, 540);
-        for (int i = 0; i < 5; i++) EngineHost.Step();
-        EngineHost.HoldMouse(0, false);
-        EngineHost.Step();
+        Harness.Run("mouse 960 540");
+        Harness.Run("hold 0");
+        Harness.Run("wait 0.04");
+        Harness.Run("mouse 1152 540");
+        Harness.Run("wait 0.17");
+        Harness.Run("release 0");
+        Harness.Run("wait 0.04");
     }
 
     [Fact]
-    public void SkyFollowsTheActionsLeftAndCloudsDrift()
+    public void DaysAndSkyFollowTheActionsLeftAndCloudsDrift()
     {
         GameManager game = Play(data =>
         {
@@ -313,10 +322,13 @@ public class PanelTests
             data.Players[1].ActionsCount = 2;
         });
         Sky sky = game.m_sky;
+        Assert.Equal("Day 1", game.m_Timer.Day.text);
         Assert.Equal(new[] { game.m_skyBackgrounds[1], game.m_clouds[1], game.m_islands[1] }, new[] { sky.m_skyBackground.sprite, sky.m_clouds.sprite, sky.m_islands.sprite });
         float x = sky.m_movingClouds.transform.position.x;
-        Change(data => data.Players[1].ActionsCount = 1);
+        Change(data => (data.Players[1].ActionsCount, data.Round) = (1, 2));
         Assert.True(Harness.Until(() => sky.m_skyBackground.sprite == game.m_skyBackgrounds[0]), Log());
+        Assert.Equal("Day 2", game.m_Timer.Day.text);
+        Assert.Same(game.m_roundIndicators[0], game.m_roundIndicator.GetComponent<Animator>().runtimeAnimatorController);
         Assert.Same(game.m_clouds[0], sky.m_movingClouds2.GetComponent<Image>().sprite);
         Assert.True(sky.m_movingClouds.transform.position.x < x);
 
@@ -398,6 +410,7 @@ public class PanelTests
     public void SoundVolumesFollowTheSFXSlider()
     {
         GameManager game = Play(data => { });
+        Assert.True(Harness.Until(() => Harness.Run("show BlueprintSlot05/BlueprintScript.m_card") != "null"), Log());
         Harness.Run("set SFXSlider/Slider.value 0.25");
         Harness.Run("wait 0.1");
         AudioSource[] sounds = SFXManagerGamePlay.current.GetComponentsInChildren<AudioSource>();

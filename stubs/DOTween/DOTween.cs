@@ -205,11 +205,7 @@ namespace DG.Tweening
             return new Tweener(target, duration, () =>
             {
                 Vector3 start = target.position;
-                return p =>
-                {
-                    Vector3 v = Lerp(start, endValue, p);
-                    target.position = snapping ? new Vector3((float)Math.Round(v.x), (float)Math.Round(v.y), (float)Math.Round(v.z)) : v;
-                };
+                return p => target.position = Lerp(start, endValue, p);
             });
         }
 
@@ -223,7 +219,7 @@ namespace DG.Tweening
         }
 
         // oscillates vibrato half-waves around the start scale, decaying to it; elasticity scales the backward swings
-        public static Tweener DOPunchScale(this Transform target, Vector3 punch, float duration, int vibrato = 10, float elasticity = 1f)
+        public static Tweener DOPunchScale(this Transform target, Vector3 punch, float duration, int vibrato, float elasticity)
         {
             return new Tweener(target, duration, () =>
             {

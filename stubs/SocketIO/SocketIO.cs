@@ -24,7 +24,7 @@ namespace SocketIO
 
         public override string ToString()
         {
-            return string.Format("[SocketIOEvent: name={0}, data={1}]", name, data);
+            return name + " " + data;
         }
     }
 
@@ -67,8 +67,7 @@ namespace SocketIO
             Client client = new Client(new Uri((uri.Scheme == "wss" ? "https://" : "http://") + uri.Authority), new SocketIOOptions
             {
                 Path = path.Length > 0 ? path : "/socket.io",
-                EIO = uri.Query.Contains("EIO=3") ? EngineIO.V3 : EngineIO.V4,
-                Transport = uri.Query.Contains("transport=polling") ? TransportProtocol.Polling : TransportProtocol.WebSocket
+                Transport = TransportProtocol.WebSocket
             });
             m_client = client;
             client.OnConnected += (s, e) => Enqueue(client, new SocketIOEvent("connect"));

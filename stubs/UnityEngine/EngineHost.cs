@@ -19,7 +19,7 @@ namespace UnityEngine
             public bool off;
         }
 
-        const int MaxDepth = 3, MouseCode = 323;
+        const int MaxDepth = 3, MouseCode = (int)KeyCode.Mouse0;
         const BindingFlags AllInstance = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
         internal static readonly List<GameObject> s_objects = new List<GameObject>();
         static readonly Dictionary<string, Action> s_scenes = new Dictionary<string, Action>();
@@ -164,7 +164,6 @@ namespace UnityEngine
         // ---- input and clicks
         public static void PressKey(KeyCode key) { s_pulse.Add((int)key); }
         public static void HoldKey(KeyCode key, bool held) { if (held) s_held.Add((int)key); else s_held.Remove((int)key); }
-        public static void PressMouse(int button) { s_pulse.Add(MouseCode + button); }
         public static void HoldMouse(int button, bool held) { HoldKey((KeyCode)(MouseCode + button), held); }
         public static void Scroll(float amount) { s_scrollNext += amount; }
         internal static bool Mouse(HashSet<int> set, int button) { return set.Contains(MouseCode + button); }
@@ -185,11 +184,6 @@ namespace UnityEngine
             }
             foreach (var m in new[] { "OnMouseDown", "OnMouseUp", "OnMouseUpAsButton" })
                 foreach (var b in go.m_components.OfType<MonoBehaviour>().ToArray()) if (b.enabled) Call(b, m);
-        }
-
-        public static void Send(GameObject go, string message)
-        {
-            foreach (var b in go.m_components.OfType<MonoBehaviour>().ToArray()) Call(b, message);
         }
 
         // ---- messages, lifecycle
@@ -274,7 +268,7 @@ namespace UnityEngine
         {
             if (!b.m_gameObject.activeInHierarchy)
             {
-                Debug.LogError("Coroutine couldn't be started because the the game object '" + b.name + "' is inactive!");
+                Debug.LogError("Coroutine not started: " + b.name + " is inactive");
                 return null;
             }
             var c = new Coroutine { m_owner = b };

@@ -240,7 +240,6 @@ namespace UnityEngine
         }
         public void SetAsFirstSibling() { SetSiblingIndex(0); }
         public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
-        public void Translate(Vector3 translation) { Translate(translation, Space.Self); }
         public void Translate(Vector3 translation, Space relativeTo) { localPosition += translation; }
         public IEnumerator GetEnumerator() { return m_children.ToArray().GetEnumerator(); }
     }

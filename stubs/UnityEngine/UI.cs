@@ -40,8 +40,7 @@ namespace UnityEngine.EventSystems
     public class EventSystem : UIBehaviour
     {
         public static EventSystem current { get { return EngineHost.Singleton<EventSystem>("EventSystem"); } }
-        public GameObject currentSelectedGameObject { get; private set; }
-        public void SetSelectedGameObject(GameObject selected) { currentSelectedGameObject = selected; }
+        public void SetSelectedGameObject(GameObject selected) { }
     }
 }
 
@@ -82,7 +81,6 @@ namespace UnityEngine.UI
 
         string m_text = "";
         public OnChangeEvent onValueChanged { get; set; } = new OnChangeEvent();
-        public bool isFocused { get; private set; }
         public string text
         {
             get { return m_text; }
@@ -94,7 +92,7 @@ namespace UnityEngine.UI
                 onValueChanged.Invoke(value);
             }
         }
-        public void ActivateInputField() { isFocused = true; }
+        public void ActivateInputField() { }
     }
 
     public class Toggle : Selectable

@@ -77,7 +77,6 @@ namespace UnityEngine.Networking
         public DownloadHandler downloadHandler { get; } = new DownloadHandler();
         public bool isDone { get { return m_task != null && m_task.IsCompleted; } }
         public string error { get { return isDone ? m_task.Result.error : null; } }
-        public long responseCode { get { return isDone ? m_task.Result.code : 0; } }
 
         public UnityWebRequestAsyncOperation SendWebRequest()
         {

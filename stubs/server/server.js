@@ -45,7 +45,6 @@ function timer(r, action) {
 function startGame(r, data) {
     r.data = data;
     r.gamestart = 1;
-    timer(r, 'start');
     return 'Success: game started';
 }
 

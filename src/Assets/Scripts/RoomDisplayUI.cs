@@ -380,7 +380,7 @@ public class RoomDisplayUI : MonoBehaviour
             AdminLobbyManager.current.PopulatePlayerList();
             SetGameSettings(m_gameSettings,int.Parse(roomSizeInput.text),fullRoomName, passwordText.text);
         }else{
-            AdminLobbyManager.current.GameSettingSaveFailed.SetActive(false);
+            AdminLobbyManager.current.GameSettingSaveFailed.SetActive(true);
         }
     }
 

@@ -47,33 +47,28 @@ public class ChatScript : MonoBehaviour
         return m_toDropdown.options.Count > 0 ? m_toDropdown.options[m_toDropdown.value].text : "All";
     }
 
-    // Letters, digits and _-,. and space, as the lobby input fields allow.
-    static string FilterText(string input)
-    {
-        var sb = new System.Text.StringBuilder(input.Length);
-        foreach (char c in input)
-        {
-            if ((c >= 'a' && c <= 'z') || (c >= 'A' && c <= 'Z') || char.IsDigit(c) || "_-,. ".IndexOf(c) >= 0)
-            {
-                sb.Append(c);
-            }
-        }
-        return sb.ToString();
-    }
-
     public void SendChat()
     {
-        string text = FilterText(m_inputField.text).Trim();
+        string text = m_inputField.text.Trim();
         m_inputField.text = "";
-        if (text == "" || !SocketManager.current.m_socketConnected)
+        if (text != "")
+        {
+            Send(OwnName() + ": " + text, SelectedTo());
+        }
+    }
+
+    // One line to the game's chat; the server hands it to every client there, this one included.
+    void Send(string chat, string to)
+    {
+        if (!SocketManager.current.m_socketConnected)
         {
             return;
         }
         Dictionary<string, string> data = new Dictionary<string, string>();
         data["gameName"] = ChatGameName();
         data["username"] = OwnName();
-        data["chat"] = OwnName() + ": " + text;
-        data["to"] = SelectedTo();
+        data["chat"] = chat;
+        data["to"] = to;
         SocketManager.current.m_socket.Emit("SendChat", new JSONObject(data));
     }
 
@@ -89,7 +84,7 @@ public class ChatScript : MonoBehaviour
 
     public void SendSystemMessage(string message)
     {
-        m_pendingMessages.Add("<color=#ffbf3d>[System]</color> " + message);
+        Send("<color=#ffbf3d>[System]</color> " + message, "All");
     }
 
     public void CheckForChatMessage()

@@ -645,6 +645,7 @@ public class AdminLobbyManager : LobbyManager
             player.SecondaryAllegiance = allegiances[data.Players.Count].secondaryAllegiance;
             player.SecondaryAllegianceCount = 0;
             player.GoldCount = gameSettingsData.StartingGold;
+            player.InitGold = gameSettingsData.StartingGold;
             player.Income = gameSettingsData.StartingIncome;
             player.CurrentRound = 0;
             player.ActionsCount = 3;
