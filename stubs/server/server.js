@@ -45,6 +45,7 @@ function timer(r, action) {
 function startGame(r, data) {
     r.data = data;
     r.gamestart = 1;
+    r.left = duration(r); // held at the turn's full length until the admin's client starts it
     return 'Success: game started';
 }
 
