@@ -89,9 +89,10 @@ namespace UnityEngine
             s_scrollNext = 0f;
 
             var live = s_objects.SelectMany(g => g.m_components).OfType<MonoBehaviour>().Where(b => b.m_live).ToArray();
+            var routines = s_routines.ToArray(); // one started in this frame's Start or Update goes on from the next frame
             foreach (var b in live) if (b.m_live && !b.m_started) { b.m_started = true; Call(b, "Start"); }
             foreach (var b in live) if (b.m_live && b.m_started) Call(b, "Update");
-            foreach (var c in s_routines.ToArray()) if (!c.m_done && Ready(c)) Advance(c);
+            foreach (var c in routines) if (!c.m_done && Ready(c)) Advance(c);
             RunInvokes();
             if (FrameHook != null) foreach (Action h in FrameHook.GetInvocationList()) Guard(h);
             foreach (var b in live) if (b.m_live) Call(b, "LateUpdate");
