@@ -26,7 +26,6 @@ public class BuildingPowerTests
         change(data);
         Store(data);
         GameManager gm = Games.Enter(game, alice);
-        Assert.True(Harness.Until(() => GameObject.Find("BlueprintSlot05").transform.childCount > 1), "blueprints dealt");
         return gm;
     }
 
@@ -84,12 +83,13 @@ public class BuildingPowerTests
     bool TurnPassed() => Harness.Until(() => Of(Stored(), bob).Turn == 1);
     bool DayPassed() => Harness.Until(() => Stored().Round == 2);
 
-    // bob's client ends his turn: alice's turn again.
-    void Again()
+    // bob's client ends his turn (with his changes): alice's turn again.
+    void Again(Action<DataJson> change = null)
     {
         DataJson data = Stored();
         Of(data, bob).Turn = 0;
         Of(data, alice).Turn = 1;
+        change?.Invoke(data);
         Store(data);
         Assert.True(Harness.Until(() => Player.current.m_veryOwnPlayer.Turn == 1 && !GameManager.current.m_actionLocked), "alice's turn again");
     }
@@ -152,10 +152,7 @@ public class BuildingPowerTests
         Assert.Equal(StatusType.COUPS, data.Buildings[5].statuses.Single().m_statusType);
         Harness.Run("call GameManager.EndTurnActionButtonClicked");
         Assert.True(TurnPassed());
-        data = Stored();
-        LastOfDay(data);
-        Store(data);
-        Assert.True(Harness.Until(() => Player.current.m_veryOwnPlayer.Turn == 1 && !GameManager.current.m_actionLocked), "alice's turn again");
+        Again(LastOfDay);
         Harness.Run("call GameManager.EndTurnActionButtonClicked");
         Assert.True(Harness.Until(() => Stored().Round == 3));
         data = Stored();

@@ -41,7 +41,6 @@ public class GameTests
         Admin(settings);
         if (setup != null) Bob(setup);
         Games.Enter(s_game, "alice");
-        Assert.True(Harness.Until(() => Commands.Run("show BlueprintSlot05/BlueprintScript.m_card") != "null"), "blueprints");
         EngineHost.RunFor(0.2f);
     }
 

@@ -182,7 +182,7 @@ public static class Games
         return game;
     }
 
-    // The player's client logs in at the lobby and rejoins the started game from its room button.
+    // The player's client logs in at the lobby and rejoins the started game from its room button; its blueprint row is dealt.
     public static GameManager Enter(string game, string player)
     {
         Harness.Load("LobbyRemake");
@@ -192,6 +192,7 @@ public static class Games
         Assert.True(Harness.Until(() => Harness.Run("show LobbyManager.roomButtonContainer").Contains("RoomButton")), "room list");
         Harness.Run("call RoomButton[RoomName=" + game + "].RejoinRoom");
         Assert.True(Harness.Until(() => CardPool.current != null && CardPool.current.isReady && Player.current.m_veryOwnPlayer.PlayerName == player), "player in game");
+        Assert.True(Harness.Until(() => Harness.Run("show BlueprintSlot05/BlueprintScript.m_card") != "null"), "blueprints dealt");
         return GameManager.current;
     }
 }

@@ -56,7 +56,6 @@ public class PanelTests
     static GameManager Finished()
     {
         GameManager game = Play(data => { });
-        Assert.True(Harness.Until(() => Harness.Run("show BlueprintSlot05/BlueprintScript.m_card") != "null"), Log());
         Harness.Run("set BlueprintSlot01/Toggle.isOn true");
         Harness.Run("call BlueprintSlot01/BlueprintScript.SelectCard");
         Harness.Run("call StartUp01/SlotScript.PlaceCard");
@@ -350,7 +349,6 @@ public class PanelTests
             data.Players[0].VisibleCards = new List<int> { later, data.Decks[7] };
         });
         Assert.True(game.futureBlueprintsButton.activeSelf);
-        Assert.True(Harness.Until(() => Harness.Run("show BlueprintSlot05/BlueprintScript.m_card") != "null"), "blueprint row");
         Harness.Run("click FutureBlueprintsButton");
         GameObject future = EngineHost.Objects.Single(g => g.name == "FutureBlueprintsPanel(Clone)");
         Assert.True(future.activeSelf);
@@ -410,7 +408,6 @@ public class PanelTests
     public void SoundVolumesFollowTheSFXSlider()
     {
         GameManager game = Play(data => { });
-        Assert.True(Harness.Until(() => Harness.Run("show BlueprintSlot05/BlueprintScript.m_card") != "null"), Log());
         Harness.Run("set SFXSlider/Slider.value 0.25");
         Harness.Run("wait 0.1");
         AudioSource[] sounds = SFXManagerGamePlay.current.GetComponentsInChildren<AudioSource>();
