@@ -174,6 +174,19 @@ public class BuildingPowerTests
     }
 
     [Fact]
+    public void CatsAndDogsCompletedOnAnotherClientLoseOneApPerRival()
+    {
+        // The Barracks reaches alice's client as a project, then completed in bob's turn's data.
+        Play(data => { Put(data, 5, 22, false, Times(bob, 2)); Put(data, 6, 14, false, Times(bob, 3)); });
+        Harness.Run("call GameManager.EndTurnActionButtonClicked");
+        Assert.True(TurnPassed());
+        Again(data => CatsAndDogs(Put(data, 5, 22, true, Times(bob, 3))));
+        Complete(6);
+        Assert.True(TurnPassed());
+        Assert.Equal(1, Stored().Buildings[5].CardDetails.AllegiancesVictoryPoint[0]);
+    }
+
+    [Fact]
     public void FuturePredictionShowsTheNextFiveBlueprints()
     {
         List<int> next = null;

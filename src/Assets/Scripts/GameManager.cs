@@ -675,7 +675,8 @@ public class GameManager : MonoBehaviour
                     }
                     else
                     {
-                        if(current.m_slots[i].m_cardRef.m_buildingInfo.CardDetails.Id == current.m_dataJson.Buildings[i].CardDetails.Id)
+                        bool sameCard = current.m_slots[i].m_cardRef.m_buildingInfo.CardDetails.Id == current.m_dataJson.Buildings[i].CardDetails.Id;
+                        if(sameCard)
                         {
                             current.m_slots[i].UpdateBuilding();
                         }
@@ -692,7 +693,7 @@ public class GameManager : MonoBehaviour
                             {
                                 foreach (Status state in m_dataJson.Buildings[i].statuses)
                                 {
-                                    state.Initialize();
+                                    if (!sameCard) state.Initialize();
                                 }
                                 m_slots[i].m_cardRef.AddBuildingPowerIcon();
                             }
