@@ -23,6 +23,8 @@ public class DisruptiveManager : MonoBehaviour
     {
         int upgradeLvl=0;
         isTie = false;
+        mostUpgradedSlotId = -1;
+        topCard = null;
         
         for (int i=0; i < DI_slotID.Count; i++)
         {

@@ -21,4 +21,9 @@ public class StatusTarget
         }
         return targetType == other.targetType && identifier == other.identifier;
     }
+
+    public override int GetHashCode()
+    {
+        return (targetType, identifier).GetHashCode();
+    }
 }

@@ -232,12 +232,14 @@ public class FactionPowerTests
     [Fact]
     public void SneakyTakeoverCancelsADemolitionAndFailsBelowHalf()
     {
+        // Built at the StartUp discount by two; alice's one of the three demolition gold is below half.
         Play(FactionType.BLACK, d =>
         {
-            BuildingJson b = Build(d, 5, 34, true, "bob", "bob", "alice");
+            BuildingJson b = Build(d, 5, 34, true, "bob", "alice");
             b.TearDownInProgress = 1;
             b.TeardownInvestors = new List<string> { "bob", "bob" };
         });
+        Assert.Equal("bob", Card(5).leaderT); // the loaded demolition's shares shown
         Use(FactionType.BLACK);
         PickBuilding(5);
         Ended();
@@ -248,7 +250,31 @@ public class FactionPowerTests
         BuildingJson building = Ended().Buildings[5];
         Assert.Equal(1, building.Completed);
         Assert.Equal(0, building.TearDownInProgress);
-        Assert.Equal(new List<string> { "bob", "bob", "alice" }, building.BuildingInvestors);
+        Assert.Equal(new List<string> { "bob", "alice" }, building.BuildingInvestors);
+        Assert.Empty(building.statuses);
+    }
+
+    [Fact]
+    public void SneakyTakeoverFailsBelowHalfOfAReplacement()
+    {
+        // War Council (5) replaced by a Farmstead (2): alice pays 3 of the 7 gold.
+        Play(FactionType.BLACK, d =>
+        {
+            BuildingJson b = Build(d, 0, 13, true, "bob", "bob", "bob", "bob", "bob");
+            (b.TearDownInProgress, b.TeardownInvestorsPlacement) = (1, 1);
+            b.TearDownReplacementCard = JsonUtility.FromJson<CardJson>(JsonUtility.ToJson(BlueprintDatabase.instance.m_deckJson.Card[9]));
+            b.ReplacementBuildingInvestor = new List<string> { "bob", "bob", "bob", "bob", "alice", "alice" };
+        });
+        Use(FactionType.BLACK);
+        PickBuilding(0);
+        Ended();
+        Pass();
+        Harness.Run("call \"" + Card(0).name + "/CardScript.OnMouseUp\"");
+        Harness.Run("call UI_BuildingInfo.Action_Contribute");
+        Harness.Run("call GameManager.EndTurnActionButtonClicked");
+        BuildingJson building = Ended().Buildings[0];
+        Assert.Equal((13, 1, 0), (building.CardDetails.Id, building.Completed, building.TearDownInProgress));
+        Assert.Equal(Enumerable.Repeat("bob", 5), building.BuildingInvestors);
         Assert.Empty(building.statuses);
     }
 

@@ -362,7 +362,9 @@ public class GameTests
         Assert.True(chapel.m_teardownComplete);
         Assert.Equal(new[] { "alice", "alice", "alice" }, chapel.m_buildingInfo.TeardownInvestors);
         Assert.Equal(2f, Me.GoldCount);
+        int logged = Harness.Logs.Count;
         DataJson stored = EndTurn();
+        Assert.Single(Harness.Logs.Skip(logged), l => l.Contains("Add to Pool: " + chapel.name)); // once, for its own slot
         BuildingJson slot = stored.Buildings.First(b => b.SlotName == "StartUp02");
         Assert.Equal(("TornDownStartUp", -1, 0), (slot.CardDetails.Name, slot.CardDetails.Id, slot.Completed));
         Assert.Equal(1, stored.Decks.Last());
@@ -414,6 +416,7 @@ public class GameTests
         Pick(2);
         Place("Ultimate01");
         Assert.Contains(CardPool.current.m_pool, c => c.GetComponent<CardScript>().m_cardInfo.Id == 1);
+        Assert.Null(Slot("Ultimate01"));
         Assert.Equal(2f, Me.GoldCount);
         Pick(1);
         Place("Ultimate01");
@@ -470,6 +473,21 @@ public class GameTests
         Assert.Equal(-1, EndTurn().Buildings[0].CardDetails.Id);
         Harness.Run("call GameManager.UndoActionButtonClicked");
         Assert.Equal(1, Slot("Social02").m_cardInfo.Id);
+    }
+
+    [Fact]
+    public void UndoesEachContributionToBobsProjectAtOnce()
+    {
+        Alice(d => Build(d, "Social01", 1, false, "bob"));
+        EndTurn();
+        BobPlays();
+        for (int i = 0; i < 2; i++)
+        {
+            Click("Social01");
+            Harness.Run("call UI_BuildingInfo.Action_Contribute");
+            Harness.Run("call GameManager.UndoActionButtonClicked");
+        }
+        Assert.Equal(new[] { "bob" }, Slot("Social01").m_buildingInfo.BuildingInvestors); // before the server's copy is back
     }
 
     [Fact]

@@ -1102,15 +1102,15 @@ public class GameManager : MonoBehaviour
                             current.m_dataJson.Buildings[i].ReplacementBuildingInvestor = new List<string>();
                             current.m_dataJson.Buildings[i].TeardownInvestorsPlacement = 0;
                             m_slots[i].m_cardRef = null;
+                            CardPool.current.AddToPool(cs.gameObject);
+                            m_historyForUndo.GetComponent<RectTransform>().anchoredPosition3D = Vector3.zero;
+                            m_historyForUndo.GetComponent<RectTransform>().localScale = Vector3.one;
+                            m_historyForUndo.GetComponent<CardScript>().m_buildingUI.SetActive(false);
+                            m_historyForUndo.GetComponent<CardScript>().m_infoUI.SetActive(true);
+                            m_historyForUndo.GetComponent<CardScript>().m_teardownIcon.SetActive(false);
+                            m_dataJson.Decks.RemoveAt(m_dataJson.Decks.IndexOf(cs.m_cardInfo.Id));
+                            m_dataJson.Decks.Add(cs.m_cardInfo.Id);
                         }
-                        CardPool.current.AddToPool(cs.gameObject);
-                        m_historyForUndo.GetComponent<RectTransform>().anchoredPosition3D = Vector3.zero;
-                        m_historyForUndo.GetComponent<RectTransform>().localScale = Vector3.one;
-                        m_historyForUndo.GetComponent<CardScript>().m_buildingUI.SetActive(false);
-                        m_historyForUndo.GetComponent<CardScript>().m_infoUI.SetActive(true);
-                        m_historyForUndo.GetComponent<CardScript>().m_teardownIcon.SetActive(false);
-                        m_dataJson.Decks.RemoveAt(m_dataJson.Decks.IndexOf(cs.m_cardInfo.Id));
-                        m_dataJson.Decks.Add(cs.m_cardInfo.Id);
 
                     }
                 }
@@ -1164,6 +1164,7 @@ public class GameManager : MonoBehaviour
                         else
                         {
                             reloadIsland = false;
+                            break;
                         }
                     }
                     if (reloadIsland)
@@ -1303,6 +1304,7 @@ public class GameManager : MonoBehaviour
                         else
                         {
                             reloadIsland = false;
+                            break;
                         }
                     }
                     if (reloadIsland)
@@ -2212,7 +2214,7 @@ public class GameManager : MonoBehaviour
             int currentVPs = 0;
             for (int i = 0; i < m_dataJson.Buildings.Count; i++)
             {
-                if (m_dataJson.Buildings[i].CardDetails != null && m_dataJson.Buildings[i].CardDetails.Id > 0)
+                if (m_dataJson.Buildings[i].CardDetails != null && m_dataJson.Buildings[i].CardDetails.Id >= 0)
                 {
                     currentVPs += m_dataJson.Buildings[i].CardDetails.AllegiancesVictoryPoint[(int)AllegianceType.WHITE];
                 }
@@ -2732,7 +2734,7 @@ public class GameManager : MonoBehaviour
             {
                 Debug.Log(i + " XXX Force Found Slot and replacing: " + m_dataJson.Buildings[i].CardDetails.Id + ">>>>"+theBuildingJson.CardDetails.Id);
                 m_dataJson.Buildings[i] = theBuildingJson;   
-                return;
+                break;
             }
         }
         UpdateGameData(GameUtils.SerializeInterface(m_dataJson));
@@ -3223,7 +3225,7 @@ public class GameManager : MonoBehaviour
             return;
         }
 
-        if (m_dataJson.cardCostChanges.Keys.Contains(cardId))
+        if (m_dataJson.cardCostChanges != null && m_dataJson.cardCostChanges.Keys.Contains(cardId))
         {
             m_dataJson.cardCostChanges.Remove(cardId);
         }
@@ -3233,7 +3235,7 @@ public class GameManager : MonoBehaviour
         foreach (GameObject slot in slots)
         {
             BlueprintScript blueprint = slot.GetComponent<BlueprintScript>();
-            if (blueprint.m_card.GetComponent<CardScript>().m_cardInfo.Id == cardId)
+            if (blueprint.m_card != null && blueprint.m_card.GetComponent<CardScript>().m_cardInfo.Id == cardId)
             {
                 blueprint.m_card.GetComponent<CardScript>().cardBarrier.SetActive(true);
                 blueprint.m_card.GetComponent<CardScript>().buildingBarrier.SetActive(true);
@@ -3520,7 +3522,7 @@ public class GameManager : MonoBehaviour
                             contributeToBuilding++;
                         }
                     }
-                    contributeRate = (float)contributeToBuilding / (float)building.BuildingInvestors.Count;
+                    contributeRate = (float)contributeToBuilding / (float)building.ReplacementBuildingInvestor.Count;
                     Debug.Log("Contribute Rate: " + contributeRate);
                     building.ReplacementBuildingInvestor.Clear();
                 }
@@ -3534,7 +3536,7 @@ public class GameManager : MonoBehaviour
                             contributeToBuilding++;
                         }
                     }
-                    contributeRate = (float)contributeToBuilding / (float)building.BuildingInvestors.Count;
+                    contributeRate = (float)contributeToBuilding / (float)building.TeardownInvestors.Count;
                     Debug.Log("Contribute Rate: " + contributeRate);
                     building.TeardownInvestors.Clear();
                 }

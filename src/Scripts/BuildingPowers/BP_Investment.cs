@@ -3,7 +3,7 @@ using UnityEngine;
 
 public class BP_Investment : MonoBehaviour
 {
-    public Dictionary<string, int> UsageCount;
+    public Dictionary<string, int> UsageCount = new Dictionary<string, int>();
 
     CardScript card;
     bool isOnPower = false;

@@ -22,7 +22,7 @@ public class BP_transInfrastructur : MonoBehaviour
         if (isOnPower)
         {
             onPowerTurn--;
-            if (onPowerTurn_current == 0)
+            if (onPowerTurn == 0)
             {
                 isOnPower = false;
             }

@@ -1383,7 +1383,7 @@ public class CardScript : MonoBehaviour
                     if (m_buildingInfo_onDB.BuildingInvestors.Count > 0)
                     {
                         Debug.Log("Older investor count" + m_buildingInfo_onDB.BuildingInvestors.Count);
-                        m_buildingInfo.BuildingInvestors = m_buildingInfo_onDB.BuildingInvestors;
+                        m_buildingInfo.BuildingInvestors = new List<string>(m_buildingInfo_onDB.BuildingInvestors);
                     }
                     else
                     {

@@ -238,6 +238,7 @@ public class SlotScript : MonoBehaviour, IStatusTarget
                             {
                                 if (GameManager.current.m_lockedCard != m_cardRef)
                                 {
+                                    m_cardRef = null;
                                     return;
                                 }
 
@@ -248,6 +249,7 @@ public class SlotScript : MonoBehaviour, IStatusTarget
                             {
                                 if(Player.current.m_veryOwnPlayer.GoldCount < GameManager.current.GetPriceToBuild(m_cardRef.m_cardInfo.Id))
                                 {
+                                    m_cardRef = null;
                                     return;
                                 }
 
@@ -482,7 +484,7 @@ public class SlotScript : MonoBehaviour, IStatusTarget
                         for (int j = 0; j < CardPool.current.m_pool.Count; j++)
                         {
                             Debug.Log($"{obj_name} xxx Force Setup Building");
-                            if (!m_cardRef.m_buildingInfo.isReplacing()) return;
+                            if (!m_cardRef.m_buildingInfo.isReplacing()) break;
                             Debug.Log($"{obj_name} xxx Force Replace Building xxx {CardPool.current.m_pool[j].GetComponent<CardScript>().m_cardInfo.Name}");
                             if (CardPool.current.m_pool[j].GetComponent<CardScript>().m_cardInfo.Name == m_cardRef.m_buildingInfo.TearDownReplacementCard.Name)
                             {
@@ -635,7 +637,7 @@ public class SlotScript : MonoBehaviour, IStatusTarget
 
                         for (int j = 0; j < CardPool.current.m_pool.Count; j++)
                         {
-                            if (!m_cardRef.m_buildingInfo.isReplacing()) return;
+                            if (!m_cardRef.m_buildingInfo.isReplacing()) break;
                             if (CardPool.current.m_pool[j].GetComponent<CardScript>().m_cardInfo.Name == m_cardRef.m_buildingInfo.TearDownReplacementCard.Name)
                             {
                                 m_cardRef.m_replacementBuilding = CardPool.current.m_pool[j];
@@ -725,6 +727,7 @@ public class SlotScript : MonoBehaviour, IStatusTarget
                         needToGlow = true;
                 }
 
+                if (m_cardRef.m_buildingInfo != null)
                 foreach (var status in m_cardRef.m_buildingInfo.statuses)
                 {
                     status.Disable();

@@ -260,6 +260,7 @@ public class Status {
             case StatusType.SANCTIFIED:
                 break;
             case StatusType.DEAL_BUILDING:
+                GameManager.current.OnPlayerTurnStartDelegate -= this.InvokeEffect;
                 break; 
             case StatusType.STARPARTNER:
                 break;
@@ -851,6 +852,8 @@ public class Status {
                         return "\r\n- <i>AP changed by the presence of <color=#1e36ef>BLUE buildings</color>.</i>";
                     case FactionType.BLACK:
                         return "\r\n- <i>AP changed by the presence of <color=#cd0606>RED buildings</color>.</i>";
+                    case FactionType.BROWN:
+                        return "";
                     default:
                         throw new Exception(string.Format("Faction type {0} does not exist", catijosCard.MainAllegiance));
                 }
@@ -907,6 +910,8 @@ public class Status {
                 return "\r\n- <i>Temporarily completed by Otherworldly entities! If <color=#7e0cbf>the Mystic</color> does not pay their dues in time, this building will be undone! </i>";
             case StatusType.DEAL_BUILDING:
                 return "\r\n- <i>Temporarily completed by Otherworldly entities! If <color=#7e0cbf>the Mystic</color> does not pay their dues in time, this building will be undone! </i>";
+            case StatusType.DEAL_FAILED:
+                return "";
             default:
                 throw new Exception(string.Format("Encountered unknown Status Type {0}", this.m_statusType));
         }        
