@@ -106,6 +106,17 @@ public static class Commands
         MemberInfo member = Member(target.GetType(), name) ?? throw new Exception("no member " + name);
         if (member is FieldInfo f) f.SetValue(target, Convert(text, f.FieldType));
         else ((PropertyInfo)member).SetValue(target, Convert(text, ((PropertyInfo)member).PropertyType));
+        // A field of a value (a position's x) was set on a copy: the copy goes back into the member it was read from, up to an object.
+        object value = target;
+        for (string path = parts[0]; value.GetType().IsValueType; )
+        {
+            path = path.Substring(0, path.LastIndexOf('.'));
+            object owner = Resolve(path, 1, out string held);
+            MemberInfo into = Member(owner.GetType(), held) ?? throw new Exception("no member " + held);
+            if (into is FieldInfo hf) hf.SetValue(owner, value);
+            else ((PropertyInfo)into).SetValue(owner, value);
+            value = owner;
+        }
         return "set " + parts[0] + " = " + Format(Get(target, name));
     }
 

@@ -69,7 +69,7 @@ public static class GameScene
         gm.playerStatsPanel = stats.gameObject;
         Blanks(stats, 8);
         var others = Add<OtherPlayerStatsUIPanel>("OtherPlayerStatsUIPanel", canvas);
-        PlayerInfo(Go("Header", others.transform));
+        Go("Header", others.transform);
         others.OtherPlayerStatsInfo = PlayerInfo(EngineHost.NewPrefab("OtherPlayerInfo"));
         var admin = Add<AdminStatsPanel>("AdminStatsPanel", canvas);
         admin.AllengiancePower = Enumerable.Range(0, 7).Select(i => AdminFaction(i, admin.transform)).ToArray();

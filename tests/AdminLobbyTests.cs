@@ -299,8 +299,13 @@ public class AdminLobbyTests
         string room = CreateRoom();
         string alice = Join(room);
         Assert.True(Harness.Until(() => Grid().Count == 1), "player not shown");
+        PlayerEntry entry = Admin.playerEntryContainer.Cast<Transform>().Select(t => t.GetComponent<PlayerEntry>()).First(p => p.PlayerName == alice);
         Harness.Run("call AdminLobbyManager.CloseRoom");
+        Assert.True(Harness.Until(() => !entry.isActive), "player not kicked");
+        entry.SetPlayerEntryText(alice); // the room poll still lists her before the kick lands: one more pass
         Assert.True(Harness.Until(() => Harness.Post("GetRoomData.php", "gamename", room, "isadmin", "0") == "Room not found"), "room not closed");
+        EngineHost.RunFor(0.5f);
+        Assert.False(Harness.Logged("Error: Room not found"), "the room closed more than once");
         Assert.True(Harness.Logged("Success: removed " + alice), "player not kicked first");
         Assert.True(Harness.Until(() => Admin.m_roomListPanel.activeSelf && Show("m_isInRoom") == "False"));
         Assert.False(Admin.m_roomsPanel.activeSelf);

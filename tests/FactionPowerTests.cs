@@ -144,6 +144,7 @@ public class FactionPowerTests
     {
         Play(FactionType.RED);
         Use(FactionType.RED, 2);
+        Assert.True(UI_FactionPower.instance.FactionPowerBlocker.activeSelf, "the rest of the board blocked while picking");
         var blueprints = Enumerable.Range(1, 4).Select(i => EngineHost.Objects.Single(g => g.name == "BlueprintSlot0" + i).GetComponent<BlueprintScript>()).ToList();
         List<int> ids = blueprints.Select(b => b.m_card.GetComponent<CardScript>().m_cardInfo.Id).ToList();
         foreach (BlueprintScript blueprint in blueprints)

@@ -577,6 +577,9 @@ public class GameTests
         Assert.False(UI_RandomEvent.instance.earthQuakeBlocker_social.activeSelf);
         Assert.Equal(10f, P(EndTurn(d => d.Round == 2), "alice").GoldCount);
         Assert.True(Harness.Until(() => !UI_RandomEvent.instance.mainPanelObj.activeSelf), Log());
+        // The next event the game's settings name, on the Social district today, is shown too.
+        Bob(d => (d.gameSettings.RandomEvents, d.gameSettings.RandomIsland) = (2, "Social"));
+        Assert.True(Harness.Until(() => UI_RandomEvent.instance.mainPanelObj.activeSelf && UI_RandomEvent.instance.earthQuakeBlocker_social.activeSelf), Log());
     }
 
     [Fact]
@@ -599,6 +602,8 @@ public class GameTests
         Harness.Run("call GameManager.QuitGame");
         Assert.True(Harness.Until(() => EngineHost.ActiveSceneName == Scenes.Splash), Log());
         Assert.True(Harness.Until(() => EngineHost.ActiveSceneName == "LobbyRemake"), Log());
+        // Still connected: the lobby opens on its room list.
+        Assert.True(Harness.Until(() => Harness.Run("show LobbyManager.m_roomListPanel.activeSelf") == "True" && Harness.Run("show MainUIPanel.gameObject.activeSelf") == "False"), Log());
     }
 
     [Fact]

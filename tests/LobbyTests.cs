@@ -321,13 +321,13 @@ public class LobbyTests
     }
 
     // Bob's chat client: a socket of its own (SocketIOComponent, as the game's SocketManager uses it) in the chat of `game`.
-    static SocketIOComponent Bob(string game, List<Dictionary<string, string>> got)
+    static SocketIOComponent Bob(string game, List<Dictionary<string, string>> got, string username = "bob")
     {
         var socket = new GameObject("BobClient").AddComponent<SocketIOComponent>();
         UnityEngine.Object.DontDestroyOnLoad(socket.gameObject);
         socket.On("connect", e =>
         {
-            socket.Emit("SetupChat", Fields("gameName", game, "username", "bob"));
+            socket.Emit("SetupChat", Fields("gameName", game, "username", username));
             Say(socket, game, "ready");
         });
         socket.On("UpdateChat", e => got.Add(e.data.ToDictionary()));
@@ -415,6 +415,8 @@ public class LobbyTests
         var chat = LobbyChatScript.current;
         var got = new List<Dictionary<string, string>>();
         SocketIOComponent bob = Bob(room, got);
+        var carolGot = new List<Dictionary<string, string>>();
+        Bob(room, carolGot, "carol"); // carol's client, in the room's chat too
         EnterRoom(room);
         Assert.True(Harness.Until(() => Roster() == "bob\n" + name));
         Assert.Equal(new[] { "All", "bob" }, chat.m_RoomToDropdown.options.Select(o => o.text));
@@ -428,6 +430,9 @@ public class LobbyTests
         Assert.True(Harness.Until(() => Lines(chat.m_RoomChatHistoryPanel).Contains("<i>(to " + name + ")</i> bob: for you")));
         Assert.DoesNotContain(Lines(chat.m_RoomChatHistoryPanel), l => l.Contains("for carol"));
         Assert.Contains("<i>(to bob)</i> " + name + ": psst", Lines(chat.m_RoomChatHistoryPanel));
+        Say(bob, room, "done");
+        Assert.True(Harness.Until(() => carolGot.Any(d => d["chat"] == "bob: done")));
+        Assert.Equal(new[] { "bob: for carol", "bob: done" }, carolGot.Select(d => d["chat"])); // no line for another
     }
 
     // In the game: a room line from another client, the undo in the action log on the server, and the system line of

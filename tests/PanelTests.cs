@@ -208,7 +208,7 @@ public class PanelTests
             Factions(data, 2, 5, 6).choosenFP = 2;
         }, null, "alice", "bob", "carol");
         Sprite[] icons = PlayerStatsUIPanel.current.m_allegiancesSprite;
-        OtherPlayerInfo[] rows = OtherPlayerStatsUIPanel.current.GetComponentsInChildren<OtherPlayerInfo>().Skip(1).ToArray();
+        OtherPlayerInfo[] rows = OtherPlayerStatsUIPanel.current.GetComponentsInChildren<OtherPlayerInfo>();
         Assert.Equal(new[] { "alice", "bob", "carol" }, rows.Select(r => r.m_nameText.text));
         var (alice, bob, carol) = (rows[0], rows[1], rows[2]);
         Assert.Equal(new[] { icons[0], icons[2] }, new[] { alice.m_mainAllyIcon.sprite, alice.m_secAllyIcon.sprite });
@@ -298,6 +298,8 @@ public class PanelTests
         Harness.Run("call CameraDrag.BlockUI true");
         Drag();
         Assert.Equal(-15f, camera.transform.position.x, 3);
+        Harness.Run("set \"Main Camera/Transform.position.x\" 0");
+        Assert.Equal(0f, camera.transform.position.x);
     }
 
     // Press at the centre (one frame), hold 192 px to the right for five frames, release.

@@ -210,6 +210,11 @@ namespace UnityEngine
             EngineHost.Refresh(m_gameObject);
         }
 
+        public void DetachChildren()
+        {
+            foreach (var c in m_children.ToList()) c.SetParent(null);
+        }
+
         public Transform GetChild(int index)
         {
             while (m_gameObject.m_blank && m_children.Count <= index) EngineHost.BlankChild(this, "Child" + m_children.Count);

@@ -165,7 +165,11 @@ io.on('connection', socket => {
         },
         SendChat: p => {
             const gameName = p.gameName ?? socket.data.gameName ?? '';
-            io.to('chat:' + gameName).emit('UpdateChat', { chat: p.chat, to: p.to, gameName });
+            const line = { chat: p.chat, to: p.to, gameName };
+            if (!p.to || p.to === 'All') return io.to('chat:' + gameName).emit('UpdateChat', line);
+            // a private line reaches only its sender and the player it is for
+            for (const s of io.sockets.sockets.values())
+                if (s.rooms.has('chat:' + gameName) && (s === socket || s.data.username === p.to)) s.emit('UpdateChat', line);
         },
         setLocation: p => setLocation(socket, p.username, p.gamename),
         setLocationLobby: p => setLocation(socket, p.username, 'lobby'),

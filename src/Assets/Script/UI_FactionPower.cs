@@ -136,8 +136,8 @@ public class UI_FactionPower : MonoBehaviour
 
     public void ChooseCard()
     {
-        FactionPowerBlocker.SetActive(true);
         BasicBlock();
+        FactionPowerBlocker.SetActive(true);
 
         OtherPlayerStatsUIPanel.current.PrepareUINotChoosePlayer();
         GameManager.current.PrepareUIChooseCard();
@@ -147,8 +147,8 @@ public class UI_FactionPower : MonoBehaviour
 
     public void ChoosePlayer()
     {
-        FactionPowerBlocker.SetActive(true);
         BasicBlock();
+        FactionPowerBlocker.SetActive(true);
         OtherPlayerStatsUIPanel.current.PrepareUIChoosePlayer();
         GameManager.current.PrepareUINotChooseCard();
     }
@@ -274,6 +274,7 @@ public class UI_FactionPower : MonoBehaviour
                 slot.selectLoactionBtn.SetActive(true);
                 if (!slot.factionPower.ContainsKey(FactionPowerTypes.BLUE))
                 {
+                    cardOk = true;
                     slot.ArrowF.SetActive(true);
                     slot.selectLoactionBtn.GetComponent<Button>().interactable = true;
                     slot.selectLoactionBtn.GetComponent<Button>().onClick.AddListener(() =>

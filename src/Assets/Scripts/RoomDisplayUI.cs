@@ -395,22 +395,22 @@ public class RoomDisplayUI : MonoBehaviour
     }
 
     public bool CanSaveSetting(){
-        if(string.IsNullOrEmpty(roomSizeInput.text) || roomSizeInput.text == "0"){
+        if(!int.TryParse(roomSizeInput.text, out _) || roomSizeInput.text == "0"){
             return false;
         }
-        if(string.IsNullOrEmpty(startingGoldInput.text)){
+        if(!int.TryParse(startingGoldInput.text, out _)){
             return false;
         }
-        if(string.IsNullOrEmpty(startingIncomeInput.text)){
+        if(!int.TryParse(startingIncomeInput.text, out _)){
             return false;
         }
         foreach (Toggle toggle in randomEventsSelfInput.ActiveToggles())
         {
-            if(toggle.isOn && toggle.GetComponentInChildren<Text>().text.ToLower() == "self-input" && string.IsNullOrEmpty(randomEventsInput.text)){
+            if(toggle.isOn && toggle.GetComponentInChildren<Text>().text.ToLower() == "self-input" && !int.TryParse(randomEventsInput.text, out _)){
                 return false;
             }
         }
-        if(string.IsNullOrEmpty(turnTimerInput.text)){
+        if(!int.TryParse(turnTimerInput.text, out _)){
             return false;
         }
         if(string.IsNullOrEmpty(roomSizeInput.text)){

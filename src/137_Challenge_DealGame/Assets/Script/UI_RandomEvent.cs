@@ -46,6 +46,7 @@ public class UI_RandomEvent : MonoBehaviour
         }
     }
     public void reset(){
+        panelActivated = false;
         mainPanelObj.SetActive(false);
         earthQuakeBlocker_startup.SetActive(false);
         earthQuakeBlocker_social.SetActive(false);

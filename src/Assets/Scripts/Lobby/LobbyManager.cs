@@ -80,9 +80,11 @@ public class LobbyManager : MonoBehaviour {
         } 
 
         SwitchChat();
+        if (!SocketManager.current.m_socketConnected) {
         m_roomListPanel.SetActive(false);
 
         m_mainUIPanel.gameObject.SetActive(true);
+        }
     }
 
     private void Update() {
@@ -392,6 +394,7 @@ public class LobbyManager : MonoBehaviour {
 
                 LobbyChatScript.current.updateToOptions(currentPlayerlist);
                 currPlayerList = currentPlayerlist;
+                PopulatePlayer();
 
                 Debug.Log(currPlayerList.Count);
 
@@ -415,6 +418,7 @@ public class LobbyManager : MonoBehaviour {
             {
                 Destroy(player.gameObject);
             }
+            playerEntryContainer.DetachChildren();
 
             for (int i = 0; i < m_roomsize; ++i)
             {

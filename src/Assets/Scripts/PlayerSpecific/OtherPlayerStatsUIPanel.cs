@@ -21,7 +21,7 @@ public class OtherPlayerStatsUIPanel : MonoBehaviour
 
     public Sprite findPlayerIcon(string name) {
         foreach(Transform child in this.gameObject.transform) {
-            if(child.GetComponent<OtherPlayerInfo>().m_nameText.text == name)
+            if(child.GetComponent<OtherPlayerInfo>() != null && child.GetComponent<OtherPlayerInfo>().m_nameText.text == name)
                 return child.GetComponent<OtherPlayerInfo>().m_playerIcon.sprite;
         }
         return null;
@@ -87,6 +87,7 @@ public class OtherPlayerStatsUIPanel : MonoBehaviour
         {
             foreach (Transform child in this.gameObject.transform)
             {
+                if (child.GetComponent<OtherPlayerInfo>() == null) continue;
                 child.GetComponent<OtherPlayerInfo>().SetActive(child.GetComponent<OtherPlayerInfo>().m_nameText.text != Player.current.m_playerName);
             }
         }
@@ -94,6 +95,7 @@ public class OtherPlayerStatsUIPanel : MonoBehaviour
         {
             foreach (Transform child in this.gameObject.transform)
             {
+                if (child.GetComponent<OtherPlayerInfo>() == null) continue;
                 child.GetComponent<OtherPlayerInfo>().SetActive(false);
             }
             UpdateUIDisplay();
@@ -140,6 +142,7 @@ public class OtherPlayerStatsUIPanel : MonoBehaviour
     public void BackToNormal() {
         foreach(Transform child in this.transform) {
             OtherPlayerInfo otherPlayerInfo = child.GetComponent<OtherPlayerInfo>();
+            if (otherPlayerInfo == null) continue;
             otherPlayerInfo.m_turnArrow.GetComponent<Image>().color = new Color(1, 1, 1, 200/255f);
             otherPlayerInfo.m_turnArrow.GetComponent<Image>().enabled = true;
             otherPlayerInfo.BlackOutF.SetActive(false);

@@ -511,7 +511,7 @@ public class UI_ScoreScreen : MonoBehaviour
                 {
                     incomeList.Add(otherPlayerData[i].ScoreLog[j].Income);
                 }
-                while(incomeList.Count < maxLog)
+                while(incomeList.Count > 0 && incomeList.Count < maxLog)
                 {
                     incomeList.Add(incomeList[incomeList.Count - 1]);
                 }
@@ -578,7 +578,7 @@ public class UI_ScoreScreen : MonoBehaviour
                         if (goldSpent < 0f) { goldSpent = 0f; }
                         goldSpentList.Add(goldSpent);
                     }
-                    while (goldSpentList.Count < maxLog)
+                    while (goldSpentList.Count > 0 && goldSpentList.Count < maxLog)
                     {
                         goldSpentList.Add(goldSpentList[goldSpentList.Count - 1]);
                     }
@@ -647,7 +647,7 @@ public class UI_ScoreScreen : MonoBehaviour
                         if (APTotal < 0f) { APTotal = 0f; }
                         APTotalList.Add(APTotal);
                     }
-                    while (APTotalList.Count < maxLog)
+                    while (APTotalList.Count > 0 && APTotalList.Count < maxLog)
                     {
                         APTotalList.Add(APTotalList[APTotalList.Count - 1]);
                     }
@@ -716,7 +716,7 @@ public class UI_ScoreScreen : MonoBehaviour
                         if (bonusAP < 0f) { bonusAP = 0f; }
                         bonusApList.Add(bonusAP);
                     }
-                    while (bonusApList.Count < maxLog)
+                    while (bonusApList.Count > 0 && bonusApList.Count < maxLog)
                     {
                         bonusApList.Add(bonusApList[bonusApList.Count - 1]);
                     }

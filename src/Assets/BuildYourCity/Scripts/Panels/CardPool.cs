@@ -140,7 +140,7 @@ public class CardPool : MonoBehaviour
 
     public GameObject GetCard()
     {
-        for (int i = 0; i < Math.Min(m_amountOfPooledObject, m_pool.Count); i++)
+        for (int i = 0; i < m_pool.Count; i++)
         {
             if (!m_pool[i].activeSelf)
             {

@@ -75,7 +75,7 @@ public class PlayerStatusManager : MonoBehaviour
         if(restNum > -1)
         {
            
-            if (restNum >= myIndex && restNum <= myIndex + indexSecGap)
+            if (restNum >= myIndex && restNum < myIndex + indexSecGap)
             {
                 allowedToUpdate = true;
             }

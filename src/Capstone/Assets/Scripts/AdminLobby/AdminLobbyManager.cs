@@ -354,6 +354,7 @@ public class AdminLobbyManager : LobbyManager
         if (ReturnActionPlayer() > 0)
         {
             StartCoroutine(ClearPlayer());
+            yield break;
         }
 
         

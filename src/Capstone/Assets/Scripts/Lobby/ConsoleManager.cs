@@ -32,6 +32,11 @@ public class ConsoleManager : MonoBehaviour
         switch(commandList[0])
         {
             case "set_ip":
+                if(commandList.Length < 2)
+                {
+                    SpawnConsoleMessage("IP Address must start with https or http");
+                    return;
+                }
                 if(commandList[1].Trim() == "default")
                 {
                     PlayerPrefs.DeleteKey("ipadd");
@@ -49,7 +54,7 @@ public class ConsoleManager : MonoBehaviour
                         SpawnConsoleMessage("IP Address must start with https or http");
                         return;
                     }
-                    PlayerPrefs.SetString("ipadd", commandList[1]);
+                    PlayerPrefs.SetString("ipadd", message);
                     
                 }
                 

@@ -98,7 +98,7 @@ public class StatusDetail : MonoBehaviour
                     }
                     else
                     {
-                        descriptionTextField.text = "\r\n- <i>1 cost " + ((difference == 1) ? "increase": "decrease") + " .";
+                        descriptionTextField.text = "\r\n- <i>1 cost " + ((difference == 1) ? "increase": "decrease") + "</i>.";
                     }
 
                     break;
@@ -108,9 +108,11 @@ public class StatusDetail : MonoBehaviour
                 descriptionTextField.text = "\r\n- <i>1 cost " + ((difference == 1) ? "increase": "decrease") + " from</i> <b>" + building.CardDetails.Name + "</b>.";
                 break;
             case StatusType.MARTIALCOST_UP:
+                titleTextField.text = "MARTIAL III";
                 descriptionTextField.text = "\r\n- <i>2 cost " + ((difference > 0) ? "increase": "decrease") + " from</i> <b>Martial Power</b>.";
                 break;
             case StatusType.MARTIALCOST_DOWN:
+                titleTextField.text = "MARTIAL III";
                 descriptionTextField.text = "\r\n- <i>2 cost " + ((difference > 0) ? "increase": "decrease") + " from</i> <b>Martial Power</b>.";
                 break;
             default:
