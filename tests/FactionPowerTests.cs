@@ -230,6 +230,19 @@ public class FactionPowerTests
         Assert.Equal(StatusType.SNEAKY_DONE, building.statuses.Single().m_statusType);
     }
 
+    // Alice's Sneaky Takeover on the slot's building; next turn she pays once into it from its panel. The building as stored after.
+    static BuildingJson SneakThenPay(int slot, string payment)
+    {
+        Use(FactionType.BLACK);
+        PickBuilding(slot);
+        Ended();
+        Pass();
+        Harness.Run("call \"" + Card(slot).name + "/CardScript.OnMouseUp\"");
+        Harness.Run("call " + payment);
+        Harness.Run("call GameManager.EndTurnActionButtonClicked");
+        return Ended().Buildings[slot];
+    }
+
     [Fact]
     public void SneakyTakeoverCancelsADemolitionAndFailsBelowHalf()
     {
@@ -241,14 +254,7 @@ public class FactionPowerTests
             b.TeardownInvestors = new List<string> { "bob", "bob" };
         });
         Assert.Equal("bob", Card(5).leaderT); // the loaded demolition's shares shown
-        Use(FactionType.BLACK);
-        PickBuilding(5);
-        Ended();
-        Pass();
-        Harness.Run("call \"" + Card(5).name + "/CardScript.OnMouseUp\"");
-        Harness.Run("call UI_BuildingDeReInfo.Action_TearDown");
-        Harness.Run("call GameManager.EndTurnActionButtonClicked");
-        BuildingJson building = Ended().Buildings[5];
+        BuildingJson building = SneakThenPay(5, "UI_BuildingDeReInfo.Action_TearDown");
         Assert.Equal(1, building.Completed);
         Assert.Equal(0, building.TearDownInProgress);
         Assert.Equal(new List<string> { "bob", "alice" }, building.BuildingInvestors);
@@ -266,14 +272,7 @@ public class FactionPowerTests
             b.TearDownReplacementCard = JsonUtility.FromJson<CardJson>(JsonUtility.ToJson(BlueprintDatabase.instance.m_deckJson.Card[9]));
             b.ReplacementBuildingInvestor = new List<string> { "bob", "bob", "bob", "bob", "alice", "alice" };
         });
-        Use(FactionType.BLACK);
-        PickBuilding(0);
-        Ended();
-        Pass();
-        Harness.Run("call \"" + Card(0).name + "/CardScript.OnMouseUp\"");
-        Harness.Run("call UI_BuildingInfo.Action_Contribute");
-        Harness.Run("call GameManager.EndTurnActionButtonClicked");
-        BuildingJson building = Ended().Buildings[0];
+        BuildingJson building = SneakThenPay(0, "UI_BuildingInfo.Action_Contribute");
         Assert.Equal((13, 1, 0), (building.CardDetails.Id, building.Completed, building.TearDownInProgress));
         Assert.Equal(Enumerable.Repeat("bob", 5), building.BuildingInvestors);
         Assert.Empty(building.statuses);

@@ -81,9 +81,9 @@ public class LobbyManager : MonoBehaviour {
 
         SwitchChat();
         if (!SocketManager.current.m_socketConnected) {
-        m_roomListPanel.SetActive(false);
+            m_roomListPanel.SetActive(false);
 
-        m_mainUIPanel.gameObject.SetActive(true);
+            m_mainUIPanel.gameObject.SetActive(true);
         }
     }
 
