@@ -1,6 +1,6 @@
 using UnityEngine;
 
-public class BP_transInfrastructur : MonoBehaviour
+public class BP_Transportation : MonoBehaviour
 {
     BuildingManager Manager;
 
