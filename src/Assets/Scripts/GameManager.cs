@@ -686,8 +686,8 @@ public class GameManager : MonoBehaviour
                             current.m_slots[i].TeardownUpdate(current.m_dataJson.Buildings[i]);
                         }
 
-                        BuildingJson obb = originalDataJson.Buildings.Find(x => x.CardDetails.Id == m_dataJson.Buildings[i].CardDetails.Id);
-                        if (obb == null || obb.Completed == 0)
+                        BuildingJson originalBuilding = originalDataJson.Buildings.Find(x => x.CardDetails.Id == m_dataJson.Buildings[i].CardDetails.Id);
+                        if (originalBuilding == null || originalBuilding.Completed == 0)
                         {
                             if(m_dataJson.Buildings[i].Completed == 1)
                             {
@@ -1747,7 +1747,7 @@ public class GameManager : MonoBehaviour
                       .Select(investor => new { Name = investor.Key, Count = investor.Count() });
 
 
-        Dictionary<string, int> test = investorsCount.ToDictionary(investor => investor.Name, investor => investor.Count);
+        Dictionary<string, int> countByInvestor = investorsCount.ToDictionary(investor => investor.Name, investor => investor.Count);
         var rankedInvestor = investorsCount.OrderByDescending(investor => investor.Count).Select(investor => investor.Name).ToList();
         var totalPartnerCount = investorsCount.Count();
 
@@ -1766,24 +1766,24 @@ public class GameManager : MonoBehaviour
 
             if (totalPartnerCount == 1)
             {
-                if (test.ContainsKey(playerName))
+                if (countByInvestor.ContainsKey(playerName))
                 {
-                    totalNumberOfInvesmentIntoThisBuilding = test[playerName];
+                    totalNumberOfInvesmentIntoThisBuilding = countByInvestor[playerName];
                 }
             }
             else
             {
                 int factor = m_dataJson.Round - m_dataJson.Buildings[slotId].RoundCompleted;
-                if (test.ContainsKey(playerName))
+                if (countByInvestor.ContainsKey(playerName))
                 {
-                    totalNumberOfInvesmentIntoThisBuilding = test[rankedInvestor[(rankedInvestor.IndexOf(playerName) + factor) % rankedInvestor.Count]];
+                    totalNumberOfInvesmentIntoThisBuilding = countByInvestor[rankedInvestor[(rankedInvestor.IndexOf(playerName) + factor) % rankedInvestor.Count]];
                 }
             }
         }
         else{
-            if (test.ContainsKey(playerName))
+            if (countByInvestor.ContainsKey(playerName))
             {
-                totalNumberOfInvesmentIntoThisBuilding = test[playerName];
+                totalNumberOfInvesmentIntoThisBuilding = countByInvestor[playerName];
             }
         }
         
@@ -2299,13 +2299,13 @@ public class GameManager : MonoBehaviour
         }
         if (m_dataJson.Stats.Count < countRound)
         {
-            int[] a = getAllegiancesCount_All();
+            int[] allegiancesCount = getAllegiancesCount_All();
             StatsJson newStatJson = new StatsJson();
             newStatJson.AllAP = new List<int>();
             newStatJson.Round = m_dataJson.Round;
-            for (int i = 0; i < a.Length; i++)
+            for (int i = 0; i < allegiancesCount.Length; i++)
             {
-                newStatJson.AllAP.Add(a[i]);
+                newStatJson.AllAP.Add(allegiancesCount[i]);
             }
 
             while (m_dataJson.Stats.Count < m_dataJson.Players[0].ScoreLog.Count)
@@ -3249,7 +3249,7 @@ public class GameManager : MonoBehaviour
 
     public int GetPlayerBuildingRank(string slotName)
     {
-        BuildingJson bjsn = current.m_dataJson.Buildings.Find(obj => obj.SlotName == slotName);
+        BuildingJson bjsn = current.m_dataJson.Buildings.Find(x => x.SlotName == slotName);
         Dictionary<string, int> investorFreq = new Dictionary<string, int>();
         bjsn.BuildingInvestors.ForEach(investor => {
             if (investorFreq.ContainsKey(investor))
