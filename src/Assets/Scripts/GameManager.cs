@@ -1801,7 +1801,7 @@ public class GameManager : MonoBehaviour
             return 0;
         }
         BuildingJson mBuilding = m_dataJson.Buildings[slotId];
-        float income = (float)mBuilding.CardDetails.Income;
+        float income = mBuilding.CardDetails.Income;
 
         if (mBuilding.DI_lvl > 0)
         {
@@ -2480,7 +2480,7 @@ public class GameManager : MonoBehaviour
                 if (m_slots[i].m_cardRef.m_cardInfo.Id == buildingId)
                 {
                     int id = m_slots[i].m_cardRef.m_cardInfo.Id;
-                    newValue = (int)Math.Round((double)(BlueprintDatabase.instance.getOriAllegiance(id, allegiance) * ratio), MidpointRounding.AwayFromZero);
+                    newValue = (int)Math.Round(BlueprintDatabase.instance.getOriAllegiance(id, allegiance) * ratio, MidpointRounding.AwayFromZero);
                     m_slots[i].m_cardRef.m_cardInfo.AllegiancesVictoryPoint[allegiance] = newValue;
                     m_slots[i].m_cardRef.UpdateBuildingAllegianceText();
                     break;
@@ -3522,7 +3522,7 @@ public class GameManager : MonoBehaviour
                             contributeToBuilding++;
                         }
                     }
-                    contributeRate = (float)contributeToBuilding / (float)building.ReplacementBuildingInvestor.Count;
+                    contributeRate = (float)contributeToBuilding / building.ReplacementBuildingInvestor.Count;
                     Debug.Log("Contribute Rate: " + contributeRate);
                     building.ReplacementBuildingInvestor.Clear();
                 }
@@ -3536,7 +3536,7 @@ public class GameManager : MonoBehaviour
                             contributeToBuilding++;
                         }
                     }
-                    contributeRate = (float)contributeToBuilding / (float)building.TeardownInvestors.Count;
+                    contributeRate = (float)contributeToBuilding / building.TeardownInvestors.Count;
                     Debug.Log("Contribute Rate: " + contributeRate);
                     building.TeardownInvestors.Clear();
                 }
@@ -3550,7 +3550,7 @@ public class GameManager : MonoBehaviour
                             contributeToBuilding++;
                         }
                     }
-                    contributeRate = (float)contributeToBuilding / (float)building.BuildingInvestors.Count;
+                    contributeRate = (float)contributeToBuilding / building.BuildingInvestors.Count;
                     Debug.Log("Contribute Rate: " + contributeRate);
                 }
                 if (ecoBuilding)
