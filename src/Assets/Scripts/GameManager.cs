@@ -1813,7 +1813,7 @@ public class GameManager : MonoBehaviour
             income *= 1.5f;
         }
 
-        if (current.m_dataJson.Buildings[slotId].SlotDistrict == "Social" && current.m_dataJson.WheelFortune >= 7)
+        if (current.m_dataJson.Buildings[slotId].SlotDistrict == "Social" && current.m_dataJson.WheelFortune >= (int)SocialType.DONATIONS)
         {
             income *= 1.5f;
         }
