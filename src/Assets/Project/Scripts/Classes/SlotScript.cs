@@ -295,7 +295,7 @@ public class SlotScript : MonoBehaviour, IStatusTarget
                             {
                                 Debug.Log("PlaceCard Card");
 
-                                for (int i2 = 0; i2 < GameManager.current.GetPriceToBuild(m_cardRef.m_buildingInfo.CardDetails.Id); i2 ++)
+                                for (int j = 0; j < GameManager.current.GetPriceToBuild(m_cardRef.m_buildingInfo.CardDetails.Id); j ++)
                                 {
                                     m_cardRef.m_buildingInfo.BuildingInvestors.Add(Player.current.m_playerName);
                                 }
@@ -490,22 +490,22 @@ public class SlotScript : MonoBehaviour, IStatusTarget
                             {
                                 m_cardRef.m_replacementBuilding = CardPool.current.m_pool[j];
 
-                                int i1 = 0;
-                                for (int i2 = 0; i2 < GameManager.current.m_slots.Length; i2++)
+                                int slotIndex = 0;
+                                for (int k = 0; k < GameManager.current.m_slots.Length; k++)
                                 {
-                                    if (GameManager.current.m_slots[i2].name == gameObject.name)
+                                    if (GameManager.current.m_slots[k].name == gameObject.name)
                                     {
-                                        i1 = i2;
+                                        slotIndex = k;
                                     }
                                 }
 
-                                CardPool.current.m_pool[j].transform.SetParent(GameManager.current.m_tearDownPanels[i1].transform.GetChild(2).transform);
+                                CardPool.current.m_pool[j].transform.SetParent(GameManager.current.m_tearDownPanels[slotIndex].transform.GetChild(2).transform);
                                 CardPool.current.m_pool[j].GetComponent<RectTransform>().anchoredPosition3D = new Vector3(-10, 5, 0);
                                 CardPool.current.m_pool[j].GetComponent<RectTransform>().localScale = new Vector3(.6f, .6f, .6f);
                                 CardPool.current.m_pool[j].SetActive(true);
                                 CardPool.current.RemoveFromPool(CardPool.current.m_pool[j]);
 
-                                GameManager.current.m_tearDownPanels[i1].UpdateDisplay(m_cardRef.m_buildingInfo);
+                                GameManager.current.m_tearDownPanels[slotIndex].UpdateDisplay(m_cardRef.m_buildingInfo);
                                 break;
                             }
                         }
@@ -642,22 +642,22 @@ public class SlotScript : MonoBehaviour, IStatusTarget
                             {
                                 m_cardRef.m_replacementBuilding = CardPool.current.m_pool[j];
 
-                                int i1 = 0;
-                                for(int i2 = 0; i2 < GameManager.current.m_slots.Length; i2++)
+                                int slotIndex = 0;
+                                for(int k = 0; k < GameManager.current.m_slots.Length; k++)
                                 {
-                                    if (GameManager.current.m_slots[i2].name == gameObject.name)
+                                    if (GameManager.current.m_slots[k].name == gameObject.name)
                                     {
-                                        i1 = i2;
+                                        slotIndex = k;
                                     }
                                 }
 
-                                CardPool.current.m_pool[j].transform.SetParent(GameManager.current.m_tearDownPanels[i1].transform.GetChild(2).transform);
+                                CardPool.current.m_pool[j].transform.SetParent(GameManager.current.m_tearDownPanels[slotIndex].transform.GetChild(2).transform);
                                 CardPool.current.m_pool[j].GetComponent<RectTransform>().anchoredPosition3D = new Vector3(-10, 5, 0);
                                 CardPool.current.m_pool[j].GetComponent<RectTransform>().localScale = new Vector3(.6f, .6f, .6f);
                                 CardPool.current.m_pool[j].SetActive(true);
                                 CardPool.current.RemoveFromPool(CardPool.current.m_pool[j]);
 
-                                GameManager.current.m_tearDownPanels[i1].UpdateDisplay(m_cardRef.m_buildingInfo);
+                                GameManager.current.m_tearDownPanels[slotIndex].UpdateDisplay(m_cardRef.m_buildingInfo);
                                 break;
                             }
                         }
@@ -844,38 +844,38 @@ public class SlotScript : MonoBehaviour, IStatusTarget
             status.Disable();
         }
 
-        GameObject obj = transform.GetChild(0).gameObject;
-        obj.SetActive(false);
-        obj.GetComponent<CardScript>().m_buildingUI.SetActive(false);
-        obj.GetComponent<CardScript>().m_infoUI.SetActive(true);
-        CardPool.current.AddToPool(obj);
+        GameObject oldCard = transform.GetChild(0).gameObject;
+        oldCard.SetActive(false);
+        oldCard.GetComponent<CardScript>().m_buildingUI.SetActive(false);
+        oldCard.GetComponent<CardScript>().m_infoUI.SetActive(true);
+        CardPool.current.AddToPool(oldCard);
 
         if (GameManager.current.m_tearDownPanels[m_cardRef.m_teardownPanelIndex].transform.GetChild(2).childCount == 0)
         {
-            int i1 = -1;
+            int poolIndex = -1;
             for (int i = 0; i < CardPool.current.m_pool.Count; i++)
             {
                 if (CardPool.current.m_pool[i].GetComponent<CardScript>().m_cardInfo.Name == building.CardDetails.Name)
                 {
-                    i1 = i;
+                    poolIndex = i;
                 }
             }
-            if (i1 != -1)
+            if (poolIndex != -1)
             {
-                GameObject obj2 = CardPool.current.m_pool[i1];
-                CardPool.current.RemoveFromPool(obj2);
+                GameObject newCard = CardPool.current.m_pool[poolIndex];
+                CardPool.current.RemoveFromPool(newCard);
 
-                obj2.transform.SetParent(transform);
-                obj2.transform.SetAsFirstSibling();
+                newCard.transform.SetParent(transform);
+                newCard.transform.SetAsFirstSibling();
 
-                obj2.GetComponent<RectTransform>().anchoredPosition3D = Vector3.zero;
-                obj2.GetComponent<RectTransform>().localScale = Vector3.one;
+                newCard.GetComponent<RectTransform>().anchoredPosition3D = Vector3.zero;
+                newCard.GetComponent<RectTransform>().localScale = Vector3.one;
 
-                obj2.GetComponent<CardScript>().m_buildingUI.SetActive(true);
-                obj2.GetComponent<CardScript>().m_infoUI.SetActive(false);
-                obj2.SetActive(true);
+                newCard.GetComponent<CardScript>().m_buildingUI.SetActive(true);
+                newCard.GetComponent<CardScript>().m_infoUI.SetActive(false);
+                newCard.SetActive(true);
 
-                m_cardRef = obj2.GetComponent<CardScript>();
+                m_cardRef = newCard.GetComponent<CardScript>();
                 m_cardRef.m_buildingInfo = building;
                 m_cardRef.m_cardInfo = building.CardDetails;
                 m_cardRef.m_buildingInfo.SlotDistrict = m_district;
@@ -883,20 +883,20 @@ public class SlotScript : MonoBehaviour, IStatusTarget
         }
         else
         {
-            GameObject obj2 = GameManager.current.m_tearDownPanels[m_cardRef.m_teardownPanelIndex].transform.GetChild(2).GetChild(0).gameObject;
-            CardPool.current.RemoveFromPool(obj2);
+            GameObject newCard = GameManager.current.m_tearDownPanels[m_cardRef.m_teardownPanelIndex].transform.GetChild(2).GetChild(0).gameObject;
+            CardPool.current.RemoveFromPool(newCard);
 
-            obj2.transform.SetParent(transform);
-            obj2.transform.SetAsFirstSibling();
+            newCard.transform.SetParent(transform);
+            newCard.transform.SetAsFirstSibling();
 
-            obj2.GetComponent<RectTransform>().anchoredPosition3D = Vector3.zero;
-            obj2.GetComponent<RectTransform>().localScale = Vector3.one;
+            newCard.GetComponent<RectTransform>().anchoredPosition3D = Vector3.zero;
+            newCard.GetComponent<RectTransform>().localScale = Vector3.one;
 
-            obj2.GetComponent<CardScript>().m_buildingUI.SetActive(true);
-            obj2.GetComponent<CardScript>().m_infoUI.SetActive(false);
-            obj2.SetActive(true);
+            newCard.GetComponent<CardScript>().m_buildingUI.SetActive(true);
+            newCard.GetComponent<CardScript>().m_infoUI.SetActive(false);
+            newCard.SetActive(true);
 
-            m_cardRef = obj2.GetComponent<CardScript>();
+            m_cardRef = newCard.GetComponent<CardScript>();
             m_cardRef.m_buildingInfo = building;
             m_cardRef.m_cardInfo = building.CardDetails;
             m_cardRef.m_buildingInfo.SlotDistrict = m_district;
@@ -926,11 +926,11 @@ public class SlotScript : MonoBehaviour, IStatusTarget
             return;
         }
 
-        GameObject obj = transform.GetChild(0).gameObject;
-        obj.SetActive(false);
-        obj.GetComponent<CardScript>().m_buildingUI.SetActive(false);
-        obj.GetComponent<CardScript>().m_infoUI.SetActive(true);
-        CardPool.current.AddToPool(obj);
+        GameObject oldCard = transform.GetChild(0).gameObject;
+        oldCard.SetActive(false);
+        oldCard.GetComponent<CardScript>().m_buildingUI.SetActive(false);
+        oldCard.GetComponent<CardScript>().m_infoUI.SetActive(true);
+        CardPool.current.AddToPool(oldCard);
 
         for (int i = 0; i < GameManager.current.m_slots.Length; i++)
         {
