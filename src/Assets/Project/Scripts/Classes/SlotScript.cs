@@ -763,7 +763,7 @@ public class SlotScript : MonoBehaviour, IStatusTarget
                 if(factionPower.ContainsKey(FactionPowerTypes.BLUE) && !m_cardRef.factionPowerList.ContainsKey(FactionPowerTypes.BLUE))
                 {
                     m_cardRef.factionPowerList.Add(FactionPowerTypes.BLUE, factionPower[FactionPowerTypes.BLUE]);
-                    m_cardRef.m_cardInfo.AllegiancesVictoryPoint[1] = m_cardRef.m_cardInfo.AllegiancesVictoryPoint[1] * 2;
+                    m_cardRef.m_cardInfo.AllegiancesVictoryPoint[(int)AllegianceType.BLUE] = m_cardRef.m_cardInfo.AllegiancesVictoryPoint[(int)AllegianceType.BLUE] * 2;
                 }
                 
                 if (m_cardRef.m_buildingInfo.Completed == 1)
