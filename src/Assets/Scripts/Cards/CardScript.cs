@@ -1049,10 +1049,10 @@ public class CardScript : MonoBehaviour
             }
 
             m_buildingImage.sprite = GameManager.current.getBuildingSprite(m_cardInfo.Id);
-            int teardownCost = GameManager.current.GetPriceToBuild(this);
-            Debug.Log("Target Price: " + teardownCost);
+            int upgradeCost = GameManager.current.GetPriceToBuild(this);
+            Debug.Log("Target Price: " + upgradeCost);
             Debug.Log("Upgrading Investor: " + m_buildingInfo.DI_upgradingInvestor.Count);
-            if (m_buildingInfo.DI_upgradingInvestor.Count < teardownCost)
+            if (m_buildingInfo.DI_upgradingInvestor.Count < upgradeCost)
             {
                 Player.current.m_veryOwnPlayer.GoldCount -= 1;
                 m_buildingInfo.DI_upgradingInvestor.Add(Player.current.m_veryOwnPlayer.PlayerName);
@@ -1061,7 +1061,7 @@ public class CardScript : MonoBehaviour
 
             int numberOfInvestors = m_buildingInfo.DI_upgradingInvestor.Count;
 
-            if (numberOfInvestors >= teardownCost)
+            if (numberOfInvestors >= upgradeCost)
             {
                 Debug.Log("DI Building Upgraded");
                 m_buildingInfo.DI_upgradingInvestor.Clear();
@@ -1458,9 +1458,9 @@ public class CardScript : MonoBehaviour
 
         public int getCostLeft_Construction()
         {
-            int teardownCost = GameManager.current.GetPriceToBuild(m_cardInfo.Id);
+            int buildCost = GameManager.current.GetPriceToBuild(m_cardInfo.Id);
             int numberOfInvestors = m_buildingInfo.BuildingInvestors.Count;
-            return teardownCost - numberOfInvestors;
+            return buildCost - numberOfInvestors;
         }
 
         public int getCostLeft_Demolished()
@@ -1479,10 +1479,10 @@ public class CardScript : MonoBehaviour
 
         public void completeProject_Construction(string playerName)
         {
-            int teardownCost = GameManager.current.GetPriceToBuild(m_cardInfo.Id);
+            int buildCost = GameManager.current.GetPriceToBuild(m_cardInfo.Id);
             int numberOfInvestors = m_buildingInfo.BuildingInvestors.Count;
 
-            while (numberOfInvestors < teardownCost)
+            while (numberOfInvestors < buildCost)
             {
                 m_buildingInfo.BuildingInvestors.Add(playerName);
                 numberOfInvestors++;
