@@ -997,8 +997,8 @@ public class CardScript : MonoBehaviour
 
         public void ResetBackFromPurplePower()
         {
-            if (UI_FactionPower.instance.FactionPower[3].TotalLoanInvest > 0) {
-                int removeCount = UI_FactionPower.instance.FactionPower[3].TotalLoanInvest;
+            if (UI_FactionPower.instance.FactionPower[(int)FactionType.PURPLE].TotalLoanInvest > 0) {
+                int removeCount = UI_FactionPower.instance.FactionPower[(int)FactionType.PURPLE].TotalLoanInvest;
                 List<string> loanerName = new List<string>();
                 for (int i = m_buildingInfo.BuildingInvestors.Count - 1; i >= 0; i--) {
                     if (m_buildingInfo.BuildingInvestors[i] == Player.current.m_veryOwnPlayer.PlayerName) {
@@ -1013,9 +1013,9 @@ public class CardScript : MonoBehaviour
                 m_buildingInfo.Completed = 0;
                 investContruction(true, false);
             }
-            else if (UI_FactionPower.instance.FactionPower[3].TotalLoanReplace > 0)
+            else if (UI_FactionPower.instance.FactionPower[(int)FactionType.PURPLE].TotalLoanReplace > 0)
             {
-                int removeCount = UI_FactionPower.instance.FactionPower[3].TotalLoanReplace;
+                int removeCount = UI_FactionPower.instance.FactionPower[(int)FactionType.PURPLE].TotalLoanReplace;
                 List<string> loanerName = new List<string>();
                 for (int i = m_buildingInfo.TeardownInvestors.Count - 1; i >= 0; i--)
                 {
@@ -1824,20 +1824,20 @@ public class CardScript : MonoBehaviour
                             else 
                                 UIslot.FactionOpenContributor(item.m_source.identifier);
                         }
-                        m_buildingAllegiancesText[6].text = m_cardInfo.AllegiancesVictoryPoint[6].ToString();
-                        m_buildingAllegiancesText[6].color = UI_FactionPower.instance.GetColor("#65d219");
-                        m_buildingAllegiancesText[6].transform.parent.GetComponent<UI_ActiveInactive>().ChangeActive(true);
-                        m_buildingAllegiancesText[6].transform.parent.GetComponent<UI_ActiveInactive>().UpDownValue(true);
+                        m_buildingAllegiancesText[(int)AllegianceType.BLACK].text = m_cardInfo.AllegiancesVictoryPoint[(int)AllegianceType.BLACK].ToString();
+                        m_buildingAllegiancesText[(int)AllegianceType.BLACK].color = UI_FactionPower.instance.GetColor("#65d219");
+                        m_buildingAllegiancesText[(int)AllegianceType.BLACK].transform.parent.GetComponent<UI_ActiveInactive>().ChangeActive(true);
+                        m_buildingAllegiancesText[(int)AllegianceType.BLACK].transform.parent.GetComponent<UI_ActiveInactive>().UpDownValue(true);
                     }
                     else if (item.m_statusType == StatusType.OPPORTUNITY_BUILDING) {
                         Instantiate(FactionPowerIcn, FactionPowerPanel).GetComponent<Image>().sprite = BuffIcon;
                         SlotPowerOn.SetActive(true);
                         SlotPowerOn.GetComponent<Image>().color = UI_FactionPower.instance.GetColor("#2C5D91");
 
-                        m_buildingAllegiancesText[1].text = m_cardInfo.AllegiancesVictoryPoint[1].ToString();
-                        m_buildingAllegiancesText[1].color = UI_FactionPower.instance.GetColor("#65d219");
-                        m_buildingAllegiancesText[1].transform.parent.GetComponent<UI_ActiveInactive>().ChangeActive(true);
-                        m_buildingAllegiancesText[1].transform.parent.GetComponent<UI_ActiveInactive>().UpDownValue(true);
+                        m_buildingAllegiancesText[(int)AllegianceType.BLUE].text = m_cardInfo.AllegiancesVictoryPoint[(int)AllegianceType.BLUE].ToString();
+                        m_buildingAllegiancesText[(int)AllegianceType.BLUE].color = UI_FactionPower.instance.GetColor("#65d219");
+                        m_buildingAllegiancesText[(int)AllegianceType.BLUE].transform.parent.GetComponent<UI_ActiveInactive>().ChangeActive(true);
+                        m_buildingAllegiancesText[(int)AllegianceType.BLUE].transform.parent.GetComponent<UI_ActiveInactive>().UpDownValue(true);
                     }
                     else if (item.m_statusType == StatusType.ECO_BUILDING) {
                         if (m_buildingInfo.Completed == 1) {
@@ -1916,10 +1916,10 @@ public class CardScript : MonoBehaviour
                     Instantiate(FactionPowerIcn, FactionPowerPanel).GetComponent<Image>().sprite = BuffIcon;
                     SlotPowerOn.SetActive(true);
                     SlotPowerOn.GetComponent<Image>().color = UI_FactionPower.instance.GetColor("#2C5D91");
-                    m_buildingAllegiancesText[1].text = m_cardInfo.AllegiancesVictoryPoint[1].ToString();
-                    m_buildingAllegiancesText[1].color = UI_FactionPower.instance.GetColor("#65d219");
-                    m_buildingAllegiancesText[1].transform.parent.GetComponent<UI_ActiveInactive>().ChangeActive(true);
-                    m_buildingAllegiancesText[1].transform.parent.GetComponent<UI_ActiveInactive>().UpDownValue(true);
+                    m_buildingAllegiancesText[(int)AllegianceType.BLUE].text = m_cardInfo.AllegiancesVictoryPoint[(int)AllegianceType.BLUE].ToString();
+                    m_buildingAllegiancesText[(int)AllegianceType.BLUE].color = UI_FactionPower.instance.GetColor("#65d219");
+                    m_buildingAllegiancesText[(int)AllegianceType.BLUE].transform.parent.GetComponent<UI_ActiveInactive>().ChangeActive(true);
+                    m_buildingAllegiancesText[(int)AllegianceType.BLUE].transform.parent.GetComponent<UI_ActiveInactive>().UpDownValue(true);
                 }
             }
             RefreshFactionUI(false);
