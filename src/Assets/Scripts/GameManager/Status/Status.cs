@@ -358,7 +358,7 @@ public class Status {
                 BuildingJson undercoverBuilding = GameManager.current.m_dataJson.Buildings.Find(x => x.CardDetails.Name == this.m_target.identifier);                
                 if (m_success == 1) {
                     GameManager.current.TransferInvestor(undercoverBuilding.CardDetails.Id, this.m_source.identifier);
-                    GameManager.current.UpdateCardAllegianceValue(undercoverBuilding.CardDetails.Id, 6, undercoverBuilding.CardDetails.AllegiancesVictoryPoint[6] + 1);
+                    GameManager.current.UpdateCardAllegianceValue(undercoverBuilding.CardDetails.Id, (int)FactionType.BLACK, undercoverBuilding.CardDetails.AllegiancesVictoryPoint[(int)FactionType.BLACK] + 1);
 
                     Status status = new Status(StatusType.SNEAKY_DONE, new StatusTarget(StatusTargetType.BUILDING, undercoverBuilding.CardDetails.Id.ToString()), new StatusTarget(StatusTargetType.PLAYER, this.m_source.identifier));
                     status.Initialize();
@@ -674,8 +674,8 @@ public class Status {
                 if (GameManager.current.m_slots[slotIndex].m_cardRef.m_cardInfo.Id == otherBuilding.CardDetails.Id) // if same id
                 {
                     GameManager.current.AddPlayerGold(m_source.identifier, 2);
-                    GameManager.current.UpdateCardAllegianceValue(otherBuilding.CardDetails.Id, 1,
-                        otherBuilding.CardDetails.AllegiancesVictoryPoint[1]*2);
+                    GameManager.current.UpdateCardAllegianceValue(otherBuilding.CardDetails.Id, (int)FactionType.BLUE,
+                        otherBuilding.CardDetails.AllegiancesVictoryPoint[(int)FactionType.BLUE]*2);
                     GameManager.current.powerUsed_now();                                
                 }
                 
