@@ -225,7 +225,7 @@ public class FactionManager : MonoBehaviour
             selectedCard.m_buildingInfo.AddStatus(refStatus);
             ChatScript.current.SendSystemMessage("<b>" + Player.current.m_playerName + "</b> <i>has used the red faction skill, <b>Martial Law I!</b></i>");
             Player.current.m_veryOwnPlayer.fpUsageUpdate(FactionPowerTypes.REDI);
-            Player.current.m_veryOwnPlayer.fpChoosenUpdate(0);
+            Player.current.m_veryOwnPlayer.fpChoosenUpdate((int)FactionType.RED);
             OnBuildingSelected -= confirmBuildingRedI;
             GameManager.current.EndTurnActionButtonClicked();
         }
@@ -254,7 +254,7 @@ public class FactionManager : MonoBehaviour
             selectedCard.m_buildingInfo.AddStatus(refStatus);
             ChatScript.current.SendSystemMessage("<b>" + Player.current.m_playerName + "</b> <i>has used the red faction skill, <b>Martial Law II!</b></i>");
             Player.current.m_veryOwnPlayer.fpUsageUpdate(FactionPowerTypes.REDII);
-            Player.current.m_veryOwnPlayer.fpChoosenUpdate(0);
+            Player.current.m_veryOwnPlayer.fpChoosenUpdate((int)FactionType.RED);
             OnBuildingSelected -= confirmBuildingRedII;
             GameManager.current.ResetAll();
             GameManager.current.EndTurnActionButtonClicked();
@@ -283,7 +283,7 @@ public class FactionManager : MonoBehaviour
 
                 ChatScript.current.SendSystemMessage("<b>" + Player.current.m_playerName + "</b> <i>has used the red faction skill, <b>Martial Law III!</b></i>");
                 Player.current.m_veryOwnPlayer.fpUsageUpdate(FactionPowerTypes.REDIII);
-                Player.current.m_veryOwnPlayer.fpChoosenUpdate(0);
+                Player.current.m_veryOwnPlayer.fpChoosenUpdate((int)FactionType.RED);
                 OnBuildingSelected -= confirmCardRedIII;
                 GameManager.current.ResetAll();
                 GameManager.current.ResetCard();
@@ -331,7 +331,7 @@ public class FactionManager : MonoBehaviour
             selectedCard.m_buildingInfo.AddStatus(refStatus);
             ChatScript.current.SendSystemMessage("<b>" + Player.current.m_playerName + "</b> <i>has used the green faction skill, <b>Star Partners!</b></i>");
             Player.current.m_veryOwnPlayer.fpUsageUpdate(FactionPowerTypes.GREEN);
-            Player.current.m_veryOwnPlayer.fpChoosenUpdate(4);
+            Player.current.m_veryOwnPlayer.fpChoosenUpdate((int)FactionType.GREEN);
             OnBuildingSelected -= confirmBuildingGreen;
             GameManager.current.ResetAll();
             GameManager.current.EndTurnActionButtonClicked();
@@ -360,7 +360,7 @@ public class FactionManager : MonoBehaviour
             ChatScript.current.SendSystemMessage("<b>" + Player.current.m_playerName + "</b> <i>has used the white faction skill, <b>Sanctified!</b></i>");
             selectedCard.m_buildingInfo.AddStatus(refStatus);
             Player.current.m_veryOwnPlayer.fpUsageUpdate(FactionPowerTypes.WHITE);
-            Player.current.m_veryOwnPlayer.fpChoosenUpdate(2);
+            Player.current.m_veryOwnPlayer.fpChoosenUpdate((int)FactionType.WHITE);
             OnBuildingSelected -= confirmBuildingWhite;
             GameManager.current.ResetAll();
             GameManager.current.EndTurnActionButtonClicked();
@@ -385,7 +385,7 @@ public class FactionManager : MonoBehaviour
             refStatus.m_viewablePlayers.Add(GameManager.current.selfPlayer.PlayerName);
             selectedCard.m_buildingInfo.AddStatus(refStatus);
             Player.current.m_veryOwnPlayer.fpUsageUpdate(FactionPowerTypes.BLACK);
-            Player.current.m_veryOwnPlayer.fpChoosenUpdate(6);
+            Player.current.m_veryOwnPlayer.fpChoosenUpdate((int)FactionType.BLACK);
             OnBuildingSelected -= confirmBuildingBlack;
             GameManager.current.ResetAll();
             GameManager.current.EndTurnActionButtonClicked();
@@ -406,14 +406,14 @@ public class FactionManager : MonoBehaviour
             int localIndex = -1;
             for (int i = 0; i < GameManager.current.m_slots.Length; i++)
             {
-                bool localFrag = false;
+                bool isOccupied = false;
                 if (GameManager.current.m_slots[i].m_cardRef != null && GameManager.current.m_slots[i].m_cardRef.m_cardInfo != null 
                     && GameManager.current.m_slots[i].m_cardRef.m_cardInfo.Id > -1)
                 {
-                    localFrag = true;
+                    isOccupied = true;
                 }
 
-                if (localFrag && GameManager.current.m_slots[i].m_cardRef.m_buildingInfo.SlotName == district)
+                if (isOccupied && GameManager.current.m_slots[i].m_cardRef.m_buildingInfo.SlotName == district)
                 {
                     localIndex = i;
                     i = GameManager.current.m_slots.Length;
@@ -477,7 +477,7 @@ public class FactionManager : MonoBehaviour
 
             refStatus.InvokeEffect(Player.current.m_veryOwnPlayer);
             Player.current.m_veryOwnPlayer.fpUsageUpdate(FactionPowerTypes.PURPLE);
-            Player.current.m_veryOwnPlayer.fpChoosenUpdate(3);
+            Player.current.m_veryOwnPlayer.fpChoosenUpdate((int)FactionType.PURPLE);
             OnBuildingSelected -= confirmBuildingPurple;
             ChatScript.current.SendSystemMessage("<b>" + Player.current.m_playerName + "</b> <i>has used the purple faction skill, <b>Otherworldly Deal!</b></i>");
             GameManager.current.ResetAll();
@@ -505,13 +505,13 @@ public class FactionManager : MonoBehaviour
             return;
         }
 
-        bool flag = true;
-        for (int i = 0; i < GameManager.current.m_dataJson.otherStatus.Count && flag; i++)
+        bool searching = true;
+        for (int i = 0; i < GameManager.current.m_dataJson.otherStatus.Count && searching; i++)
         {
             Status localStatus = GameManager.current.m_dataJson.otherStatus[i];
             if (localStatus.m_statusType == StatusType.DEAL_SLOT && localStatus.m_source.identifier == Player.current.m_playerName)
             {
-                flag = false;
+                searching = false;
                 int localAmount = int.Parse(localStatus.m_variable[0]);
 
                 if (!GameManager.current.PaidPlayerGold(Player.current.m_playerName, localAmount))
@@ -551,7 +551,7 @@ public class FactionManager : MonoBehaviour
         }
         ChatScript.current.SendSystemMessage("<b>" + Player.current.m_playerName + "</b> <i>has used the blue faction skill, <b>Eye for Opportunity!</b></i>");
         Player.current.m_veryOwnPlayer.fpUsageUpdate(FactionPowerTypes.BLUE);
-        Player.current.m_veryOwnPlayer.fpChoosenUpdate(1);
+        Player.current.m_veryOwnPlayer.fpChoosenUpdate((int)FactionType.BLUE);
         OnSlotSelected -= confirmBuildingBlue;
         GameManager.current.ResetAll();
         GameManager.current.EndTurnActionButtonClicked();
@@ -572,7 +572,7 @@ public class FactionManager : MonoBehaviour
         refStatus.InvokeEffect(null);
         ChatScript.current.SendSystemMessage("<b>" + Player.current.m_playerName + "</b> <i>has used the brown faction skill, <b>Stampede!</b></i>");
         Player.current.m_veryOwnPlayer.fpUsageUpdate(FactionPowerTypes.BROWN);
-        Player.current.m_veryOwnPlayer.fpChoosenUpdate(5);
+        Player.current.m_veryOwnPlayer.fpChoosenUpdate((int)FactionType.BROWN);
         OnIslandSelected -= confirmIslandBrown;
         GameManager.current.ResetAll();
         GameManager.current.EndTurnActionButtonClicked();
