@@ -36,7 +36,7 @@ public class BuildingPower : Power
 	{
 		get
 		{
-			if (PowerType > 11) return new int[0];
+			if (PowerType > (int)BuildingPowerType.ENCHANTED) return new int[0];
 			else return GetMaxUseBasedOnType((BuildingPowerType)PowerType);
 		}
 	}
@@ -91,7 +91,7 @@ public class BuildingPower : Power
 	{
 		get
 		{
-			if (PowerType > 11) return "Some Faction Power Title";
+			if (PowerType > (int)BuildingPowerType.ENCHANTED) return "Some Faction Power Title";
 			Debug.Log(String.Format("Title getter. poPowerTypewerType = {0}", PowerType));
 			int powertype = PowerType;
 			Debug.Log(buildingjson);
@@ -171,7 +171,7 @@ public class BuildingPower : Power
 	{
 		get
 		{
-			if (PowerType > 11) return "Some Faction Power Description";
+			if (PowerType > (int)BuildingPowerType.ENCHANTED) return "Some Faction Power Description";
 			return GetBPDescription((BuildingPowerType) PowerType, this.buildingjson, this.buildingjson.CardDetails.Id);
 		}
 	}
@@ -505,7 +505,7 @@ public class BuildingPower : Power
 				break;
 			case BuildingPowerType.TRANSPORTATION:
 				if (!(target is BuildingJson)) throw new Exception("Transportation target must be of type BuildingJson");
-				GameManager.current.ModifyUpcomingCardCosts(5, -5, 8, ((BuildingJson)target).CardDetails.Id);
+				GameManager.current.ModifyUpcomingCardCosts(5, -5, (int)StatusType.TRANSPORTATION, ((BuildingJson)target).CardDetails.Id);
 				ChatScript.current.SendSystemMessage($"Transportation passive effect activated in {((BuildingJson)target).CardDetails.Name}.");
 				GameManager.current.EndTurnActionButtonClicked();
 				break;
@@ -515,7 +515,7 @@ public class BuildingPower : Power
 				Debug.Log(faction.ToString());
 				int modifyValue = UnityEngine.Random.Range(0f, 1f) >= 0.5f ? 1 : -1;
 				string modifyText = modifyValue == 1 ? "increased" : "decreased";
-				GameManager.current.ModifyFactionCardCosts(faction, modifyValue, 9, ((BuildingJson)target).CardDetails.Id);
+				GameManager.current.ModifyFactionCardCosts(faction, modifyValue, (int)StatusType.DEMOKRATIA, ((BuildingJson)target).CardDetails.Id);
 				ChatScript.current.SendSystemMessage($"Demokratia passive effect activated in {((BuildingJson)target).CardDetails.Name}. All cards of {faction.ToString()} faction have their cost {modifyText} by 1.");
 				this.powerVariables.Add("FactionType", (int) faction);
 				this.powerVariables.Add("ModifyValue", modifyValue);
