@@ -93,22 +93,22 @@ public static class GameUtils
     // SetActive Functions
     public static void SetActive(GameObject go, bool isActive)
     {
-        Color originalColor = (Color32)new Color32(255, 255, 255, 255), deactiveColor = (Color32)new Color32(82, 82, 82, 192);
+        Color originalColor = new Color32(255, 255, 255, 255), deactiveColor = new Color32(82, 82, 82, 192);
         go.GetComponent<Image>().color = (isActive) ? originalColor : deactiveColor;
     }
     public static void SetActive(Image image, bool isActive)
     {
-        Color originalColor = (Color32)new Color32(255, 255, 255, 255), deactiveColor = (Color32)new Color32(82, 82, 82, 192);
+        Color originalColor = new Color32(255, 255, 255, 255), deactiveColor = new Color32(82, 82, 82, 192);
         image.color = (isActive) ? originalColor : deactiveColor;
     }
     public static void SetActive(Text text, bool isActive, bool isBlack = false)
     {
-        Color originalColor = (Color32)new Color32(255, 255, 255, 255), deactiveColor = (Color32)new Color32(255, 255, 255, 96);
+        Color originalColor = new Color32(255, 255, 255, 255), deactiveColor = new Color32(255, 255, 255, 96);
         text.color = (isActive) ? (isBlack) ? Color.black : originalColor : deactiveColor;
     }
     public static void SetActive(Button button, bool isActive)
     {
-        Color originalColor = (Color32)new Color32(255, 255, 255, 255), deactiveColor = (Color32)new Color32(82, 82, 82, 192), deactiveText = (Color32)new Color32(255, 255, 255, 96);
+        Color originalColor = new Color32(255, 255, 255, 255), deactiveColor = new Color32(82, 82, 82, 192), deactiveText = new Color32(255, 255, 255, 96);
         button.GetComponent<Image>().color = (isActive) ? originalColor : deactiveColor;
         if (button.GetComponentInChildren<Text>() != null)
         {
