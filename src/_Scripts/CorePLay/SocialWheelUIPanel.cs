@@ -36,9 +36,9 @@ public class SocialWheelUIPanel : MonoBehaviour
     public void SpinTheWheel(int resultOfWheel)
     {
         m_animator.runtimeAnimatorController = null;
-        if (resultOfWheel > 7)
+        if (resultOfWheel > (int)SocialType.DONATIONS)
         {
-            m_animator.runtimeAnimatorController = GameManager.current.wheelSpin[7];
+            m_animator.runtimeAnimatorController = GameManager.current.wheelSpin[(int)SocialType.DONATIONS];
         }
         else
             m_animator.runtimeAnimatorController = GameManager.current.wheelSpin[resultOfWheel];
