@@ -100,7 +100,7 @@ public class DisruptiveManager : MonoBehaviour
         }
 
         current_leechedCardIdList.Clear();
-        for (int j=0; j<7; j++)
+        for (int j=0; j<CardJson.FactionCount; j++)
         {
             if(j != strongestFacFaction)
             {
@@ -195,7 +195,7 @@ public class DisruptiveManager : MonoBehaviour
             newData.algIndex = algIndex;
 
             //Add Income
-            float leechIncome = ((float)thisCard.m_buildingInfo.DI_lvl * 0.1f) * (float)dmg;
+            float leechIncome = ((float)thisCard.m_buildingInfo.DI_lvl * 0.1f) * dmg;
             GameManager.current.UpdateCardIncomeValue(targetId,  GameManager.current.m_slots[targetSlot].m_cardRef.m_cardInfo.Income - leechIncome);
             newData.leechedIncome = leechIncome;
 
@@ -225,16 +225,16 @@ public class DisruptiveManager : MonoBehaviour
 
     public int getLeeched_TotalIncome()
     {
-        float tempInt = 0;
+        float totalIncome = 0;
         if(leechedDataList== null)
         {
             return 0;
         }
         for (int i=0; i< leechedDataList.Count; i++)
         {
-            tempInt += leechedDataList[i].leechedIncome;
+            totalIncome += leechedDataList[i].leechedIncome;
         }
-        return (int)tempInt;
+        return (int)totalIncome;
     }
     public int getDITotalLvl()
     {
