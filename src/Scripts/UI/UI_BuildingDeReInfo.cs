@@ -137,21 +137,21 @@ public class UI_BuildingDeReInfo : MonoBehaviour
 
 		if (mCard.m_buildingInfo.TearDownInProgress == 1 && !mCard.m_teardownComplete)
 		{
-			TearDownInfo.SetActive(value: false);
-			ContributList.SetActive(value: true);
+			TearDownInfo.SetActive(false);
+			ContributList.SetActive(true);
 			if (mCard.m_buildingInfo.SlotName.Contains("Social") || mCard.m_buildingInfo.SlotName.Contains("Popularity") || mCard.m_buildingInfo.SlotName.Contains("Ultimate"))
 			{
 				int num3 = GameManager.current.GetPriceToBuild(card.m_buildingInfo.CardDetails.Id) + GameManager.current.GetPriceToBuild(card.m_buildingInfo.TearDownReplacementCard.Id);
 				CurrentGold.text = "<color=#ffbf3d>" + card.m_buildingInfo.ReplacementBuildingInvestor.Count + "</color>/" + num3;
 				for (int m = 0; m < DemolishContributor.Length; m++)
 				{
-					DemolishContributor[m].transform.Find("Coin").gameObject.SetActive(value: false);
-					DemolishContributor[m].transform.Find("PlayerIcon").gameObject.SetActive(value: false);
+					DemolishContributor[m].transform.Find("Coin").gameObject.SetActive(false);
+					DemolishContributor[m].transform.Find("PlayerIcon").gameObject.SetActive(false);
 				}
 				for (int n = 0; n < card.orderedReplaceList.Count; n++)
 				{
-					DemolishContributor[n].transform.Find("Coin").gameObject.SetActive(value: true);
-					DemolishContributor[n].transform.Find("PlayerIcon").gameObject.SetActive(value: true);
+					DemolishContributor[n].transform.Find("Coin").gameObject.SetActive(true);
+					DemolishContributor[n].transform.Find("PlayerIcon").gameObject.SetActive(true);
 					Text componentInChildren2 = DemolishContributor[n].transform.Find("Coin").GetComponentInChildren<Text>();
 					componentInChildren2.text = card.orderedReplaceList[n].Value.ToString();
 					for (int num5 = 0; num5 < GameManager.current.m_dataJson.Players.Count; num5++)
@@ -174,8 +174,8 @@ public class UI_BuildingDeReInfo : MonoBehaviour
 				}
 				for (int num6 = 0; num6 < card.orderedTearDownList.Count; num6++)
 				{
-					DemolishContributor[num6].transform.Find("Coin").gameObject.SetActive(value: true);
-					DemolishContributor[num6].transform.Find("PlayerIcon").gameObject.SetActive(value: true);
+					DemolishContributor[num6].transform.Find("Coin").gameObject.SetActive(true);
+					DemolishContributor[num6].transform.Find("PlayerIcon").gameObject.SetActive(true);
 					Text componentInChildren3 = DemolishContributor[num6].transform.Find("Coin").GetComponentInChildren<Text>();
 					componentInChildren3.text = card.orderedTearDownList[num6].Value.ToString();
 					for (int num7 = 0; num7 < GameManager.current.m_dataJson.Players.Count; num7++)
@@ -191,14 +191,14 @@ public class UI_BuildingDeReInfo : MonoBehaviour
 			{
 				BuildingTitle.text = card.m_buildingInfo.TearDownReplacementCard.Name;
 				MainBuilding.sprite = GameManager.current.getBuildingSprite(card.m_buildingInfo.TearDownReplacementCard.Id);
-				Replacing.SetActive(value: true);
-				Demolishing.SetActive(value: false);
+				Replacing.SetActive(true);
+				Demolishing.SetActive(false);
 				ActivityTitle.text = "Replacement Fee";
 			}
 			else
 			{
-				Replacing.SetActive(value: false);
-				Demolishing.SetActive(value: true);
+				Replacing.SetActive(false);
+				Demolishing.SetActive(true);
 				ActivityTitle.text = "Demolition Fee";
 			}
 			MainBuilding.color = Color.black;
@@ -206,8 +206,8 @@ public class UI_BuildingDeReInfo : MonoBehaviour
 		else
 		{
 			MainBuilding.color = Color.white;
-			TearDownInfo.SetActive(value: true);
-			ContributList.SetActive(value: false);
+			TearDownInfo.SetActive(true);
+			ContributList.SetActive(false);
 			if (mCard.m_buildingInfo.statuses != null)
 			{
 				foreach (Status current in mCard.m_buildingInfo.statuses)
@@ -218,17 +218,17 @@ public class UI_BuildingDeReInfo : MonoBehaviour
 						Btn_Demolish.GetComponentInChildren<Text>().text = "Contribute";
 						DemolishInstruction.text = "Contribute to be the top dog!";
 						ActivityTitle.text = "Top Dog";
-						Replacing.SetActive(value: false);
-						Demolishing.SetActive(value: false);
+						Replacing.SetActive(false);
+						Demolishing.SetActive(false);
 						if (Player.current.m_veryOwnPlayer.Turn != 1)
 						{
-							Btn_Contribute.SetActive(value: false);
-							Btn_Demolish.SetActive(value: false);
+							Btn_Contribute.SetActive(false);
+							Btn_Demolish.SetActive(false);
 						}
 						else
 						{
-							Btn_Contribute.SetActive(value: false);
-							Btn_Demolish.SetActive(value: true);
+							Btn_Contribute.SetActive(false);
+							Btn_Demolish.SetActive(true);
 						}
 						return;
 					}
@@ -245,19 +245,19 @@ public class UI_BuildingDeReInfo : MonoBehaviour
 				DemolishInstruction.text = "Clicking 'Demolish' will convert this building into a demolition project.\n\nOnce the demolition project is fully paid for in gold, the building will be destroyed.";
 			}
 			ActivityTitle.text = "Demolish Building";
-			Replacing.SetActive(value: false);
-			Demolishing.SetActive(value: false);
+			Replacing.SetActive(false);
+			Demolishing.SetActive(false);
 		}
 		if (Player.current.m_veryOwnPlayer.Turn != 1)
 		{
 			Debug.Log("Hide Contribute");
-			Btn_Contribute.SetActive(value: false);
-			Btn_Demolish.SetActive(value: false);
+			Btn_Contribute.SetActive(false);
+			Btn_Demolish.SetActive(false);
 		}
 		else
 		{
-			Btn_Contribute.SetActive(value: true);
-			Btn_Demolish.SetActive(value: true);
+			Btn_Contribute.SetActive(true);
+			Btn_Demolish.SetActive(true);
 		}
 		LayoutRebuilder.ForceRebuildLayoutImmediate(CurrentGold.transform as RectTransform);
 		LayoutRebuilder.ForceRebuildLayoutImmediate(CurrentGold.transform.parent as RectTransform);
@@ -320,14 +320,14 @@ public class UI_BuildingDeReInfo : MonoBehaviour
 				{
 					string text = bjsn.buildingPower.Title + "<color=#D7BB80> Cannot Use</color>";
 					BPTitle.text = text;
-					BPCannotUse.SetActive(value: true);
-					BPIcon.SetActive(value: false);
+					BPCannotUse.SetActive(true);
+					BPIcon.SetActive(false);
 					BPUseButton.interactable = false;
 				}
 				else
 				{
-					BPCannotUse.SetActive(value: false);
-					BPIcon.SetActive(value: true);
+					BPCannotUse.SetActive(false);
+					BPIcon.SetActive(true);
 					BPUseButton.interactable = !bjsn.isBuildingPowerLock() && num > 0 && !GameManager.current.m_actionLocked && GameManager.current.m_currentPlayerName == Player.current.m_playerName && GameManager.current.m_dataJson.GameEnd == 0;
 				}
 			}
@@ -385,7 +385,7 @@ public class UI_BuildingDeReInfo : MonoBehaviour
 		mCard.BuildingClicked(false, true);
 		if (mCard.m_teardownComplete)
 		{
-			base.transform.parent.gameObject.SetActive(value: false);
+			transform.parent.gameObject.SetActive(false);
 		}
 		else
 		{
