@@ -76,17 +76,15 @@ public class UI_BuildingDeReInfo : MonoBehaviour
 		DisplayFP();
 		uiStatusInfo.DisplayStatusInfo(mCard);
 		Btn_Demolish.GetComponentInChildren<Text>().text = "Demolish";
-		GameObject[] contributor = Contributor;
-		for (int i = 0; i < contributor.Length; i++)
+		for (int i = 0; i < Contributor.Length; i++)
 		{
-			contributor[i].transform.Find("Coin").gameObject.SetActive(false);
-			contributor[i].transform.Find("PlayerIcon").gameObject.SetActive(false);
+			Contributor[i].transform.Find("Coin").gameObject.SetActive(false);
+			Contributor[i].transform.Find("PlayerIcon").gameObject.SetActive(false);
 		}
-		GameObject[] demolishContributor = DemolishContributor;
-		for (int i = 0; i < demolishContributor.Length; i++)
+		for (int i = 0; i < DemolishContributor.Length; i++)
 		{
-			demolishContributor[i].transform.Find("Coin").gameObject.SetActive(false);
-			demolishContributor[i].transform.Find("PlayerIcon").gameObject.SetActive(false);
+			DemolishContributor[i].transform.Find("Coin").gameObject.SetActive(false);
+			DemolishContributor[i].transform.Find("PlayerIcon").gameObject.SetActive(false);
 		}
 		bool flag = false;
 		int num = GameManager.current.m_dataJson.Round - mCard.m_buildingInfo.RoundCompleted;
@@ -166,11 +164,10 @@ public class UI_BuildingDeReInfo : MonoBehaviour
 			else
 			{
 				CurrentGold.text = "<color=#ffbf3d>" + mCard.m_buildingInfo.TeardownInvestors.Count + "</color>/" + GameManager.current.GetPriceToBuild(mCard.m_cardInfo.Id);
-				GameObject[] demolishContributor2 = DemolishContributor;
-				for (int i = 0; i < demolishContributor2.Length; i++)
+				for (int i = 0; i < DemolishContributor.Length; i++)
 				{
-					demolishContributor2[i].transform.Find("Coin").gameObject.SetActive(false);
-					demolishContributor2[i].transform.Find("PlayerIcon").gameObject.SetActive(false);
+					DemolishContributor[i].transform.Find("Coin").gameObject.SetActive(false);
+					DemolishContributor[i].transform.Find("PlayerIcon").gameObject.SetActive(false);
 				}
 				for (int num6 = 0; num6 < card.orderedTearDownList.Count; num6++)
 				{
