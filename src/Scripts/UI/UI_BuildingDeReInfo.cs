@@ -86,35 +86,35 @@ public class UI_BuildingDeReInfo : MonoBehaviour
 			DemolishContributor[i].transform.Find("Coin").gameObject.SetActive(false);
 			DemolishContributor[i].transform.Find("PlayerIcon").gameObject.SetActive(false);
 		}
-		bool flag = false;
-		int num = GameManager.current.m_dataJson.Round - mCard.m_buildingInfo.RoundCompleted;
+		bool isCoup = false;
+		int roundsSinceCompleted = GameManager.current.m_dataJson.Round - mCard.m_buildingInfo.RoundCompleted;
 		for (int j = 0; j < mCard.m_buildingInfo.statuses.Count; j++)
 		{
 			if (mCard.m_buildingInfo.statuses[j].m_statusType == StatusType.COUPS)
 			{
 				Debug.Log("Is Coup");
-				flag = true;
+				isCoup = true;
 				break;
 			}
 		}
 		for (int k = 0; k < card.orderedInvestorList.Count; k++)
 		{
-			int num2 = k;
-			if (flag)
+			int displayIndex = k;
+			if (isCoup)
 			{
-				num2 = (k + num) % card.orderedInvestorList.Count;
-				Debug.Log("Is Coup Display: " + num2);
+				displayIndex = (k + roundsSinceCompleted) % card.orderedInvestorList.Count;
+				Debug.Log("Is Coup Display: " + displayIndex);
 			}
 
 			if (!string.IsNullOrEmpty(card.orderedInvestorList[k].Key))
 			{
 				Contributor[k].transform.Find("Coin").gameObject.SetActive(true);
 				Contributor[k].transform.Find("PlayerIcon").gameObject.SetActive(true);
-				Text componentInChildren = Contributor[k].transform.Find("Coin").GetComponentInChildren<Text>();
-				componentInChildren.text = card.orderedInvestorList[k].Value.ToString();
+				Text coinText = Contributor[k].transform.Find("Coin").GetComponentInChildren<Text>();
+				coinText.text = card.orderedInvestorList[k].Value.ToString();
 				for (int l = 0; l < GameManager.current.m_dataJson.Players.Count; l++)
 				{
-					if (card.orderedInvestorList[num2].Key == GameManager.current.m_dataJson.Players[l].PlayerName)
+					if (card.orderedInvestorList[displayIndex].Key == GameManager.current.m_dataJson.Players[l].PlayerName)
 					{
 						Contributor[k].transform.Find("PlayerIcon").GetComponentInChildren<Image>().sprite = PlayerIcon[GameManager.current.m_dataJson.Players[l].PlayerAvatar];
 					}
@@ -139,8 +139,8 @@ public class UI_BuildingDeReInfo : MonoBehaviour
 			ContributList.SetActive(true);
 			if (mCard.m_buildingInfo.SlotName.Contains("Social") || mCard.m_buildingInfo.SlotName.Contains("Popularity") || mCard.m_buildingInfo.SlotName.Contains("Ultimate"))
 			{
-				int num3 = GameManager.current.GetPriceToBuild(card.m_buildingInfo.CardDetails.Id) + GameManager.current.GetPriceToBuild(card.m_buildingInfo.TearDownReplacementCard.Id);
-				CurrentGold.text = "<color=#ffbf3d>" + card.m_buildingInfo.ReplacementBuildingInvestor.Count + "</color>/" + num3;
+				int replacementFee = GameManager.current.GetPriceToBuild(card.m_buildingInfo.CardDetails.Id) + GameManager.current.GetPriceToBuild(card.m_buildingInfo.TearDownReplacementCard.Id);
+				CurrentGold.text = "<color=#ffbf3d>" + card.m_buildingInfo.ReplacementBuildingInvestor.Count + "</color>/" + replacementFee;
 				for (int m = 0; m < DemolishContributor.Length; m++)
 				{
 					DemolishContributor[m].transform.Find("Coin").gameObject.SetActive(false);
@@ -150,13 +150,13 @@ public class UI_BuildingDeReInfo : MonoBehaviour
 				{
 					DemolishContributor[n].transform.Find("Coin").gameObject.SetActive(true);
 					DemolishContributor[n].transform.Find("PlayerIcon").gameObject.SetActive(true);
-					Text componentInChildren2 = DemolishContributor[n].transform.Find("Coin").GetComponentInChildren<Text>();
-					componentInChildren2.text = card.orderedReplaceList[n].Value.ToString();
-					for (int num5 = 0; num5 < GameManager.current.m_dataJson.Players.Count; num5++)
+					Text coinText = DemolishContributor[n].transform.Find("Coin").GetComponentInChildren<Text>();
+					coinText.text = card.orderedReplaceList[n].Value.ToString();
+					for (int p = 0; p < GameManager.current.m_dataJson.Players.Count; p++)
 					{
-						if (card.orderedReplaceList[n].Key == GameManager.current.m_dataJson.Players[num5].PlayerName)
+						if (card.orderedReplaceList[n].Key == GameManager.current.m_dataJson.Players[p].PlayerName)
 						{
-							DemolishContributor[n].transform.Find("PlayerIcon").GetComponentInChildren<Image>().sprite = PlayerIcon[GameManager.current.m_dataJson.Players[num5].PlayerAvatar];
+							DemolishContributor[n].transform.Find("PlayerIcon").GetComponentInChildren<Image>().sprite = PlayerIcon[GameManager.current.m_dataJson.Players[p].PlayerAvatar];
 						}
 					}
 				}
@@ -169,17 +169,17 @@ public class UI_BuildingDeReInfo : MonoBehaviour
 					DemolishContributor[i].transform.Find("Coin").gameObject.SetActive(false);
 					DemolishContributor[i].transform.Find("PlayerIcon").gameObject.SetActive(false);
 				}
-				for (int num6 = 0; num6 < card.orderedTearDownList.Count; num6++)
+				for (int n = 0; n < card.orderedTearDownList.Count; n++)
 				{
-					DemolishContributor[num6].transform.Find("Coin").gameObject.SetActive(true);
-					DemolishContributor[num6].transform.Find("PlayerIcon").gameObject.SetActive(true);
-					Text componentInChildren3 = DemolishContributor[num6].transform.Find("Coin").GetComponentInChildren<Text>();
-					componentInChildren3.text = card.orderedTearDownList[num6].Value.ToString();
-					for (int num7 = 0; num7 < GameManager.current.m_dataJson.Players.Count; num7++)
+					DemolishContributor[n].transform.Find("Coin").gameObject.SetActive(true);
+					DemolishContributor[n].transform.Find("PlayerIcon").gameObject.SetActive(true);
+					Text coinText = DemolishContributor[n].transform.Find("Coin").GetComponentInChildren<Text>();
+					coinText.text = card.orderedTearDownList[n].Value.ToString();
+					for (int p = 0; p < GameManager.current.m_dataJson.Players.Count; p++)
 					{
-						if (card.orderedTearDownList[num6].Key == GameManager.current.m_dataJson.Players[num7].PlayerName)
+						if (card.orderedTearDownList[n].Key == GameManager.current.m_dataJson.Players[p].PlayerName)
 						{
-							DemolishContributor[num6].transform.Find("PlayerIcon").GetComponentInChildren<Image>().sprite = PlayerIcon[GameManager.current.m_dataJson.Players[num7].PlayerAvatar];
+							DemolishContributor[n].transform.Find("PlayerIcon").GetComponentInChildren<Image>().sprite = PlayerIcon[GameManager.current.m_dataJson.Players[p].PlayerAvatar];
 						}
 					}
 				}
@@ -207,9 +207,9 @@ public class UI_BuildingDeReInfo : MonoBehaviour
 			ContributList.SetActive(false);
 			if (mCard.m_buildingInfo.statuses != null)
 			{
-				foreach (Status current in mCard.m_buildingInfo.statuses)
+				foreach (Status status in mCard.m_buildingInfo.statuses)
 				{
-					if (current.m_statusType == StatusType.TOPDOG)
+					if (status.m_statusType == StatusType.TOPDOG)
 					{
 						Btn_Demolish.GetComponent<Button>().interactable = true;
 						Btn_Demolish.GetComponentInChildren<Text>().text = "Contribute";
