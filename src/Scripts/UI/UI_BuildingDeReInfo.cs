@@ -267,7 +267,7 @@ public class UI_BuildingDeReInfo : MonoBehaviour
 		{
 			return;
 		}
-		BuildingJson bjsn = GameManager.current.m_dataJson.Buildings.Find((BuildingJson obj) => obj.SlotName == mCard.m_buildingInfo.SlotName);
+		BuildingJson bjsn = GameManager.current.m_dataJson.Buildings.Find((BuildingJson building) => building.SlotName == mCard.m_buildingInfo.SlotName);
 		if (bjsn.CardDetails.Id != mCard.m_cardInfo.Id)
 		{
 			bjsn = mCard.m_buildingInfo;
@@ -299,13 +299,13 @@ public class UI_BuildingDeReInfo : MonoBehaviour
 		}
 		if (BPUseButton.gameObject.activeSelf)
 		{
-			int num = 0;
+			int usesLeft = 0;
 			int position = GameManager.current.GetPlayerBuildingRank(mCard.m_buildingInfo.SlotName);
 			if (position > -1)
 			{
-				num = bjsn.buildingPower.UsesLeft[position];
-				string str = ((num > 1) ? "Uses" : "Use");
-				BPOwnUseLeft.text = $"{num} {str} Left";
+				usesLeft = bjsn.buildingPower.UsesLeft[position];
+				string useWord = ((usesLeft > 1) ? "Uses" : "Use");
+				BPOwnUseLeft.text = $"{usesLeft} {useWord} Left";
 			}
 			else
 			{
@@ -315,8 +315,7 @@ public class UI_BuildingDeReInfo : MonoBehaviour
 			{
 				if (bjsn.isBuildingPowerLock())
 				{
-					string text = bjsn.buildingPower.Title + "<color=#D7BB80> Cannot Use</color>";
-					BPTitle.text = text;
+					BPTitle.text = bjsn.buildingPower.Title + "<color=#D7BB80> Cannot Use</color>";
 					BPCannotUse.SetActive(true);
 					BPIcon.SetActive(false);
 					BPUseButton.interactable = false;
@@ -325,18 +324,18 @@ public class UI_BuildingDeReInfo : MonoBehaviour
 				{
 					BPCannotUse.SetActive(false);
 					BPIcon.SetActive(true);
-					BPUseButton.interactable = !bjsn.isBuildingPowerLock() && num > 0 && !GameManager.current.m_actionLocked && GameManager.current.m_currentPlayerName == Player.current.m_playerName && GameManager.current.m_dataJson.GameEnd == 0;
+					BPUseButton.interactable = !bjsn.isBuildingPowerLock() && usesLeft > 0 && !GameManager.current.m_actionLocked && GameManager.current.m_currentPlayerName == Player.current.m_playerName && GameManager.current.m_dataJson.GameEnd == 0;
 				}
 			}
 			else
 			{
-				BPUseButton.interactable = num > 0 && !GameManager.current.m_actionLocked && GameManager.current.m_currentPlayerName == Player.current.m_playerName && GameManager.current.m_dataJson.GameEnd == 0;
+				BPUseButton.interactable = usesLeft > 0 && !GameManager.current.m_actionLocked && GameManager.current.m_currentPlayerName == Player.current.m_playerName && GameManager.current.m_dataJson.GameEnd == 0;
 			}
-			Debug.Log("numUse " + num);
+			Debug.Log("numUse " + usesLeft);
 			Debug.Log("GameManager.current.m_historyForUndo null? " + (GameManager.current.m_historyForUndo == null));
 			Debug.Log("BPUseButton.interactable " + BPUseButton.interactable);
 			BPUseButton.onClick.RemoveAllListeners();
-			if (num > 0)
+			if (usesLeft > 0)
 			{
 				BPUseButton.onClick.AddListener(delegate
 				{
@@ -363,18 +362,18 @@ public class UI_BuildingDeReInfo : MonoBehaviour
 
 	public void DisplayFP()
 	{
-		bool flag2 = false;
-		foreach (Status statuse in mCard.m_buildingInfo.statuses)
+		bool hasBrownPower = false;
+		foreach (Status status in mCard.m_buildingInfo.statuses)
 		{
-			if (statuse.m_statusType == StatusType.ECO_BUILDING)
+			if (status.m_statusType == StatusType.ECO_BUILDING)
 			{
-				Debug.Log("hasBrownPower : " + flag2);
-				flag2 = true;
+				Debug.Log("hasBrownPower : " + hasBrownPower);
+				hasBrownPower = true;
 				break;
 			}
 		}
-		Debug.Log("hasBrownPower : " + flag2);
-		FactionPowerIcon.SetActive(flag2);
+		Debug.Log("hasBrownPower : " + hasBrownPower);
+		FactionPowerIcon.SetActive(hasBrownPower);
 	}
 
 	public void Action_TearDown()
