@@ -856,11 +856,11 @@ public class TutorialManager : MonoBehaviour
         m_turnpassPanel.transform.GetChild(0).GetComponent<Text>().text = name + "'s Turn";
 
         Sequence sq = DOTween.Sequence();
-        Tween Panel = m_turnpassPanel.GetComponent<RectTransform>().DOMove(new Vector3(Screen.width / 2, Screen.height / 8 * 7, 0), 0.5f);
-        Tween Shitpasted = m_turnpassPanel.GetComponent<RectTransform>().DOMove(new Vector3(Screen.width / 2, Screen.height * 1.5f, 0), 0.5f);
-        sq.Append(Panel);
+        Tween slideIn = m_turnpassPanel.GetComponent<RectTransform>().DOMove(new Vector3(Screen.width / 2, Screen.height / 8 * 7, 0), 0.5f);
+        Tween slideOut = m_turnpassPanel.GetComponent<RectTransform>().DOMove(new Vector3(Screen.width / 2, Screen.height * 1.5f, 0), 0.5f);
+        sq.Append(slideIn);
         sq.AppendInterval(2.0f); 
-        sq.Append(Shitpasted);
+        sq.Append(slideOut);
     }
 
     private void SetIndicator(int actions, int day)
