@@ -541,7 +541,7 @@ public class UI_ScoreScreen : MonoBehaviour
         string goldSpentIndex = "goldSpent";
         if (currentGraph != goldSpentIndex)
         {
-            float maxIncome = 5;
+            float maxGoldSpent = 5;
             float maxLog = 5;
 
             for (int i = 0; i < otherPlayerData.Count; i++)
@@ -554,17 +554,17 @@ public class UI_ScoreScreen : MonoBehaviour
                     }
                     for (int j = 0; j < otherPlayerData[i].ScoreLog.Count; j++)
                     {
-                        if (otherPlayerData[i].ScoreLog[j].GoldSpent > maxIncome)
+                        if (otherPlayerData[i].ScoreLog[j].GoldSpent > maxGoldSpent)
                         {
-                            maxIncome = otherPlayerData[i].ScoreLog[j].GoldSpent;
+                            maxGoldSpent = otherPlayerData[i].ScoreLog[j].GoldSpent;
                         }
                     }
                 }
             }
-            maxIncome = Mathf.Round(maxIncome);
-            while (maxIncome % 5 != 0)
+            maxGoldSpent = Mathf.Round(maxGoldSpent);
+            while (maxGoldSpent % 5 != 0)
             {
-                maxIncome += 1;
+                maxGoldSpent += 1;
             }
 
             for (int i = 0; i < otherPlayerData.Count; i++)
@@ -584,7 +584,7 @@ public class UI_ScoreScreen : MonoBehaviour
                     }
                     m_LineGraph[i].gameObject.SetActive(true);
                     m_LineGraph[i].YNoteInput = "Amount of Gold Expenditure";
-                    m_LineGraph[i].startDrawGraph(goldSpentList, maxIncome);
+                    m_LineGraph[i].startDrawGraph(goldSpentList, maxGoldSpent);
                     UserLabel.GetChild(i).gameObject.SetActive(true);
                     UserLabel.GetChild(i).Find("Image").GetComponent<Image>().sprite = playerAvatar[otherPlayerData[i].PlayerAvatar].Active;
                     UserLabel.GetChild(i).GetComponentInChildren<Text>().text = otherPlayerData[i].PlayerName;
@@ -610,7 +610,7 @@ public class UI_ScoreScreen : MonoBehaviour
         string APTotalIndex = "APTotal";
         if (currentGraph != APTotalIndex)
         {
-            float maxIncome = 5;
+            float maxAPTotal = 5;
             float maxLog = 5;
 
             for (int i = 0; i < otherPlayerData.Count; i++)
@@ -623,17 +623,17 @@ public class UI_ScoreScreen : MonoBehaviour
                     }
                     for (int j = 0; j < otherPlayerData[i].ScoreLog.Count; j++)
                     {
-                        if (otherPlayerData[i].ScoreLog[j].AllAP > maxIncome)
+                        if (otherPlayerData[i].ScoreLog[j].AllAP > maxAPTotal)
                         {
-                            maxIncome = otherPlayerData[i].ScoreLog[j].AllAP;
+                            maxAPTotal = otherPlayerData[i].ScoreLog[j].AllAP;
                         }
                     }
                 }
             }
-            maxIncome = Mathf.Round(maxIncome);
-            while (maxIncome % 5 != 0)
+            maxAPTotal = Mathf.Round(maxAPTotal);
+            while (maxAPTotal % 5 != 0)
             {
-                maxIncome += 1;
+                maxAPTotal += 1;
             }
 
             for (int i = 0; i < otherPlayerData.Count; i++)
@@ -654,7 +654,7 @@ public class UI_ScoreScreen : MonoBehaviour
                     Debug.Log(i);
                     m_LineGraph[i].gameObject.SetActive(true);
                     m_LineGraph[i].YNoteInput = "Total AP";
-                    m_LineGraph[i].startDrawGraph(APTotalList, maxIncome);
+                    m_LineGraph[i].startDrawGraph(APTotalList, maxAPTotal);
                     UserLabel.GetChild(i).gameObject.SetActive(true);
                     UserLabel.GetChild(i).Find("Image").GetComponent<Image>().sprite = playerAvatar[otherPlayerData[i].PlayerAvatar].Active;
                     UserLabel.GetChild(i).GetComponentInChildren<Text>().text = otherPlayerData[i].PlayerName;
@@ -679,7 +679,7 @@ public class UI_ScoreScreen : MonoBehaviour
         string bonusAPIndex = "Bonus AP";
         if (currentGraph != bonusAPIndex)
         {
-            float maxIncome = 5;
+            float maxBonusAP = 5;
             float maxLog = 5;
 
             for (int i = 0; i < otherPlayerData.Count; i++)
@@ -692,17 +692,17 @@ public class UI_ScoreScreen : MonoBehaviour
                     }
                     for (int j = 0; j < otherPlayerData[i].ScoreLog.Count; j++)
                     {
-                        if (otherPlayerData[i].ScoreLog[j].BonusAP > maxIncome)
+                        if (otherPlayerData[i].ScoreLog[j].BonusAP > maxBonusAP)
                         {
-                            maxIncome = otherPlayerData[i].ScoreLog[j].BonusAP;
+                            maxBonusAP = otherPlayerData[i].ScoreLog[j].BonusAP;
                         }
                     }
                 }
             }
-            maxIncome = Mathf.Round(maxIncome);
-            while (maxIncome % 5 != 0)
+            maxBonusAP = Mathf.Round(maxBonusAP);
+            while (maxBonusAP % 5 != 0)
             {
-                maxIncome += 1;
+                maxBonusAP += 1;
             }
 
             for (int i = 0; i < otherPlayerData.Count; i++)
@@ -722,7 +722,7 @@ public class UI_ScoreScreen : MonoBehaviour
                     }
                     m_LineGraph[i].gameObject.SetActive(true);
                     m_LineGraph[i].YNoteInput = "Amount of Bonus AP";
-                    m_LineGraph[i].startDrawGraph(bonusApList, maxIncome);
+                    m_LineGraph[i].startDrawGraph(bonusApList, maxBonusAP);
                     UserLabel.GetChild(i).gameObject.SetActive(true);
                     UserLabel.GetChild(i).Find("Image").GetComponent<Image>().sprite = playerAvatar[otherPlayerData[i].PlayerAvatar].Active;
                     UserLabel.GetChild(i).GetComponentInChildren<Text>().text = otherPlayerData[i].PlayerName;
