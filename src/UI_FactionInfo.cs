@@ -58,7 +58,7 @@ public class UI_FactionInfo : MonoBehaviour
 
     public void UpdateUsageFromPlayerData(List<int> usageList)
     {
-        if (FactionAlg == 0)
+        if (FactionAlg == (int)FactionType.RED)
         {
             Martial1 = usageList[0];
             Martial2 = usageList[1];

@@ -90,11 +90,11 @@ public class UI_FactionPower : MonoBehaviour
                 
             }
             
-            if (MainAllegience == 3) 
+            if (MainAllegience == (int)AllegianceType.PURPLE) 
             {
                 FactionPower[MainAllegience].refreshUI_Purple(GameManager.current.GetOtherStatusByType(StatusType.DEAL_SLOT), GameManager.current.GetOtherStatusByType(StatusType.DEAL_FAILED));
             }
-            else if (SecondAllegience == 3)
+            else if (SecondAllegience == (int)AllegianceType.PURPLE)
             {
                 FactionPower[SecondAllegience].refreshUI_Purple(GameManager.current.GetOtherStatusByType(StatusType.DEAL_SLOT), GameManager.current.GetOtherStatusByType(StatusType.DEAL_FAILED));
             }

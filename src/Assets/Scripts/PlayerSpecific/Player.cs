@@ -121,13 +121,13 @@ public class Player : MonoBehaviour
             }
         }
 
-        if(m_veryOwnPlayer.MainAllegiance == 2 || m_veryOwnPlayer.SecondaryAllegiance == 2) {
-            if (m_veryOwnPlayer.MainAllegiance == 2)
+        if(m_veryOwnPlayer.MainAllegiance == (int)AllegianceType.WHITE || m_veryOwnPlayer.SecondaryAllegiance == (int)AllegianceType.WHITE) {
+            if (m_veryOwnPlayer.MainAllegiance == (int)AllegianceType.WHITE)
             {
                 edit = m_veryOwnPlayer.MainAllegianceCount - selfgot.MainAllegianceCount;
                 if(edit > 0)
                 {
-                    UI_FactionPower.instance.FactionPower[2].CheckUsesLeft(1);
+                    UI_FactionPower.instance.FactionPower[(int)AllegianceType.WHITE].CheckUsesLeft(1);
                 }
 
             }
@@ -136,7 +136,7 @@ public class Player : MonoBehaviour
                 edit = m_veryOwnPlayer.SecondaryAllegianceCount - selfgot.SecondaryAllegianceCount;
                 if ( edit > 0)
                 {
-                    UI_FactionPower.instance.FactionPower[2].CheckUsesLeft(1);
+                    UI_FactionPower.instance.FactionPower[(int)AllegianceType.WHITE].CheckUsesLeft(1);
                 }
             }
         }
