@@ -24,12 +24,12 @@ public class GetRoomDataFromServer : MonoBehaviour
         if (AdminLobbyManager.current != null)
         {
             form.AddField("gamename", AdminLobbyManager.current.m_gameName);
-            form.AddField("isadmin", (int)1);
+            form.AddField("isadmin", 1);
         }
         else
         {
             form.AddField("gamename", LobbyManager.current.m_gameName);
-            form.AddField("isadmin", (int)0);
+            form.AddField("isadmin", 0);
         }
         WWW download = new WWW(m_URL, form);
         yield return download;

@@ -24,7 +24,7 @@ public class UI_Timer : MonoBehaviour
 
     public void UpdateTimer(string timerExpired_str, string timerLeft_str)
     {
-        var als = timerExpired_str + timerLeft_str;
+        var timerData = timerExpired_str + timerLeft_str;
         if (timerLeft_str == "-1")
         {
             isPause = false;
@@ -35,10 +35,10 @@ public class UI_Timer : MonoBehaviour
             System.DateTime epochStart = new System.DateTime(1970, 1, 1, 0, 0, 0, System.DateTimeKind.Utc);
             int cur_time = (int)(System.DateTime.UtcNow - epochStart).TotalSeconds;
 
-            int dur = (int)int.Parse(timerExpired_str) - cur_time;
+            int dur = int.Parse(timerExpired_str) - cur_time;
             if (dur > 0)
             {
-                if (preData != als) {
+                if (preData != timerData) {
                     SecondTime = dur;
                 }
                 
@@ -54,12 +54,12 @@ public class UI_Timer : MonoBehaviour
             if(GameManager.current.IsAdmin){
                 GameManager.current.SwitchPauseBtn(isPause);
             }
-            if (preData != als) {
+            if (preData != timerData) {
                 SecondTime = int.Parse(timerLeft_str);
             }
         }
 
-        preData = als;
+        preData = timerData;
     }
 
 
