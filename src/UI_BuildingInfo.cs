@@ -122,7 +122,7 @@ public class UI_BuildingInfo : MonoBehaviour
             }
 
             bool isCoup = false;
-            int currentRound = GameManager.current.m_dataJson.Round - mCard.m_buildingInfo.RoundCompleted;
+            int roundsSinceCompleted = GameManager.current.m_dataJson.Round - mCard.m_buildingInfo.RoundCompleted;
             for (int i = 0; i < mCard.m_buildingInfo.statuses.Count; ++i)
             {
                 if (mCard.m_buildingInfo.statuses[i].m_statusType == StatusType.COUPS)
@@ -139,7 +139,7 @@ public class UI_BuildingInfo : MonoBehaviour
                 int currentInvestorIndex = i;
                 if (isCoup)
                 {
-                    currentInvestorIndex = (i + currentRound) % card.orderedInvestorList.Count;
+                    currentInvestorIndex = (i + roundsSinceCompleted) % card.orderedInvestorList.Count;
                     Debug.Log("Is Coup Display: " + currentInvestorIndex.ToString());
                 }
                 if (string.IsNullOrEmpty(card.orderedInvestorList[currentInvestorIndex].Key))
@@ -352,7 +352,7 @@ public class UI_BuildingInfo : MonoBehaviour
         {
 
             // Current BP
-            BuildingJson currentBjsn = GameManager.current.m_dataJson.Buildings.Find((obj) => { return obj.SlotName == mCard.m_buildingInfo.SlotName; });
+            BuildingJson currentBjsn = GameManager.current.m_dataJson.Buildings.Find((x) => { return x.SlotName == mCard.m_buildingInfo.SlotName; });
             BuildingPowerType currentBPType = GameManager.current.GetBuildingPower(currentBjsn.CardDetails.Id);
             if (currentBPType != BuildingPowerType.UNKNOWN && currentBPType != BuildingPowerType.ENCHANTED)
             {

@@ -64,18 +64,18 @@ public class OtherPlayerStatsUIPanel : MonoBehaviour
         }
         else
         {
-            int index2;
-            int count = 1;
-            for (index2 = 0; index2 < GameManager.current.m_dataJson.Players.Count; index2++)
+            int i;
+            int childIndex = 1;
+            for (i = 0; i < GameManager.current.m_dataJson.Players.Count; i++)
             {
-                this.gameObject.transform.GetChild(count).gameObject.GetComponent<OtherPlayerInfo>().UpdateUIDisplay(
-                   GameManager.current.m_dataJson.Players[index2].PlayerName,
-                   GameManager.current.m_dataJson.Players[index2].GoldCount, GameManager.current.m_dataJson.Players[index2].Income,
-                   GameManager.current.m_dataJson.Players[index2].Turn, GameManager.current.m_dataJson.Players[index2].PlayerAvatar,
-                   GameManager.current.m_dataJson.Players[index2].MainAllegiance,
-                   GameManager.current.m_dataJson.Players[index2].SecondaryAllegiance, GameManager.current.m_dataJson.Players[index2].BonusAPCount);
+                this.gameObject.transform.GetChild(childIndex).gameObject.GetComponent<OtherPlayerInfo>().UpdateUIDisplay(
+                   GameManager.current.m_dataJson.Players[i].PlayerName,
+                   GameManager.current.m_dataJson.Players[i].GoldCount, GameManager.current.m_dataJson.Players[i].Income,
+                   GameManager.current.m_dataJson.Players[i].Turn, GameManager.current.m_dataJson.Players[i].PlayerAvatar,
+                   GameManager.current.m_dataJson.Players[i].MainAllegiance,
+                   GameManager.current.m_dataJson.Players[i].SecondaryAllegiance, GameManager.current.m_dataJson.Players[i].BonusAPCount);
 
-                count++;
+                childIndex++;
             }
         }
     }
