@@ -385,13 +385,13 @@ public class RoomDisplayUI : MonoBehaviour
     }
 
     private string getRandomIsland(){
-        List<string> listInt = new List<string>();
-        listInt.Add("Social");
-        listInt.Add("Startup");
-        listInt.Add("Popularity");
+        List<string> islands = new List<string>();
+        islands.Add("Social");
+        islands.Add("Startup");
+        islands.Add("Popularity");
 
-        int rand = UnityEngine.Random.Range(0, listInt.Count);
-        return listInt[rand];
+        int rand = UnityEngine.Random.Range(0, islands.Count);
+        return islands[rand];
     }
 
     public bool CanSaveSetting(){
