@@ -600,21 +600,21 @@ public class AdminLobbyManager : LobbyManager
             allegiances[i] = t;
         }
 
-        List<int> aList = new List<int>();
+        List<int> cardPool = new List<int>();
         for (int i = 0; i < m_cardPoolSize; ++i)
         {
-            aList.Insert(i, i);
+            cardPool.Insert(i, i);
         }
 
         // Fisher-Yates Card Shuffling Algorithm
         for (int i = 0; i < m_cardPoolSize; i++)
         {
             int r = i + (int)(rnd.NextDouble() * (45 - i));
-            int t = aList[r];
-            aList[r] = aList[i];
-            aList[i] = t;
+            int t = cardPool[r];
+            cardPool[r] = cardPool[i];
+            cardPool[i] = t;
         }
-        data.Decks = aList;
+        data.Decks = cardPool;
 
         data.cardCostChanges = new Dictionary<int, List<(int, int, int)>>();
         data.protectedCards = new List<int>();
