@@ -43,36 +43,36 @@ public class ConsoleManager : MonoBehaviour
                 }
                 else
                 {
-                    string message = commandList[1].ToLowerInvariant();
-                    if(message.EndsWith("/"))
+                    string address = commandList[1].ToLowerInvariant();
+                    if(address.EndsWith("/"))
                     {
-                        message = message.Substring(0, message.Length - 1);
+                        address = address.Substring(0, address.Length - 1);
                     }
 
-                    if(!message.StartsWith("http"))
+                    if(!address.StartsWith("http"))
                     {
                         SpawnConsoleMessage("IP Address must start with https or http");
                         return;
                     }
-                    PlayerPrefs.SetString("ipadd", message);
+                    PlayerPrefs.SetString("ipadd", address);
                     
                 }
                 
 
-                var serf = PlayerPrefs.GetString("ipadd", "http://203.0.113.10");
+                var ipadd = PlayerPrefs.GetString("ipadd", "http://203.0.113.10");
 
-                SpawnConsoleMessage("IP Set to " + serf + ";" );
+                SpawnConsoleMessage("IP Set to " + ipadd + ";" );
 
-                if (serf == "http://203.0.113.10")
+                if (ipadd == "http://203.0.113.10")
                 {
-                    SpawnConsoleMessage("Scripts: " + serf + "/game/cofn;");
+                    SpawnConsoleMessage("Scripts: " + ipadd + "/game/cofn;");
                 }
                 else
                 {
-                    SpawnConsoleMessage("Scripts: " + serf + "/cofn;");
+                    SpawnConsoleMessage("Scripts: " + ipadd + "/cofn;");
                 }
 
-                SpawnConsoleMessage("WebSocket: " + Constants.InferWebsocketAdd(serf) + ";");
+                SpawnConsoleMessage("WebSocket: " + Constants.InferWebsocketAdd(ipadd) + ";");
 
                 m_commandText.GetComponentInParent<InputField>().text = "";
             break;
