@@ -195,7 +195,7 @@ public class DisruptiveManager : MonoBehaviour
             newData.algIndex = algIndex;
 
             //Add Income
-            float leechIncome = ((float)thisCard.m_buildingInfo.DI_lvl * 0.1f) * dmg;
+            float leechIncome = (thisCard.m_buildingInfo.DI_lvl * 0.1f) * dmg;
             GameManager.current.UpdateCardIncomeValue(targetId,  GameManager.current.m_slots[targetSlot].m_cardRef.m_cardInfo.Income - leechIncome);
             newData.leechedIncome = leechIncome;
 

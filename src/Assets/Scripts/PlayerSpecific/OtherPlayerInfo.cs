@@ -44,7 +44,7 @@ public class OtherPlayerInfo : MonoBehaviour
         else
         {
             PlayerStats.sprite = NotOurTurn;
-            GetComponent<Image>().color = new Color(1, 1, 1, (float)0.8);
+            GetComponent<Image>().color = new Color(1, 1, 1, 0.8f);
             this.TurnBlock.SetActive(true);
             m_turnArrow.SetActive(false);
         }
@@ -129,7 +129,7 @@ public class OtherPlayerInfo : MonoBehaviour
         else
         {
             PlayerStats.sprite = NotOurTurn;
-            GetComponent<Image>().color = new Color(1, 1, 1, (float)0.8);
+            GetComponent<Image>().color = new Color(1, 1, 1, 0.8f);
             this.TurnBlock.SetActive(true);
             m_turnArrow.SetActive(false);
         }

@@ -486,7 +486,7 @@ public class UI_ScoreScreen : MonoBehaviour
             {
                 if(otherPlayerData[i].ScoreLog.Count > maxLog)
                 {
-                    maxLog = (float)otherPlayerData[i].ScoreLog.Count;
+                    maxLog = otherPlayerData[i].ScoreLog.Count;
                 }
                 for(int j = 0; j < otherPlayerData[i].ScoreLog.Count; j++)
                 {
@@ -550,7 +550,7 @@ public class UI_ScoreScreen : MonoBehaviour
                 {
                     if (otherPlayerData[i].ScoreLog.Count > maxLog)
                     {
-                        maxLog = (float)otherPlayerData[i].ScoreLog.Count;
+                        maxLog = otherPlayerData[i].ScoreLog.Count;
                     }
                     for (int j = 0; j < otherPlayerData[i].ScoreLog.Count; j++)
                     {
@@ -619,7 +619,7 @@ public class UI_ScoreScreen : MonoBehaviour
                 {
                     if (otherPlayerData[i].ScoreLog.Count > maxLog)
                     {
-                        maxLog = (float)otherPlayerData[i].ScoreLog.Count;
+                        maxLog = otherPlayerData[i].ScoreLog.Count;
                     }
                     for (int j = 0; j < otherPlayerData[i].ScoreLog.Count; j++)
                     {
@@ -688,7 +688,7 @@ public class UI_ScoreScreen : MonoBehaviour
                 {
                     if (otherPlayerData[i].ScoreLog.Count > maxLog)
                     {
-                        maxLog = (float)otherPlayerData[i].ScoreLog.Count;
+                        maxLog = otherPlayerData[i].ScoreLog.Count;
                     }
                     for (int j = 0; j < otherPlayerData[i].ScoreLog.Count; j++)
                     {
@@ -1066,7 +1066,7 @@ public class UI_ScoreScreen : MonoBehaviour
         {
             if(leechedDataList[i].targetDistict == targetDistict)
             {
-                dataList.Add((float)leechedDataList[i].leechedAp);
+                dataList.Add(leechedDataList[i].leechedAp);
             }
         }
         int graphIndex = 0;
@@ -1100,7 +1100,7 @@ public class UI_ScoreScreen : MonoBehaviour
         {
             if (leechedDataList[i].targetDistict == targetDistict)
             {
-                dataList.Add((float)leechedDataList[i].leechedAp);
+                dataList.Add(leechedDataList[i].leechedAp);
             }
         }
         int graphIndex = 0;

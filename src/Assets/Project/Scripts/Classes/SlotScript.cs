@@ -276,7 +276,7 @@ public class SlotScript : MonoBehaviour, IStatusTarget
                                         GameManager.current.ModifyCardCost(m_cardRef.m_buildingInfo.CardDetails.Id, -1, -1, -1);
                                     }
 
-                                    if (m_cardRef.m_buildingInfo.SlotDistrict == "Social" && GameManager.current.m_dataJson.WheelFortune >= 7)
+                                    if (m_cardRef.m_buildingInfo.SlotDistrict == "Social" && GameManager.current.m_dataJson.WheelFortune >= (int)SocialType.DONATIONS)
                                     {
                                         m_cardRef.m_multiplier.SetActive(true);
                                     }
@@ -427,7 +427,7 @@ public class SlotScript : MonoBehaviour, IStatusTarget
                         m_cardRef.m_buildingInfo = GameManager.current.m_dataJson.Buildings[j];
                         m_cardRef.m_cardInfo = GameManager.current.m_dataJson.Buildings[j].CardDetails;
                         m_cardRef.m_buildingInfo.SlotDistrict = m_district;
-                        if (m_cardRef.m_buildingInfo.SlotDistrict == "Social" && GameManager.current.m_dataJson.WheelFortune >= 7)
+                        if (m_cardRef.m_buildingInfo.SlotDistrict == "Social" && GameManager.current.m_dataJson.WheelFortune >= (int)SocialType.DONATIONS)
                         {
                             m_cardRef.m_multiplier.SetActive(true);
                         }
@@ -580,7 +580,7 @@ public class SlotScript : MonoBehaviour, IStatusTarget
                         m_cardRef.m_buildingInfo = GameManager.current.m_dataJson.Buildings[j];
                         m_cardRef.m_cardInfo = GameManager.current.m_dataJson.Buildings[j].CardDetails;
                         m_cardRef.m_buildingInfo.SlotDistrict = m_district;
-                        if (m_cardRef.m_buildingInfo.SlotDistrict == "Social" && GameManager.current.m_dataJson.WheelFortune >= 7)
+                        if (m_cardRef.m_buildingInfo.SlotDistrict == "Social" && GameManager.current.m_dataJson.WheelFortune >= (int)SocialType.DONATIONS)
                         {
                             m_cardRef.m_multiplier.SetActive(true);
                         }
@@ -736,7 +736,7 @@ public class SlotScript : MonoBehaviour, IStatusTarget
                 m_cardRef.m_buildingInfo = GameManager.current.m_dataJson.Buildings[i];
                 m_cardRef.m_cardInfo = GameManager.current.m_dataJson.Buildings[i].CardDetails;
                 m_cardRef.m_buildingInfo.SlotDistrict = m_district;
-                if (m_cardRef.m_buildingInfo.SlotDistrict == "Social" && GameManager.current.m_dataJson.WheelFortune >= 7)
+                if (m_cardRef.m_buildingInfo.SlotDistrict == "Social" && GameManager.current.m_dataJson.WheelFortune >= (int)SocialType.DONATIONS)
                 {
                     m_cardRef.m_multiplier.SetActive(true);
                 }

@@ -609,7 +609,7 @@ public class AdminLobbyManager : LobbyManager
         // Fisher-Yates Card Shuffling Algorithm
         for (int i = 0; i < m_cardPoolSize; i++)
         {
-            int r = i + (int)(rnd.NextDouble() * (45 - i));
+            int r = i + (int)(rnd.NextDouble() * (m_cardPoolSize - i));
             int t = cardPool[r];
             cardPool[r] = cardPool[i];
             cardPool[i] = t;
