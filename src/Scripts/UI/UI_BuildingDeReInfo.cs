@@ -267,7 +267,7 @@ public class UI_BuildingDeReInfo : MonoBehaviour
 		{
 			return;
 		}
-		BuildingJson bjsn = GameManager.current.m_dataJson.Buildings.Find((BuildingJson building) => building.SlotName == mCard.m_buildingInfo.SlotName);
+		BuildingJson bjsn = GameManager.current.m_dataJson.Buildings.Find(x => x.SlotName == mCard.m_buildingInfo.SlotName);
 		if (bjsn.CardDetails.Id != mCard.m_cardInfo.Id)
 		{
 			bjsn = mCard.m_buildingInfo;
