@@ -210,16 +210,16 @@ public class DisruptiveManager : MonoBehaviour
 
     public int getLeeched_TotalAP()
     {
-        int tempInt = 0;
+        int totalAP = 0;
         if(leechedDataList== null)
         {
             return 0;
         }
         for (int i=0; i< leechedDataList.Count; i++)
         {
-            tempInt += leechedDataList[i].leechedAp;
+            totalAP += leechedDataList[i].leechedAp;
         }
-        return tempInt;
+        return totalAP;
     }
 
 
@@ -238,14 +238,14 @@ public class DisruptiveManager : MonoBehaviour
     }
     public int getDITotalLvl()
     {
-        int tempInt = 0;
+        int totalLvl = 0;
         for (int i=0; i< DI_slotID.Count; i++)
         {
             if (GameManager.current.m_slots[DI_slotID[i]].m_cardRef != null)
             {
-                tempInt += GameManager.current.m_slots[DI_slotID[i]].m_cardRef.m_buildingInfo.DI_lvl;
+                totalLvl += GameManager.current.m_slots[DI_slotID[i]].m_cardRef.m_buildingInfo.DI_lvl;
             }
         }
-        return tempInt;
+        return totalLvl;
     }
 }
